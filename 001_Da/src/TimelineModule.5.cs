@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.FSharp.Core;
+using Da.Shared;
+using UtilFs.Collections;
+
+namespace Da
+{
+    public static partial class TimelineModule
+    {
+        public abstract partial class IsCollapsedChoice
+        {
+            /// <summary>
+            /// Collapse state is held as two id sets: one for period root nodes, one for synthetic
+            /// group nodes.
+            /// </summary>
+            public class NodesInSetsAreCollapsed : IsCollapsedChoice
+            {
+                internal readonly HashSet<int> _collapsedPeriodRootNodes;
+                internal readonly HashSet<int> _collapsedSyntheticNodes;
+                
+                internal NodesInSetsAreCollapsed(HashSet<int> _collapsedPeriodRootNodes, HashSet<int> _collapsedSyntheticNodes)
+                {
+                    this._collapsedPeriodRootNodes = _collapsedPeriodRootNodes;
+                    this._collapsedSyntheticNodes = _collapsedSyntheticNodes;
+                }
+                
+                public HashSet<int> collapsedPeriodRootNodes => _collapsedPeriodRootNodes;
+                
+                public HashSet<int> collapsedSyntheticNodes => _collapsedSyntheticNodes;
+            }
+        }
+
+
+        public static void iterateRootNodes(IsCollapsedChoice isCollapsedChoice, TimelineNode[] rootNodes)
+        {
+            // Only the set choice can mark a root node collapsed; every other choice leaves all
+            // period roots expanded.
+            if (isCollapsedChoice is IsCollapsedChoice.NodesInSetsAreCollapsed sets)
+            {
+                foreach (TimelineNode rootNode in rootNodes)
+                    _iterateRootNode(isCollapsedChoice, sets.collapsedPeriodRootNodes.Contains(rootNode.nodeId), rootNode);
+            }
+            else
+            {
+                foreach (TimelineNode rootNode in rootNodes)
+                    _iterateRootNode(isCollapsedChoice, false, rootNode);
+            }
+        }
+
+        /// <summary>
+        /// A missing group node id is never collapsed, whatever the choice; any unknown choice
+        /// throws.
+        /// </summary>
+        public static bool nodeIsCollapsed(IsCollapsedChoice isCollapsedChoice, int? groupNodeId) =>
+            groupNodeId != null && isCollapsedChoice switch
+            {
+                IsCollapsedChoice.NodesInSetsAreCollapsed sets => sets.collapsedSyntheticNodes.Contains(groupNodeId.Value),
+                IsCollapsedChoice._NothingIsCollapsed => false,
+                IsCollapsedChoice._EveryGroupNodeIsCollapsed => true,
+                _ => throw new Exception($"{nameof(nodeIsCollapsed)}:ex01: Unknown {nameof(isCollapsedChoice)}. (de-vs-101)"),
+            };
+
+        public static (TypedIndexArray<SimulationEventPartition> partitions, TypedIndexArray<TargetFinishStats> targetFinishStats, Simulation.DiffSimulation sim) partitionSimulationByPlanOrFact(
+            TimelinePartitionScheme partitionScheme,
+            DateTime baseDate,
+            Simulation.DiffSimulation sim)
+        {
+            // Compressed, daily and weekly schemes are tested in that order; any other scheme
+            // falls back to grouped partitions.
+            TypedIndexArray<SimulationEventPartition> partitions =
+                partitionScheme.IsCompressedArray ? partitionSimulationCompressed(sim)
+                : partitionScheme.IsDailyArray ? partitionSimulationDaily(baseDate, sim)
+                : partitionScheme.IsWeeklyArray ? partitionSimulationWeekly(baseDate, sim)
+                : partitionSimulationGrouped(sim);
+
+            // Sub-event counts are shared across every partition of this simulation, so counts
+            // accumulate in partition order.
+            Dictionary<(int, TimelineSubEventType), (int, int)> subEventCounters = new Dictionary<(int, TimelineSubEventType), (int, int)>();
+
+            // The fold carries the next target finish number: each partition starts where the
+            // previous one ended, e.g. a start of 4 with 3 targets hands 7 on.
+            Func<int, SimulationEventPartition, Tuple<TargetFinishStats, int>> updater = (targetFinish, evt) =>
+            {
+                TargetFinishStats stats = getTargetFinishStats(subEventCounters, sim, targetFinish, evt);
+                return new Tuple<TargetFinishStats, int>(stats, targetFinish + stats.numTargets);
+            };
+
+            TargetFinishStats[] vTargetFinishStats = Microsoft.FSharp.Collections.ArrayModule.MapFold(
+                FuncConvert.FromFunc(updater),
+                sim.firstFinishForNodeId,
+                partitions.rawArrayUnsafe).Item1;
+
+            return (partitions, new TypedIndexArray<TargetFinishStats>(vTargetFinishStats), sim);
+        }
+
+        public static (TimelineNode node, PeriodTimelineEventNodes nodes)[] iterateDataPeriodAndCreateTimelineEvents<T>(
+            TimelinePartitionScheme partitionScheme,
+            DateTime baseDate,
+            Types.UnifiedSchedule<T> unifiedSchedule,
+            Simulation.DiffSimulation[] simsPerDataPeriod)
+        {
+            // Node ids run on from one period to the next, starting at 1; with reservations 10 and
+            // 5 the periods start at 1 and 11, so ids never clash across periods.
+            TypedIndexArray<int> firstNodeIdPerPeriod = new TypedIndexArray<int>(
+                Microsoft.FSharp.Collections.ArrayModule.MapFold(
+                    FuncConvert.FromFunc<int, int, Tuple<int, int>>(
+                        (firstNodeId, numNodes) => new Tuple<int, int>(firstNodeId, firstNodeId + numNodes * 1)),
+                    1,
+                    Microsoft.FSharp.Collections.ArrayModule.Map(
+                        FSharpFunc<Simulation.DiffSimulation, int>.FromConverter(
+                            sim =>
+                            {
+                                // A period reserves as many node ids as the larger of its tree
+                                // root's first and follow values, e.g. first 3, follow 10 reserves
+                                // 10.
+                                int v1 = sim.treeRootNode.first;
+                                int gf = sim.treeRootNode.follow;
+                                return v1 < gf ? gf : v1;
+                            }),
+                        simsPerDataPeriod))
+                .Item1);
+
+            // Each period's synthetic forest is numbered from that period's first node id, so it
+            // must be built after the running offsets are computed.
+            TypedIndexArray<SyntheticEventNode[]> syntheticNodeForests = unifiedSchedule.dataPeriods.mapi(FuncConvert.FromFunc<int, DataPeriod<T>, SyntheticEventNode[]>(
+                (periodIndex, p) => constructSyntheticEventForest(p.decomposition.solution, firstNodeIdPerPeriod.rawArrayUnsafe[periodIndex])));
+
+            // Results are looked up by the simulation's own period index, not its position in the
+            // array, so simulations may come in any order but each index must exist in the data
+            // periods.
+            return simsPerDataPeriod
+                .Select(sim => partitionSimulationByPlanOrFact(partitionScheme, baseDate, sim))
+                .Select(partitioned => blob(unifiedSchedule, partitionScheme, baseDate,
+                    firstNodeIdPerPeriod.rawArrayUnsafe[partitioned.sim.dataPeriodAbsoluteId.periodIndex],
+                    syntheticNodeForests.rawArrayUnsafe[partitioned.sim.dataPeriodAbsoluteId.periodIndex],
+                    partitioned.sim, partitioned.partitions, partitioned.targetFinishStats))
+                .ToArray();
+        }
+
+        /// <summary>
+        /// Yields the label prefix, the start date, an arrow, then the finish date, both with year.
+        /// </summary>
+        public static IEnumerable<TextFragment> getDataPeriodTextFragments(DateTime periodStartDate, DateTime periodFinishDate)
+        {
+            yield return new TextFragment("Data Period: ", false, TextFragmentEmphasis.Weak);
+            foreach (TextFragment fragment in Da.Shared.Helpers.getNiceDateTimeFragmentsWithYear(periodStartDate))
+                yield return fragment;
+            yield return new TextFragment(" → ", false, TextFragmentEmphasis.Weak);
+            foreach (TextFragment fragment in Da.Shared.Helpers.getNiceDateTimeFragmentsWithYear(periodFinishDate))
+                yield return fragment;
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Collections;
+using Microsoft.FSharp.Core;
+
+namespace Zenbera {
+
+    /// <summary>
+    /// Value-type pointer to a spot on a timeline, made of a period, an optional event index and a
+    /// data date. Equality and hashing cover all four fields, and the timeline goes through F#
+    /// generic equality.
+    /// </summary>
+    [Serializable]
+    [Struct]
+    public readonly struct TimelineEventPtr :
+        IEquatable<TimelineEventPtr>,
+        IStructuralEquatable {
+
+        internal readonly Timeline _timeline;
+        internal readonly int _period;
+        /// <summary>
+        /// ValueNone means no event is pointed at. It never equals ValueSome of any index.
+        /// </summary>
+        internal readonly FSharpValueOption<int> _eventIdx;
+        internal readonly int _dataDate;
+        public Timeline timeline { get => _timeline; }
+        public int period { get => _period; }
+        public FSharpValueOption<int> eventIdx { get => _eventIdx; }
+        public int dataDate { get => _dataDate; }
+
+        public TimelineEventPtr(Timeline timeline,int period,FSharpValueOption<int> eventIdx,int dataDate) {
+            _timeline = timeline;
+            _period = period;
+            _eventIdx = eventIdx;
+            _dataDate = dataDate;
+        }
+
+        public override string ToString() {
+            return ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<TimelineEventPtr,string>>(new PrintfFormat<FSharpFunc<TimelineEventPtr,string>,Unit,string,string,TimelineEventPtr>("%+A")).Invoke(this);
+        }
+
+        /// <summary>
+        /// Same fold as the node types, with dataDate first and the timeline last. A default
+        /// instance holds a null timeline, which F# generic hashing maps to 0.
+        /// </summary>
+        public int GetHashCode(System.Collections.IEqualityComparer comp) {
+            int num = 0;
+            num = -1640531527 + (_dataDate + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (_eventIdx.GetHashCode(comp) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (_period + ((num << 6) + (num >> 2)));
+            return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Timeline>(comp,_timeline) + ((num << 6) + (num >> 2)));
+        }
+
+        public override int GetHashCode() {
+            return GetHashCode(LanguagePrimitives.GenericEqualityComparer);
+        }
+
+        /// <summary>
+        /// Only a boxed TimelineEventPtr can match. Null and other types give false.
+        /// </summary>
+        public bool Equals(object obj,System.Collections.IEqualityComparer comp) {
+            if (LanguagePrimitives.IntrinsicFunctions.TypeTestGeneric<TimelineEventPtr>(obj)) {
+                TimelineEventPtr tep = (TimelineEventPtr)obj;
+                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Timeline>(comp,_timeline,tep._timeline) && (_period == tep._period && (_eventIdx.Equals(tep._eventIdx,comp) && _dataDate == tep._dataDate))) {
+                    return true;
+                }
+                else {
+                    return false;
+                }
+            }
+            else {
+                return false;
+            }
+        }
+
+        public bool Equals(TimelineEventPtr obj) {
+            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Timeline>(_timeline,obj._timeline) && (_period == obj._period && (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpValueOption<int>>(_eventIdx,obj._eventIdx) && _dataDate == obj._dataDate))) {
+                return true;
+            }
+            else {
+                return false;
+            }
+        }
+
+        public override bool Equals(object obj) {
+            if (LanguagePrimitives.IntrinsicFunctions.TypeTestGeneric<TimelineEventPtr>(obj)) {
+                return Equals((TimelineEventPtr)obj);
+            }
+            return false;
+        }
+
+    }
+
+}
