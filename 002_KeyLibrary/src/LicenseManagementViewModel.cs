@@ -241,7 +241,7 @@ namespace KeyLibrary {
     public void Init() {
       Tuple<LicenseKey, String> tuple = getStoredKey();
       // Null when nothing usable is stored, which isNewKeyRequired treats as a first run.
-      LicenseKey key = getStoredKey().Item1;
+      LicenseKey key = tuple.Item1;
       Tuple<Boolean, String, String> response = isNewKeyRequired(key);
       if (response.Item1) {
         prepopulateKeyFromClipboard();

@@ -482,8 +482,9 @@ namespace KeyLibrary.New
             // name and email. A file written as "K,,N,E" gives an empty id, not null, so the
             // current-license view shows an empty id rather than "N/A".
             string? activationId = elements.Length >= 2 ? elements[1] : null;
-            string? name = elements.Length >= 3 ? elements[2] : null;
-            string? email = elements.Length >= 4 ? elements[3] : null;
+            // The email is the last field, so a comma written inside the name stays in the name.
+            string? name = elements.Length >= 4 ? String.Join(",", elements[2..^1]) : elements.Length >= 3 ? elements[2] : null;
+            string? email = elements.Length >= 4 ? elements[^1] : null;
 
             // We can now take either of two paths:
             // A) If the key is not expired, and fully activated if activation is valid, we are all done here; the key can be used already.
@@ -861,7 +862,7 @@ namespace KeyLibrary.New
                     this.logger.Verbose("the activation process was canceled");
                     this.goToEnterNameAndEmail(unactivatedKey, name, email, error: null);
                 }
-                this.activeCTS = null;
+                if (cts == this.activeCTS) this.activeCTS = null;
             }
 
 
@@ -882,7 +883,7 @@ namespace KeyLibrary.New
                     else if (activationKeysResult.ReturnCode == 400)
                     {
                         this.logger.Error("activationKeys service claims that there is an error in submitted name or email: {errorMsg}", activationKeysResult.APIErrorMessage);
-                        this.goToEnterNameAndEmail(unactivatedKey, this.storedName, this.storedEmail, $"The license could not be activated due to a problem with the entered name or email: {activationKeysResult.APIErrorMessage}");
+                        this.goToEnterNameAndEmail(unactivatedKey, name, email, $"The license could not be activated due to a problem with the entered name or email: {activationKeysResult.APIErrorMessage}");
                     }
                     else if (activationKeysResult.ReturnCode == 200)
                     {
