@@ -3,7 +3,6 @@ using System.Collections;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using Microsoft.FSharp.Core;
-using static Primavera.EventDeserialization.AnnotatedSyntheticEvents;
 
 namespace Da
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using Da.Shared;
-using Microsoft.Experimental.Collections;
 using Microsoft.FSharp.Core;
 using UtilFs.Collections;
 
@@ -137,6 +136,24 @@ public static partial class Annotations
         /// intermediate caching & layout
         /// </summary>
         public Dictionary<(int, int, int), string> chainCodeAndNameLabelCache => _chainCodeAndNameLabelCache;
+
+        // The names Program.2.cs and Annotations.8.cs read these fields by.
+        internal bool axy => _isLegendPaneExpanded;
+        internal ColorsMode axz => _colorsMode;
+        internal LabelsMode aya => _labelsMode;
+        internal bool ayb => _showNearCritical;
+        internal int ayc => _nearCriticalThreshold;
+        internal int ayd => _nearCriticalThresholdMax;
+        internal AnnotationState aye => _annotations;
+        internal NetworkRenderInputs ayf => _renderInputs;
+        internal TypedIndexArray<string> ayg => _singleActCodeAndNameLabels;
+        internal Dictionary<(int, int), string> ayh => _chainCodeOnlyLabelCache;
+        internal Dictionary<(int, int, int), string> ayi => _chainCodeAndNameLabelCache;
+
+        // The names Program.3.cs reads these fields by.
+        internal bool showLegend => _isLegendPaneExpanded;
+        internal int nearCriticalThresholdMinutes => _nearCriticalThreshold;
+        internal int nearCriticalLimitMinutes => _nearCriticalThresholdMax;
 
         /// <summary>
         /// Formatted with the F# "%+A" structured printer, which lists the fields by name.
@@ -275,6 +292,9 @@ public static partial class Annotations
         /// </summary>
         public TypedIndexArray<string> actCodeAndNameLabels => _actCodeAndNameLabels;
 
+        /// <summary>The name Program.2.cs reads renderInputs by.</summary>
+        internal GanttRenderInputs ayj => _renderInputs;
+
         override public string ToString() =>
             ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<GanttViewState, string>>(new PrintfFormat<FSharpFunc<GanttViewState, string>, Unit, string, string, GanttViewState>("%+A")).Invoke(this);
 
@@ -329,7 +349,7 @@ public static partial class Annotations
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal TextFragment[] _title;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal TimelineNodeType _nodeType;
+        internal Da.Shared.TimelineNodeType _nodeType;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal ITimelineEventDescription _description;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -348,7 +368,7 @@ public static partial class Annotations
         /// <param name="lineItems"></param>
         /// <param name="geometryCalloutData"></param>
         /// <param name="summary"></param>
-        public TimelineNodeDetails(TextFragment[] title, TimelineNodeType nodeType, ITimelineEventDescription description, ITimelineEventLineItems lineItems, GeometryCalloutData geometryCalloutData, PushPullSummary summary)
+        public TimelineNodeDetails(TextFragment[] title, Da.Shared.TimelineNodeType nodeType, ITimelineEventDescription description, ITimelineEventLineItems lineItems, GeometryCalloutData geometryCalloutData, PushPullSummary summary)
         {
             // The title array is stored by reference, not copied. Equality and hashing look at its
             // elements, so changing an element after this object is used as a dictionary or set
@@ -369,7 +389,7 @@ public static partial class Annotations
         /// <summary>
         /// A fully-specified description of a timeline callout.
         /// </summary>
-        public TimelineNodeType nodeType => _nodeType;
+        public Da.Shared.TimelineNodeType nodeType => _nodeType;
 
         /// <summary>
         /// A fully-specified description of a timeline callout.

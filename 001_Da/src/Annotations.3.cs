@@ -16,10 +16,10 @@ namespace Da
 					{
 						// string.Equals is ordinal and case-sensitive; two null values are equal.
 						// The colour is compared only when the strings match.
-						if (string.Equals(this.ayr, obj.ayr))
+						if (string.Equals(this._actConstraint, obj._actConstraint))
 						{
-							Da.Shared.Color color = this.ays;
-							return color.Equals(obj.ays);
+							Da.Shared.Color color = this._color;
+							return color.Equals(obj._color);
 						}
 						return false;
 					}
@@ -90,6 +90,14 @@ namespace Da
 				get { return this._timeColorer; }
 			}
 			/// <summary>
+			/// The names Annotations.5.cs, Annotations.8.cs and Program.3.cs read these fields by.
+			/// </summary>
+			internal Annotations.GlobalActivityViews activities => this._activityViews;
+			internal Annotations.GlobalActivityViews ganttProjection => this._activityViews;
+			internal UtilFs.Collections.TypedIndexArray<Types.CalendarView> ayu => this._calendarViews;
+			internal UtilFs.Collections.TypedIndexArray<WbsTrees.WbsNodeView> ayx => this._wbsNodeViews;
+			internal Annotations.TimeColorer ayz => this._timeColorer;
+			/// <summary>
 			/// Stores the arrays and collections as passed, and the getters hand out the same
 			/// references. Changing their contents afterwards changes this object's equality and
 			/// hash, so callers must treat them as read-only.
@@ -114,7 +122,7 @@ namespace Da
 			{
 				if (this != null)
 				{
-					return Annotations.ScheduleElementViewsHash(comp, this, null);
+					return Annotations.scheduleElementViewsHash(comp, this, null);
 				}
 				return 0;
 			}
@@ -129,7 +137,7 @@ namespace Da
 			{
 				if (this != null)
 				{
-					return Annotations.ScheduleElementViewsEquals(this, obj, comp, null);
+					return Annotations.scheduleElementViewsEquals(this, obj, comp, null);
 				}
 				return !(obj != null);
 			}
@@ -219,6 +227,13 @@ namespace Da
 			{
 				get { return this._nodeDetails; }
 			}
+			/// <summary>
+			/// The names Program.2.cs and Program.3.cs read these fields by.
+			/// </summary>
+			internal Microsoft.FSharp.Core.FSharpValueOption<TimelineNodePtr> aza => this._selectedNode;
+			internal Annotations.TimelineNodeDetails azd => this._nodeDetails;
+			internal Microsoft.FSharp.Core.FSharpValueOption<TimelineNodePtr> nodePtr => this._selectedNode;
+			internal DateTime cursorInstant => this._instant;
 			public TimelineState(Microsoft.FSharp.Core.FSharpValueOption<TimelineNodePtr> selectedNode, DateTime instant, DateTime targetFinish, Annotations.TimelineNodeDetails nodeDetails)
 			{
 				this._selectedNode = selectedNode;
@@ -329,6 +344,12 @@ namespace Da
 			{
 				get { return this._barId; }
 			}
+			/// <summary>
+			/// The names Program.2.cs and Annotations.8.cs read these fields by.
+			/// </summary>
+			internal Microsoft.FSharp.Core.FSharpValueOption<int> azf => this._activityId;
+			internal Microsoft.FSharp.Core.FSharpValueOption<int> azg => this._vertexId;
+			internal Microsoft.FSharp.Core.FSharpValueOption<int> azh => this._barId;
 			public ActivityToFind(Da.Shared.ElementHandle handle, Microsoft.FSharp.Core.FSharpValueOption<int> activityId, Microsoft.FSharp.Core.FSharpValueOption<int> vertexId, Microsoft.FSharp.Core.FSharpValueOption<int> barId)
 			{
 				this._handle = handle;
@@ -346,7 +367,7 @@ namespace Da
 				{
 					if (obj != null)
 					{
-						return Annotations.ActivityToFindCompare(this, obj, null);
+						return Annotations.activityToFindCompare(this, obj, null);
 					}
 					// A non-null instance sorts after null.
 					return 1;
@@ -368,7 +389,7 @@ namespace Da
 				Annotations.ActivityToFind other = (Annotations.ActivityToFind)obj;
 				if (this != null)
 				{
-					return Annotations.ActivityToFindCompareWith(comp, this, obj, other, null);
+					return Annotations.activityToFindCompareWith(comp, this, obj, other, null);
 				}
 				if (other != null)
 				{
@@ -464,6 +485,11 @@ namespace Da
 			{
 				get { return this._activity; }
 			}
+			/// <summary>
+			/// The names Program.2.cs and Annotations.8.cs read these fields by.
+			/// </summary>
+			internal bool azi => this._isActive;
+			internal Microsoft.FSharp.Core.FSharpValueOption<Annotations.ActivityToFind> azk => this._activity;
 			public ActivityFindState(bool isActive, bool openFindSearchAutomatically, Microsoft.FSharp.Core.FSharpValueOption<Annotations.ActivityToFind> activity)
 			{
 				this._isActive = isActive;
@@ -614,12 +640,12 @@ namespace Da
 			/// handle.
 			/// </summary>
 			[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-			internal SchedulingEngine.BackwardPassTarget _target;
+			internal SchedulingEngine.BackwardPassTarget azl;
 			[System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-			internal Da.Shared.ElementHandle _handle;
+			internal Da.Shared.ElementHandle azm;
 			public SchedulingEngine.BackwardPassTarget target
 			{
-				get { return this._target; }
+				get { return this.azl; }
 			}
 		}
 	}

@@ -206,6 +206,25 @@ namespace Da
                 get { return _activityFind; }
             }
 
+            // The names Program.2.cs and Annotations.8.cs read these fields by.
+            internal string azn => _name;
+            internal SimulationSettings azo => _simulationSettings;
+            internal Types.UnifiedSchedule<Calendars.ProcessedCalendar> azp => _unifiedSchedule;
+            internal DelayCalculation.PartitionedDataset azq => _partitioned;
+            internal TimelineState azr => _timelineState;
+            internal DelayCalculation.ScheduleInputsOutputsCache azs => _scheduleCache;
+            internal NetworkViewState azt => _networkView;
+            internal GanttViewState azu => _ganttView;
+            internal ScheduleElementViews azv => _scheduleElementViews;
+            internal ActivityFindState azw => _activityFind;
+
+            // The names Program.3.cs reads these fields by.
+            internal TimelineState timeline => _timelineState;
+            internal DelayCalculation.PartitionedDataset project => _partitioned;
+            internal NetworkViewState network => _networkView;
+            internal GanttViewState gantt => _ganttView;
+            internal ScheduleElementViews activities => _scheduleElementViews;
+
             public sn(
                 string name,
                 SimulationSettings simulationSettings,
@@ -269,16 +288,16 @@ namespace Da
         {
             public static TimelineNodeDetails empty
             {
-                get { return h.o.Annotations.bbf; }
+                get { return Da.Startup.Annotations.emptyTimelineNodeDetails; }
             }
 
             internal static IListSource getFlatListSource<T>(Guid id, T[] elements)
             {
                 // The id and the element array are handed on unchanged to the list source.
-                return new ss<T>(id, elements);
+                return new ElementsSource<T>(id, elements);
             }
 
-            internal static string getProjectFinishLabel<TCalendar>(SimulationSettings simSettings, Types.ScheduleInputs<TCalendar> scheduleInputs)
+            internal static string getProjectNameAndRev<TCalendar>(SimulationSettings simSettings, Types.ScheduleInputs<TCalendar> scheduleInputs)
             {
                 // Only an activity target gets a per-activity label. Every other target kind falls
                 // through to "project finish".
@@ -288,9 +307,9 @@ namespace Da
                     // valid index into scheduleInputs.activities.
                     int activityIndex = activityTarget.Item;
                     Types.ActivityParameters activity = scheduleInputs.activities.rawArrayUnsafe[activityIndex];
-                    // A target activity with TargetStart status is labelled "target start". Any
-                    // other status is labelled "target finish".
-                    if (activity.status.Equals(Types.ActivityStatus.TargetStart))
+                    // A target start milestone (activity type in the low three bits) is labelled
+                    // "target start". Any other target activity is labelled "target finish".
+                    if ((Primavera.ActivityType)(activity.buo & 7) == Primavera.ActivityType.StartMilestone)
                     {
                         return "target start";
                     }
@@ -301,7 +320,7 @@ namespace Da
                 return "project finish";
             }
 
-            internal static GeometryAnnotation[] getDataGridElement(Types.GlobalActivityView globalActivityView, Point position, string label, TargetFinishStats stats)
+            internal static GeometryAnnotation[] createCalendarReassignedAnnotations(Types.GlobalActivityView globalActivityView, Point position, string label, TargetFinishStats stats)
             {
                 // Pulls, pushes and delta keep their sign. The duration text is built from the
                 // absolute delta, so it reads the same for a net push or a net pull.
@@ -331,7 +350,7 @@ namespace Da
                 };
             }
 
-            internal static Point getMidpoint(EdgeStaticData edge)
+            internal static Point getEdgeAnnotationPoint(EdgeStaticData edge)
             {
                 Point endpoint1 = edge.center1;
                 Point endpoint2 = edge.center2;
@@ -365,13 +384,13 @@ namespace Da
             /// This returns a function over an int. Calling it is what acts on the lookup, the
             /// grouper and the network passed in here.
             /// </summary>
-            internal static FSharpFunc<int, Unit> processRelMaybe(
+            internal static FSharpFunc<int, Unit> analyzeRelationship(
                 Dictionary<int, Trees.RelationshipGeometry> relationshipGeometryLookup,
                 MultiValueDictionary<(GeometryType, FSharpValueOption<int>), (Types.UnifiedRel, int, bool)> relGrouper,
                 Types.UnifiedNetwork network,
                 bool isFragnetEdge)
             {
-                return new uo(relationshipGeometryLookup, relGrouper, network, isFragnetEdge);
+                return new RelationshipGroupingStep(relationshipGeometryLookup, relGrouper, network, isFragnetEdge);
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
+using Da.Shared;
 
 namespace Da
 {
@@ -40,10 +41,10 @@ namespace Da
 
                 var node = nodePtr.Node;
                 var inputs = inputsOutputs.inputs;
-                var structure = partitioned.simulation.customized.structure.schedules.rawArrayUnsafe[inputs.scheduleIdx];
+                var structure = partitioned.analyzed.structures.rawArrayUnsafe[inputs.scheduleIdx];
                 var activityGeos = structure.geometry.activityGeometries;
                 var relGeos = structure.geometry.relationshipGeometries;
-                var schedule = partitioned.simulation.customized.structure.source.unified.schedule;
+                var schedule = partitioned.unified.schedule;
                 var network = schedule.network;
                 var plannedStartTimeWallClock = schedule.plannedStart;
                 // The bar scalar is the inverse of the timeline's largest push or pull. For
@@ -79,7 +80,7 @@ namespace Da
                         // The node's period index selects the diff simulation. The node's event
                         // index then selects the partition that points at the simulation event
                         // shown here.
-                        var simEvt = partitioned.simulation.diffSimulations.rawArrayUnsafe[node.periodIdx];
+                        var simEvt = partitioned.simulated.simulations.rawArrayUnsafe[node.periodIdx];
                         var partition = nodePtr.timeline.timelineEventNodesByPeriod.rawArrayUnsafe[node.periodIdx]
                                                .nodes.rawArrayUnsafe[evt.eventIdx].partition;
                         var simEvtDetail = simEvt.events.rawArrayUnsafe[partition.simEventIdx].detail;
@@ -511,7 +512,7 @@ namespace Da
                                                                    node.pushPull.net, node.summary.netText),
                                                                new Da.Shared.StructureChangesLineItems(
                                                                    new
-                                                                       StructureChangesLineItemListSource(structRelsRemoveLineItems,
+                                                                       ChangesListSource(structRelsRemoveLineItems,
                                                                                                          structRelsRemoveAnnLineItems,
                                                                                                          structRelsAddRelLineItems,
                                                                                                          structRelsAddAnnLineItems)),
@@ -716,7 +717,7 @@ namespace Da
                                 // The period start is found through the event pointer's diff
                                 // index. It is not derived from the node's period index.
                                 var eventIdx = TimelineModule.convertToEventPtr(nodePtr).diffIdx;
-                                var stepPeriod = partitioned.simulation.customized.diffs.rawArrayUnsafe[eventIdx];
+                                var stepPeriod = partitioned.customized.diffs.rawArrayUnsafe[eventIdx];
                                 return new TimelineNodeDetails(node.title.fragments, Da.Shared.TimelineNodeType.Group,
                                                                new Da.Shared.ActualDateImproperlyChangedDescription(
                                                                    true, ValueOption.ToNullable(fromStart), ValueOption.ToNullable(toStart),
@@ -763,7 +764,7 @@ namespace Da
                                 var anns = createCalendarReassignedAnnotations(actView, rendering.VertexData[actIdx].center,
                                                                                reflectionMsg, node.pushPull);
                                 var eventIdx = TimelineModule.convertToEventPtr(nodePtr).diffIdx;
-                                var stepPeriod = partitioned.simulation.customized.diffs.rawArrayUnsafe[eventIdx];
+                                var stepPeriod = partitioned.customized.diffs.rawArrayUnsafe[eventIdx];
                                 return new TimelineNodeDetails(node.title.fragments, Da.Shared.TimelineNodeType.Group,
                                                                new Da.Shared.ActualDateImproperlyChangedDescription(
                                                                    true, ValueOption.ToNullable(fromFinish), ValueOption.ToNullable(toFinish),
@@ -800,7 +801,7 @@ namespace Da
                                 var anns = createCalendarReassignedAnnotations(actView, rendering.VertexData[actIdx].center,
                                                                                reflectionMsg, node.pushPull);
                                 var eventIdx = TimelineModule.convertToEventPtr(nodePtr).diffIdx;
-                                var stepPeriod = partitioned.simulation.customized.diffs.rawArrayUnsafe[eventIdx];
+                                var stepPeriod = partitioned.customized.diffs.rawArrayUnsafe[eventIdx];
                                 var stepStart = plannedStartTimeWallClock.AddMinutes(stepPeriod.periodStart.minutes);
                                 var stepEnd = plannedStartTimeWallClock.AddMinutes(stepPeriod.periodFinish.minutes);
                                 // The period of the change is shown as formatted start and finish
@@ -1009,8 +1010,9 @@ namespace Da
                             activityOrDelayList.Add(gets);
                             activitySubEvents.Clear();
                             activitySubEvents.AddRange(kvp.Value);
-                            // Within an activity, sub-events are ordered by interval.
-                            sortBy(d => d.pushPull.interval, activitySubEvents);
+                            // Within an activity, sub-events are ordered by kind: postponement,
+                            // early start, stall, early finish.
+                            sortBy(d => SubEventTypeOrder.Instance.Invoke(d), activitySubEvents);
                             var isAp = false;
                             var isAd = false;
                             geometrySubannotationItemListTL.Clear();
@@ -1038,7 +1040,7 @@ namespace Da
                             if (isAd) nAPLD++;
                             if (geometrySubannotationItemListTL.Count > 0)
                             {
-                                // Callout items appear in the reverse of interval order.
+                                // Callout items appear in the reverse of that order.
                                 geometrySubannotationItemListTL.Reverse();
                                 var gel = new Da.Shared.GeometrySubannotation(actView.code, actView.name,
                                                                     Da.Shared.GeometrySubannotationIcon.None,

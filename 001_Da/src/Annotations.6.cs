@@ -15,7 +15,7 @@ namespace Da
     public static partial class TimelineNodeDetailsModule
     {
       [CompilationMapping(SourceConstructFlags.Value)]
-      internal static HashSet<int> selectedPageIds => global::h.o.Annotations.selectedPageIds;
+      internal static HashSet<int> selectedPageIds => Da.Startup.Annotations.criticalSetRelIds;
 
       [CompilationArgumentCounts(new int[] { 1, 1, 1, 1 })]
       public static FSharpValueOption<int> getLineItemActivityId(Annotations.TimelineNodeDetails details, Simulation.DiffSimulation simulation, SimulationEventPartition timelineEvent, ElementHandle handle)
@@ -32,8 +32,8 @@ namespace Da
           // of change. If a case does not match the view, the cast throws.
           switch (scheduleEdit.Item1.Tag)
           {
-            case Simulation.ScheduleEditStructureChanges.Tags.ActivityAdded:
-            case Simulation.ScheduleEditStructureChanges.Tags.ActivityDeleted:
+            case 0: // AnnotatedStructureChanged
+            case 1: // AnnotatedStructureInverted
             {
               // Added and deleted activities are split across several sections, so both the
               // section index and the element index from the handle are used.
@@ -41,16 +41,15 @@ namespace Da
               ActivityOrRelationshipLineItem structureLineItem = (ActivityOrRelationshipLineItem) sections[handle.sectionIdx].Elements[handle.elementIdx];
               return structureLineItem.activityView.id;
             }
-            case Simulation.ScheduleEditStructureChanges.Tags.RelationshipsChanged:
+            case 11: // AnnotatedLagChanged
             {
               // The relationship list has a single section, so only the element index matters
               // here.
               ActivityOrRelationshipLineItem relationshipLineItem = (ActivityOrRelationshipLineItem) ((RelationshipsListLineItems) (object) details.lineItems).relationshipsListSource.Sections[0].Elements[handle.elementIdx];
               return relationshipLineItem.activityView.id;
             }
-            case Simulation.ScheduleEditStructureChanges.Tags.Other:
-              // Other structure changes have no line item that maps to an activity, so nothing is
-              // returned.
+            case 12: // AnnotatedWbsNodeNameChanged
+              // A WBS rename has no line item that maps to an activity, so nothing is returned.
               return FSharpValueOption<int>.ValueNone;
             default:
             {
@@ -200,6 +199,12 @@ namespace Da
       internal sealed partial class ElementsSection<T> : IListSection
       {
         public T[] elements;
+
+        internal ElementsSection(T[] elements)
+        {
+          this.elements = elements;
+        }
+
         /// <summary>
         /// A plain elements section has no header item.
         /// </summary>
@@ -215,6 +220,12 @@ namespace Da
       {
         public Guid id;
         public T[] elements;
+
+        internal ElementsSource(Guid id, T[] elements)
+        {
+          this.id = id;
+          this.elements = elements;
+        }
 
         Guid IListSource.Id => this.id;
 
@@ -253,7 +264,7 @@ namespace Da
             if (item2Of2.IsSome)
             {
               int index = item2Of2.Value;
-              result = TimelineNodeDetailsModule.edgeMidPoint(this.rendering.EdgeStaticData[index]);
+              result = TimelineNodeDetailsModule.getEdgeAnnotationPoint(this.rendering.EdgeStaticData[index]);
             }
             else
               result = new System.Windows.Point(double.MinValue, double.MinValue);
@@ -449,7 +460,7 @@ namespace Da
             if (item2Of2.IsSome)
             {
               int index = item2Of2.Value;
-              point = TimelineNodeDetailsModule.edgeMidPoint(this.rendering.EdgeStaticData[index]);
+              point = TimelineNodeDetailsModule.getEdgeAnnotationPoint(this.rendering.EdgeStaticData[index]);
             }
             else
               point = new System.Windows.Point(double.MinValue, double.MinValue);
@@ -586,6 +597,12 @@ namespace Da
       internal sealed class RemovedRelationshipsSection : IListSection
       {
         public List<TimelineNodeDetailsModule.ActivityOrRelationshipLineItem> removedRelElements;
+
+        internal RemovedRelationshipsSection(List<TimelineNodeDetailsModule.ActivityOrRelationshipLineItem> removedRelElements)
+        {
+          this.removedRelElements = removedRelElements;
+        }
+
         /// <summary>
         /// The header count is the element count halved, so each removed relationship is taken to
         /// contribute two line items. Six elements show as 3.
@@ -601,6 +618,12 @@ namespace Da
       internal sealed class RemovedActivitiesSection : IListSection
       {
         public List<TimelineNodeDetailsModule.ActivityOrRelationshipLineItem> removedActElements;
+
+        internal RemovedActivitiesSection(List<TimelineNodeDetailsModule.ActivityOrRelationshipLineItem> removedActElements)
+        {
+          this.removedActElements = removedActElements;
+        }
+
         /// <summary>
         /// The header count for removed activities is the plain element count, one line item per
         /// activity.

@@ -7,11 +7,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Trees;
+using Da.Trees;
 using Types;
 using UtilFs;
 using WbsTrees;
-using static UtilFs.Collections;
+using UtilFs.Collections;
 
 namespace Da
 {
@@ -19,7 +19,7 @@ namespace Da
     {
         public static partial class TimelineNodeDetailsModule
         {
-            internal sealed partial class uo : FSharpFunc<int, Unit>
+            internal sealed partial class RelationshipGroupingStep : FSharpFunc<int, Unit>
             {
                 public override Unit Invoke(int relId)
                 {
@@ -120,10 +120,10 @@ namespace Da
         public static partial class VertexHoverData
         {
             [CompilationMapping(SourceConstructFlags.Value)]
-            internal static ActivityViewModel emptyActivityViewModel => h.o.Annotations.bbd;
+            internal static ActivityViewModel emptyActivityViewModel => Da.Startup.Annotations.emptyActivityViewModel;
 
             [CompilationMapping(SourceConstructFlags.Value)]
-            public static Da.Shared.VertexHoverData empty => h.o.Annotations.bbe;
+            public static Da.Shared.VertexHoverData empty => Da.Startup.Annotations.emptyVertexHoverData;
 
             /// <summary>
             /// Collects, from both edge lists of the tree node, the pairs whose relationship has
@@ -232,7 +232,7 @@ namespace Da
                         }
 
                     case 3:
-                        label = baq(inputs, actId, null);
+                        label = getConstraintAnnotation(inputs, actId, null);
                         break;
 
                     case 4:
@@ -331,7 +331,7 @@ namespace Da
                 FSharpValueOption<int> predRelId = chainLink.bpj;
                 // A link with no predecessor relationship, the head of the chain, draws a plain
                 // edge.
-                OverlayEdgeStyle predEdgeStyle = predRelId.Tag == 0 ? OverlayEdgeStyle.Normal : bar(model, globalRels, relSuccBiasedFloats, relDrivingDateIsActive, actStatuses, criticalSetRelIds, predRelId, null);
+                OverlayEdgeStyle predEdgeStyle = predRelId.Tag == 0 ? OverlayEdgeStyle.Normal : getRelationshipEdgeStyle(model, globalRels, relSuccBiasedFloats, relDrivingDateIsActive, actStatuses, criticalSetRelIds, predRelId, null);
 
                 return createActivityViewModel(model, baseDate, globalNetwork, inputs, startFloats, finishFloats, actRemStarts, actRemFinishes, glowStyle, predEdgeStyle, chainLink.bpi);
             }

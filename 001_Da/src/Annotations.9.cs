@@ -90,7 +90,7 @@ namespace Da
                 return (colorAndText.Item1, "", "", "", "", colorAndText.Item2);
             }
 
-            internal static OverlayEdgeStyle getRelationshipEdgeStyle(Model model, TypedIndexArray<Types.UnifiedRel> globalRels, TypedIndexArray<int> relSuccBiasedFloats, TypedIndexArray<bool> relDrivingDateIsActive, TypedIndexArray<Types.ActivityStatus> actStatuses, HashSet<int> criticalSetRelIds, FSharpValueOption<int> relId, Unit unitVar)
+            internal static OverlayEdgeStyle getRelationshipEdgeStyle(sn model, TypedIndexArray<Types.UnifiedRel> globalRels, TypedIndexArray<int> relSuccBiasedFloats, TypedIndexArray<bool> relDrivingDateIsActive, TypedIndexArray<Types.ActivityStatus> actStatuses, HashSet<int> criticalSetRelIds, FSharpValueOption<int> relId, Unit unitVar)
             {
                 // relId must be ValueSome, because its value is read without a check.
                 int relIndex = relId.Item;
@@ -103,7 +103,7 @@ namespace Da
                 {
                     // The threshold is inclusive. With a threshold of 5, float 5 is near-critical
                     // and float 6 is not.
-                    if (model.displayCoreNetworkOptions.highlightNearCritical && succBiasedFloat <= model.displayCoreNetworkOptions.nearCriticalFloatThreshold)
+                    if (model.networkView.showNearCritical && succBiasedFloat <= model.networkView.nearCriticalThreshold)
                         return OverlayEdgeStyle.StraightActivePastDueCritical;
                     return OverlayEdgeStyle.StraightActiveCritical;
                 }
@@ -113,7 +113,7 @@ namespace Da
                 if (succBiasedFloat <= 0)
                     return OverlayEdgeStyle.StraightPastDueSubcriticalActivePastDue;
 
-                if (model.displayCoreNetworkOptions.highlightNearCritical && succBiasedFloat <= model.displayCoreNetworkOptions.nearCriticalFloatThreshold)
+                if (model.networkView.showNearCritical && succBiasedFloat <= model.networkView.nearCriticalThreshold)
                     return OverlayEdgeStyle.StraightActivePastDueSubcritical;
                 return OverlayEdgeStyle.StraightActiveSubcritical;
             }
@@ -125,11 +125,11 @@ namespace Da
             internal sealed class SuccessorPairCollector : FSharpFunc<Trees.TreeEdge, Unit>
             {
                 public TypedIndexArray<Types.RelationshipParameters> predRelationships;
-                public ScheduleStructure.Structure structure;
+                public ScheduleStructure.abq structure;
                 public NetworkRenderInputs networkRendering;
                 public List<VertexEdgeIdPair> successorIdPairs;
 
-                internal SuccessorPairCollector(TypedIndexArray<Types.RelationshipParameters> predRelationships, ScheduleStructure.Structure structure, NetworkRenderInputs networkRendering, List<VertexEdgeIdPair> successorIdPairs)
+                internal SuccessorPairCollector(TypedIndexArray<Types.RelationshipParameters> predRelationships, ScheduleStructure.abq structure, NetworkRenderInputs networkRendering, List<VertexEdgeIdPair> successorIdPairs)
                 {
                     this.predRelationships = predRelationships;
                     this.structure = structure;

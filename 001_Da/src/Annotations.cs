@@ -22,12 +22,12 @@ namespace Da
             // A field added to equality must be added here too, or equal values could hash
             // differently.
             num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Da.Annotations.TimeColorer>(comp, @this.timeColorer) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (@this.projectNodeView.GetHashCode(comp) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<WbsNodeView>>(comp, @this.wbsViews) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Types.CalendarView[]>(comp, @this.activityCalendarViews) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Da.Annotations.ActivityConstraintView[]>(comp, @this.relationshipViews) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (@this.rootWbsNodeView.GetHashCode(comp) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<WbsNodeView>>(comp, @this.wbsNodeViews) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Types.CalendarView[]>(comp, @this.sortedCalendarViews) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Da.Annotations.ActivityConstraintView[]>(comp, @this.constraintViews) + ((num << 6) + (num >> 2)));
             num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<TypedIndexArray<Types.CalendarView>>(comp, @this.calendarViews) + ((num << 6) + (num >> 2)));
-            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Da.Annotations.GlobalActivityViews>(comp, @this.globalActivityViews) + ((num << 6) + (num >> 2)));
+            num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Da.Annotations.GlobalActivityViews>(comp, @this.activityViews) + ((num << 6) + (num >> 2)));
             return num;
         }
 
@@ -35,7 +35,7 @@ namespace Da
         {
             // Compares the same seven fields that scheduleElementViewsHash mixes. The checks
             // short-circuit in this order, with timeColorer last.
-            if (obj is Da.Annotations.ScheduleElementViews other && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.globalActivityViews, other.globalActivityViews) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.calendarViews, other.calendarViews) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.relationshipViews, other.relationshipViews) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.activityCalendarViews, other.activityCalendarViews) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.wbsViews, other.wbsViews) && @this.projectNodeView.Equals(other.projectNodeView, comp))
+            if (obj is Da.Annotations.ScheduleElementViews other && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.activityViews, other.activityViews) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.calendarViews, other.calendarViews) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.constraintViews, other.constraintViews) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.sortedCalendarViews, other.sortedCalendarViews) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.wbsNodeViews, other.wbsNodeViews) && @this.rootWbsNodeView.Equals(other.rootWbsNodeView, comp))
                 return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.timeColorer, other.timeColorer);
 
             return false;
@@ -44,18 +44,18 @@ namespace Da
         internal static int activityToFindCompare(Da.Annotations.ActivityToFind @this, Da.Annotations.ActivityToFind obj, Unit unitVar)
         {
             int num;
-            // Ordering is lexicographic: projectNode first, then activityWbsIdx, loeSuccessorIdx
-            // and goIdx. Each field only breaks ties left by the ones before it.
-            if ((num = @this.projectNode.CompareTo(obj.projectNode, LanguagePrimitives.GenericComparer)) != 0)
+            // Ordering is lexicographic: handle first, then activityId, vertexId and barId. Each
+            // field only breaks ties left by the ones before it.
+            if ((num = @this.handle.CompareTo(obj.handle, LanguagePrimitives.GenericComparer)) != 0)
                 return num;
 
-            if ((num = @this.activityWbsIdx.CompareTo(obj.activityWbsIdx, LanguagePrimitives.GenericComparer)) != 0)
+            if ((num = @this.activityId.CompareTo(obj.activityId, LanguagePrimitives.GenericComparer)) != 0)
                 return num;
 
-            if ((num = @this.loeSuccessorIdx.CompareTo(obj.loeSuccessorIdx, LanguagePrimitives.GenericComparer)) != 0)
+            if ((num = @this.vertexId.CompareTo(obj.vertexId, LanguagePrimitives.GenericComparer)) != 0)
                 return num;
 
-            return @this.goIdx.CompareTo(obj.goIdx, LanguagePrimitives.GenericComparer);
+            return @this.barId.CompareTo(obj.barId, LanguagePrimitives.GenericComparer);
         }
 
         internal static int activityToFindCompareWith(IComparer comp, Da.Annotations.ActivityToFind @this, object obj, Da.Annotations.ActivityToFind objTemp, Unit unitVar)
@@ -66,16 +66,16 @@ namespace Da
             // InvalidCastException.
             if ((Da.Annotations.ActivityToFind)obj != null)
             {
-                if ((num = @this.projectNode.CompareTo(objTemp.projectNode, comp)) != 0)
+                if ((num = @this.handle.CompareTo(objTemp.handle, comp)) != 0)
                     return num;
 
-                if ((num = @this.activityWbsIdx.CompareTo(objTemp.activityWbsIdx, comp)) != 0)
+                if ((num = @this.activityId.CompareTo(objTemp.activityId, comp)) != 0)
                     return num;
 
-                if ((num = @this.loeSuccessorIdx.CompareTo(objTemp.loeSuccessorIdx, comp)) != 0)
+                if ((num = @this.vertexId.CompareTo(objTemp.vertexId, comp)) != 0)
                     return num;
 
-                return @this.goIdx.CompareTo(objTemp.goIdx, comp);
+                return @this.barId.CompareTo(objTemp.barId, comp);
             }
 
             return 1;
@@ -85,7 +85,7 @@ namespace Da
         {
             get
             {
-                return h.o.Annotations.bas;
+                return Da.Startup.Annotations.defaultWidths;
             }
         }
 
@@ -511,6 +511,13 @@ namespace Da
             public int selectedPageIdx => this.selectedPageIdxValue;
 
             public Dictionary<int, int> cachedSelectedPageByTimelineNode => this.cachedSelectedPageByTimelineNodeValue;
+
+            // The names Program.2.cs reads these fields by.
+            internal bool axt => this.showValue;
+            internal Guid axu => this.setIdValue;
+            internal AnnotationPage[] axv => this.pagesValue;
+            internal int axw => this.selectedPageIdxValue;
+            internal Dictionary<int, int> axx => this.cachedSelectedPageByTimelineNodeValue;
 
             public override string ToString() => ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<Da.Annotations.AnnotationState, string>, Unit, string, string, Da.Annotations.AnnotationState>("%+A")).Invoke(this);
 

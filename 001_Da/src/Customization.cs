@@ -260,6 +260,15 @@ namespace Da
     }
 
     /// <summary>
+    /// One end of an update period, in minutes after the base date.
+    /// </summary>
+    [Serializable]
+    public readonly struct PeriodBoundary(int minutes)
+    {
+      public int minutes { get; } = minutes;
+    }
+
+    /// <summary>
     /// Reference equality: two instances built from the same values are not equal. The fields are
     /// readonly, but the arrays and HashSet are shared, so changing their contents is seen by every
     /// holder.
@@ -273,13 +282,13 @@ namespace Da
       internal readonly int _id;
 
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-      internal readonly Types.ScheduleSummary _before;
+      internal readonly Types.adb _before;
 
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-      internal readonly Types.ScheduleSummary _after;
+      internal readonly Types.adb _after;
 
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-      internal readonly ScheduleStructure.ScheduleStructure _beforeStructure;
+      internal readonly ScheduleStructure.abq _beforeStructure;
 
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       internal readonly ActivityStartedEvent[] _actualStarts;
@@ -306,7 +315,7 @@ namespace Da
       }
 
       [CompilationMapping(SourceConstructFlags.Field, 1)]
-      public Types.ScheduleSummary before
+      public Types.adb before
       {
         get
         {
@@ -315,7 +324,7 @@ namespace Da
       }
 
       [CompilationMapping(SourceConstructFlags.Field, 2)]
-      public Types.ScheduleSummary after
+      public Types.adb after
       {
         get
         {
@@ -324,7 +333,7 @@ namespace Da
       }
 
       [CompilationMapping(SourceConstructFlags.Field, 3)]
-      public ScheduleStructure.ScheduleStructure beforeStructure
+      public ScheduleStructure.abq beforeStructure
       {
         get
         {
@@ -377,11 +386,29 @@ namespace Da
         }
       }
 
+      public int bmg => _id;
+      public Types.adb bmh => _before;
+      public Types.adb bmi => _after;
+      public ScheduleStructure.abq bmj => _beforeStructure;
+      public ActivityStartedEvent[] bmk => _actualStarts;
+      public ActivityFinishedEvent[] bml => _actualFinishes;
+      public HashSet<int> bmo => _actsWithImproperStarts;
+
+      /// <summary>
+      /// The start of the period: the data date of the snapshot before it.
+      /// </summary>
+      public PeriodBoundary periodStart => new PeriodBoundary(_before.dataDate);
+
+      /// <summary>
+      /// The end of the period: the data date of the snapshot after it.
+      /// </summary>
+      public PeriodBoundary periodFinish => new PeriodBoundary(_after.dataDate);
+
       /// <summary>
       /// Stores each argument as given, without checks or copies; null is accepted for every
       /// reference field.
       /// </summary>
-      public CustomizedDiff(int id, Types.ScheduleSummary before, Types.ScheduleSummary after, ScheduleStructure.ScheduleStructure beforeStructure, ActivityStartedEvent[] actualStarts, ActivityFinishedEvent[] actualFinishes, int[] inProgressActsAtPeriodStart, IndexedSlots<int, int, SyntheticEventSlot>[] syntheticEventsSlots, HashSet<int> actsWithImproperStarts)
+      public CustomizedDiff(int id, Types.adb before, Types.adb after, ScheduleStructure.abq beforeStructure, ActivityStartedEvent[] actualStarts, ActivityFinishedEvent[] actualFinishes, int[] inProgressActsAtPeriodStart, IndexedSlots<int, int, SyntheticEventSlot>[] syntheticEventsSlots, HashSet<int> actsWithImproperStarts)
       {
         _id = id;
         _before = before;

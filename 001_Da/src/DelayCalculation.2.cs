@@ -76,7 +76,7 @@ namespace Da {
             var (outputs, lastTarget, lastSimulation) = cache.outputsCache[ptr.diffId];
             // The timeline event is mapped to a simulation pointer so it can be compared with the
             // last simulation cached for these outputs.
-            var simulation = TimelineModule.convertToSimPtr(dataset.timelineData.timeline, ptr);
+            var simulation = TimelineModule.convertToSimPtr(dataset.simulated.simulations, ptr);
 
             // Scheduling and the critical set are recomputed only when the requested target or the
             // simulation differs from the one last recorded for this diff's outputs.
@@ -105,12 +105,12 @@ namespace Da {
         public static SimulatedDataset simulateDataset(Types.ApplicationContext ctx, ScheduleInputsOutputsCache inputsCache, SchedulingEngine.BackwardPassTarget target, CustomizedDataset dataset) {
             var schedParameters = new Simulation.SimulationParameters(target, 0);
 
-            var unified = dataset.structureAnalyzedDataset.customizationInitializedDataset.schedulableNetworkAnalyzedDataset.unifiedSchedule;
+            var unified = dataset.unified.schedule;
 
-            // AsOrdered keeps the results in the same order as customizedDiffs, so element i of
+            // AsOrdered keeps the results in the same order as dataset.diffs, so element i of
             // the result belongs to diff i. The simulations still run concurrently against one
             // shared inputsCache.
-            var diffs = dataset.customizedDiffs
+            var diffs = dataset.diffs.rawArrayUnsafe
                 .AsParallel()
                 .AsOrdered()
                 .Select(diff => Simulation.doSimulation(ctx, inputsCache, dataset, schedParameters, unified, diff))
@@ -118,9 +118,9 @@ namespace Da {
 
             return new SimulatedDataset(
                 dataset,
-                dataset.structureAnalyzedDataset,
-                dataset.baselineTotalFloatsNonCritical,
-                dataset.baselineJustifiedDelays,
+                dataset.analyzed,
+                dataset.diffed,
+                dataset.unified,
                 new TypedIndexArray<Simulation.DiffSimulation>(diffs));
         }
 
@@ -302,7 +302,6 @@ namespace Da {
             }
         }
 
-        [Serializable]
         public abstract partial class LoadFailure : IEquatable<LoadFailure>, IStructuralEquatable {
             /// <summary>
             /// The internal constructor stops subclasses from being defined outside this assembly.

@@ -1,6 +1,5 @@
 namespace Da
 {
-    [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Module)]
     public static partial class DelayCalculation
     {
         [System.Serializable, System.Diagnostics.DebuggerDisplay("{__DebugDisplay(),nq}")]
@@ -586,6 +585,9 @@ namespace Da
                 }
             }
 
+            internal Types.UnifiedSchedule<Calendars.ProcessedCalendar> bcp => this._schedule;
+            internal UtilFs.Collections.TypedIndexArray<Types.adb> bcq => this._snapshots;
+
             public ScheduleWithSnapshots(Types.UnifiedSchedule<Calendars.ProcessedCalendar> schedule, UtilFs.Collections.TypedIndexArray<Types.adb> snapshots)
             {
                 this._schedule = schedule;
@@ -670,16 +672,16 @@ namespace Da
 
         [System.Serializable]
         [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.RecordType)]
-        public sealed partial class ScheduleAnalysisData : System.IEquatable<ScheduleAnalysisData>, System.Collections.IStructuralEquatable
+        public sealed partial class uu : System.IEquatable<uu>, System.Collections.IStructuralEquatable
         {
             /// <summary>
             /// Only the fields are declared here; the record's members are defined in another part
             /// of this partial class.
             /// </summary>
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-            internal ScheduleWithSnapshots _scheduleWithSnapshots;
+            internal ScheduleWithSnapshots bcr;
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-            internal UtilFs.Collections.TypedIndexArray<aj> _entries;
+            internal UtilFs.Collections.TypedIndexArray<aj> bcs;
         }
     }
 }

@@ -1,8 +1,8 @@
-using Frappe;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 using UtilFs;
 using UtilFs.Collections;
+using ut = Da.DelayCalculation.ScheduleWithSnapshots;
 using System;
 using System.Diagnostics;
 using static Microsoft.FSharp.Core.ExtraTopLevelOperators;
@@ -212,6 +212,10 @@ namespace Da
                     return this._structuresByProject;
                 }
             }
+
+            internal uu bct => this._diffed;
+            internal TypedIndexArray<ScheduleStructure.abq> bcv => this._structures;
+            internal TypedIndexArray<ScheduleStructure.abq> bcw => this._structuresByProject;
 
             /// <summary>
             /// Fields are stored as passed. diffed and unified must be non-null, because hashing
@@ -435,6 +439,9 @@ namespace Da
                 }
             }
 
+            internal StructureAnalyzedDataset bcx => this._analyzed;
+            internal TypedIndexArray<Types.adb> bda => this._snapshots;
+
             /// <summary>
             /// analyzed already contains a diffed and a unified value, and diffed and unified are
             /// also passed separately. Nothing ties these copies together, so callers must supply
@@ -535,6 +542,9 @@ namespace Da
                     return this._simulations;
                 }
             }
+
+            internal CustomizedDataset bde => this._customized;
+            internal TypedIndexArray<Simulation.DiffSimulation> bdi => this._simulations;
 
             /// <summary>
             /// customized may be null, because it is only reached through the generic helpers.
@@ -755,6 +765,8 @@ namespace Da
                     return this._timeline;
                 }
             }
+
+            internal SimulatedDataset bdj => this._simulated;
 
             /// <summary>
             /// simulated, analyzed, diffed and unified must be non-null, because hashing and

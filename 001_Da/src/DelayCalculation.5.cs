@@ -21,6 +21,9 @@ namespace Da
             /// Part of equality, so changing it changes the hash code.
             /// </summary>
             public VisitState visitState { get; set; }
+            public string bdp => code;
+            public HashSet<string> bdq => names;
+            public List<(UnificationActivity, RelationshipType)> bdr => predecessors;
             public UnificationActivity(string code, HashSet<string> names, List<(UnificationActivity, RelationshipType)> predecessors, VisitState visitState) =>
                 (this.code, this.names, this.predecessors, this.visitState) = (code, names, predecessors, visitState);
         }

@@ -93,72 +93,72 @@ namespace Da
           for (int index = 0; index < length; ++index)
             structureChangedEventArray[index] = new StructureChangedEvent(diff.afo.byd, structureChanges[index]);
           pc = 3;
-          current = DelayCalculation.bbw<StructureChangedEvent>(nextId, instant, structureChangedEventArray, DelayCalculation.vu.bee);
+          current = DelayCalculation.makeEventGroup<StructureChangedEvent>(nextId, instant, structureChangedEventArray, DelayCalculation.ToStructureChanged.Instance);
           return 1;
         }
         if (pc < 4 && diff.afq.Length > 0)
         {
           pc = 4;
-          current = DelayCalculation.bbw<CalendarEditedEvent>(nextId, instant, diff.afq, DelayCalculation.vv.bef);
+          current = DelayCalculation.makeEventGroup<CalendarEditedEvent>(nextId, instant, diff.afq, DelayCalculation.ToCalendarEdited.Instance);
           return 1;
         }
         if (pc < 5 && diff.aft.Length > 0)
         {
           pc = 5;
-          current = DelayCalculation.bbw<ActivityCalendarReassignedEvent>(nextId, instant, diff.aft, DelayCalculation.vw.beg);
+          current = DelayCalculation.makeEventGroup<ActivityCalendarReassignedEvent>(nextId, instant, diff.aft, DelayCalculation.ToCalendarReassigned.Instance);
           return 1;
         }
         if (pc < 6 && diff.afu.Length > 0)
         {
           pc = 6;
-          current = DelayCalculation.bbw<ActivityTypeChangedEvent>(nextId, instant, diff.afu, DelayCalculation.vx.beh);
+          current = DelayCalculation.makeEventGroup<ActivityTypeChangedEvent>(nextId, instant, diff.afu, DelayCalculation.ToActivityTypeChanged.Instance);
           return 1;
         }
         if (pc < 7 && diff.afv.Length > 0)
         {
           pc = 7;
-          current = DelayCalculation.bbw<ConstraintChangedEvent>(nextId, instant, diff.afv, DelayCalculation.vy.bei);
+          current = DelayCalculation.makeEventGroup<ConstraintChangedEvent>(nextId, instant, diff.afv, DelayCalculation.ToConstraintChanged.Instance);
           return 1;
         }
         if (pc < 8 && diff.afw.Length > 0)
         {
           pc = 8;
-          current = DelayCalculation.bbw<ActualStartImproperlyChangedEvent>(nextId, instant, diff.afw, DelayCalculation.vz.bej);
+          current = DelayCalculation.makeEventGroup<ActualStartImproperlyChangedEvent>(nextId, instant, diff.afw, DelayCalculation.ToActualStartImproperlyChanged.Instance);
           return 1;
         }
         if (pc < 9 && diff.afx.Length > 0)
         {
           pc = 9;
-          current = DelayCalculation.bbw<ActualFinishImproperlyChangedEvent>(nextId, instant, diff.afx, DelayCalculation.wa.bek);
+          current = DelayCalculation.makeEventGroup<ActualFinishImproperlyChangedEvent>(nextId, instant, diff.afx, DelayCalculation.ToActualFinishImproperlyChanged.Instance);
           return 1;
         }
         if (pc < 10 && diff.afy.Length > 0)
         {
           pc = 10;
-          current = DelayCalculation.bbw<ActivityWbsNodeChangedEvent>(nextId, instant, diff.afy, DelayCalculation.wb.bel);
+          current = DelayCalculation.makeEventGroup<ActivityWbsNodeChangedEvent>(nextId, instant, diff.afy, DelayCalculation.ToActivityWbsNodeChanged.Instance);
           return 1;
         }
         if (pc < 11 && diff.afz.Length > 0)
         {
           pc = 11;
-          current = DelayCalculation.bbw<ActivityNameChangedEvent>(nextId, instant, diff.afz, DelayCalculation.wc.bem);
+          current = DelayCalculation.makeEventGroup<ActivityNameChangedEvent>(nextId, instant, diff.afz, DelayCalculation.ToActivityNameChanged.Instance);
           return 1;
         }
         if (pc < 12 && diff.aga.Length > 0)
         {
           pc = 12;
-          current = DelayCalculation.bbw<LagChangedEvent>(nextId, instant, diff.aga, DelayCalculation.wd.ben);
+          current = DelayCalculation.makeEventGroup<LagChangedEvent>(nextId, instant, diff.aga, DelayCalculation.ToLagChanged.Instance);
           return 1;
         }
         if (pc < 13 && diff.agb.Length > 0)
         {
           // WBS node name changes are filtered against the unified schedule first. If none
           // survive, no group is emitted, and execution falls through to the end state.
-          WbsNodeNameChangedEvent[] nameChangedEventArray = ArrayModule.Filter<WbsNodeNameChangedEvent>(new DelayCalculation.we(unifiedSchedule), diff.agb);
+          WbsNodeNameChangedEvent[] nameChangedEventArray = ArrayModule.Filter<WbsNodeNameChangedEvent>(new DelayCalculation.IsNotWbsRoot(unifiedSchedule), diff.agb);
           if (nameChangedEventArray.Length > 0)
           {
             pc = 13;
-            current = DelayCalculation.bbw<WbsNodeNameChangedEvent>(nextId, instant, nameChangedEventArray, DelayCalculation.wf.beo);
+            current = DelayCalculation.makeEventGroup<WbsNodeNameChangedEvent>(nextId, instant, nameChangedEventArray, DelayCalculation.ToWbsNodeNameChanged.Instance);
             return 1;
           }
         }
@@ -453,23 +453,23 @@ namespace Da
     /// visited through traversal.
     /// </summary>
     [Serializable]
-    internal sealed class EventSlotChooser : FSharpFunc<SyntheticEventNode, FSharpValueOption<aas<int, int, Customization.SyntheticEventSlot>>>
+    internal sealed class EventSlotChooser : FSharpFunc<SyntheticEventNode, FSharpValueOption<IndexedSlots<int, int, Customization.SyntheticEventSlot>>>
     {
       [DebuggerNonUserCode]
       internal EventSlotChooser()
       {
       }
 
-      public override FSharpValueOption<aas<int, int, Customization.SyntheticEventSlot>> Invoke(
+      public override FSharpValueOption<IndexedSlots<int, int, Customization.SyntheticEventSlot>> Invoke(
         SyntheticEventNode node)
       {
         SyntheticEventNodeType syntheticEventNodeType = node.afj;
         if (syntheticEventNodeType is SyntheticEventNodeType.Leaf leaf)
-          return FSharpValueOption<aas<int, int, Customization.SyntheticEventSlot>>.NewValueSome(new aas<int, int, Customization.SyntheticEventSlot>(node.afi, node.afh, Customization.SyntheticEventSlot.NewSyntheticEvent(leaf.item)));
+          return FSharpValueOption<IndexedSlots<int, int, Customization.SyntheticEventSlot>>.NewValueSome(new IndexedSlots<int, int, Customization.SyntheticEventSlot>(node.afi, node.afh, Customization.SyntheticEventSlot.NewSyntheticEvent(leaf.item)));
         SyntheticEventGroupType syntheticEventGroupType = ((SyntheticEventNodeType.Group) syntheticEventNodeType).item;
         if (syntheticEventGroupType.Tag == 3)
-          return FSharpValueOption<aas<int, int, Customization.SyntheticEventSlot>>.NewValueSome(new aas<int, int, Customization.SyntheticEventSlot>(node.afi, node.afh, Customization.SyntheticEventSlot.RemDurationUpdates));
-        return FSharpValueOption<aas<int, int, Customization.SyntheticEventSlot>>.ValueNone;
+          return FSharpValueOption<IndexedSlots<int, int, Customization.SyntheticEventSlot>>.NewValueSome(new IndexedSlots<int, int, Customization.SyntheticEventSlot>(node.afi, node.afh, Customization.SyntheticEventSlot.RemDurationUpdates));
+        return FSharpValueOption<IndexedSlots<int, int, Customization.SyntheticEventSlot>>.ValueNone;
       }
 
       internal static readonly DelayCalculation.EventSlotChooser Instance = new DelayCalculation.EventSlotChooser();
@@ -513,7 +513,7 @@ namespace Da
         DelayCalculation.EventSlotChooser chooser = DelayCalculation.EventSlotChooser.Instance;
         // Each root in the diff's forest is expanded to all its nodes, and those nodes are mapped
         // to slots in traversal order.
-        aas<int, int, Customization.SyntheticEventSlot>[] array = Microsoft.FSharp.Collections.SeqModule.ToArray<aas<int, int, Customization.SyntheticEventSlot>>(UtilFsCandidates.Seq.choosev<SyntheticEventNode, aas<int, int, Customization.SyntheticEventSlot>>(chooser, Microsoft.FSharp.Collections.SeqModule.Collect<SyntheticEventNode, IEnumerable<SyntheticEventNode>, SyntheticEventNode>(DelayCalculation.NodeTraverser.Instance, this.syntheticEventForests.rawArrayUnsafe[diff.bmg])));
+        IndexedSlots<int, int, Customization.SyntheticEventSlot>[] array = Microsoft.FSharp.Collections.SeqModule.ToArray<IndexedSlots<int, int, Customization.SyntheticEventSlot>>(UtilFsCandidates.Seq.choosev<SyntheticEventNode, IndexedSlots<int, int, Customization.SyntheticEventSlot>>(chooser, Microsoft.FSharp.Collections.SeqModule.Collect<SyntheticEventNode, IEnumerable<SyntheticEventNode>, SyntheticEventNode>(DelayCalculation.NodeTraverser.Instance, this.syntheticEventForests.rawArrayUnsafe[diff.bmg])));
         int by = diff.bmg;
         Types.adb cf = diff.bmh;
         Types.adb ct = diff.bmi;

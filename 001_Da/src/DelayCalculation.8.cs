@@ -281,7 +281,7 @@ namespace Da
     public static class ScheduleDatasetModule
     {
       [CompilationMapping(SourceConstructFlags.Value)]
-      public static ut empty
+      public static ScheduleWithSnapshots empty
       {
         get
         {
@@ -309,7 +309,7 @@ namespace Da.StartupCode
     internal static readonly IReadOnlyCollection<int> emptyIndexCollection;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    internal static readonly Da.DelayCalculation.ut emptyScheduleDataset;
+    internal static readonly Da.DelayCalculation.ScheduleWithSnapshots emptyScheduleDataset;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal static readonly Da.DelayCalculation.uu emptyEnrichedDataset;
@@ -333,10 +333,10 @@ namespace Da.StartupCode
     static DelayCalculationValues()
     {
       emptyIndexCollection = new int[0];
-      emptyScheduleDataset = new Da.DelayCalculation.ut(Da.Types.UnifiedSchedule.empty<Da.Calendars.ProcessedCalendar>(), UtilFs.Collections.TypedIndexArray<Da.Types.adb>.Empty);
+      emptyScheduleDataset = new Da.DelayCalculation.ScheduleWithSnapshots(Types.UnifiedSchedule.empty<Calendars.ProcessedCalendar>(), UtilFs.Collections.TypedIndexArray<Types.adb>.Empty);
       emptyEnrichedDataset = new Da.DelayCalculation.uu(Da.DelayCalculation.ScheduleDatasetModule.empty, UtilFs.Collections.TypedIndexArray<Da.aj>.Empty);
       emptyStructureAnalyzedDataset = new Da.DelayCalculation.StructureAnalyzedDataset(Da.DelayCalculation.EnrichedDatasetModule.empty, Da.DelayCalculation.ScheduleDatasetModule.empty, UtilFs.Collections.TypedIndexArray<Da.ScheduleStructure.abq>.Empty, UtilFs.Collections.TypedIndexArray<Da.ScheduleStructure.abq>.Empty);
-      emptyCustomizedDataset = new Da.DelayCalculation.CustomizedDataset(Da.DelayCalculation.StructureAnalyzedDatasetModule.empty, Da.DelayCalculation.EnrichedDatasetModule.empty, Da.DelayCalculation.ScheduleDatasetModule.empty, UtilFs.Collections.TypedIndexArray<Da.Types.adb>.Empty, UtilFs.Collections.TypedIndexArray<Da.ScheduleStructure.abq>.Empty, UtilFs.Collections.TypedIndexArray<Da.SyntheticEventNode[]>.Empty, UtilFs.Collections.TypedIndexArray<Da.Customization.CustomizedDiff>.Empty);
+      emptyCustomizedDataset = new Da.DelayCalculation.CustomizedDataset(Da.DelayCalculation.StructureAnalyzedDatasetModule.empty, Da.DelayCalculation.EnrichedDatasetModule.empty, Da.DelayCalculation.ScheduleDatasetModule.empty, UtilFs.Collections.TypedIndexArray<Types.adb>.Empty, UtilFs.Collections.TypedIndexArray<Da.ScheduleStructure.abq>.Empty, UtilFs.Collections.TypedIndexArray<Da.SyntheticEventNode[]>.Empty, UtilFs.Collections.TypedIndexArray<Da.Customization.CustomizedDiff>.Empty);
       emptySimulatedDataset = new Da.DelayCalculation.SimulatedDataset(Da.DelayCalculation.CustomizedDatasetModule.empty, Da.DelayCalculation.StructureAnalyzedDatasetModule.empty, Da.DelayCalculation.EnrichedDatasetModule.empty, Da.DelayCalculation.ScheduleDatasetModule.empty, UtilFs.Collections.TypedIndexArray<Da.Simulation.DiffSimulation>.Empty);
       // The empty timeline gets a new Guid per process, so its identity differs between runs.
       emptyPartitionedDataset = new Da.DelayCalculation.PartitionedDataset(Da.DelayCalculation.SimulatedDatasetModule.empty, Da.DelayCalculation.CustomizedDatasetModule.empty, Da.DelayCalculation.StructureAnalyzedDatasetModule.empty, Da.DelayCalculation.EnrichedDatasetModule.empty, Da.DelayCalculation.ScheduleDatasetModule.empty, new Da.Timeline(Guid.NewGuid(), Da.Shared.TimelinePartitionScheme.Weekly, false, 0, UtilFs.Collections.TypedIndexArray<Da.TimelineNode>.Empty, UtilFs.Collections.TypedIndexArray<Da.TimelineNode>.Empty, UtilFs.Collections.TypedIndexArray<int>.Empty, UtilFs.Collections.TypedIndexArray<Da.PeriodTimelineEventNodes>.Empty, new Controls.SuperListBoxController()));

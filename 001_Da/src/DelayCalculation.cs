@@ -3,7 +3,6 @@ using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Core.CompilerServices;
 using Primavera;
-using Primavera.Helpers;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,10 +11,11 @@ using System.Diagnostics;
 using System.Linq;
 using System.Numerics;
 using System.Runtime.CompilerServices;
-using Trees;
+using Da.Trees;
 using Types;
 using UtilFs;
 using UtilFs.Collections;
+using ut = Da.DelayCalculation.ScheduleWithSnapshots;
 
 namespace Da
 {
@@ -27,7 +27,7 @@ namespace Da
         {
             get
             {
-                return h.o.DelayCalculation.bff;
+                return StartupCode.DelayCalculationValues.emptyIndexCollection;
             }
         }
 
@@ -133,7 +133,7 @@ namespace Da
             1,
             1
         })]
-        public static ValueTuple<int, int> bbi(DateTime baseDate, Activity activity)
+        public static ValueTuple<int, int> bbi(DateTime baseDate, Primavera.Activity activity)
         {
             FSharpValueOption<DateTime> actualStart = activity.ActualStart;
             FSharpValueOption<DateTime> actualFinish = activity.ActualFinish;
@@ -183,7 +183,7 @@ namespace Da
             {
                 // Snapshots count as duplicates when they share the DateTime key; any repeat
                 // throws.
-                bool flag2 = ArrayModule.DistinctBy<SnapshotToLoad, DateTime>(uv.bdt, snapshots).Length < snapshots.Length;
+                bool flag2 = ArrayModule.DistinctBy<SnapshotToLoad, DateTime>(SnapshotDataDate.Instance, snapshots).Length < snapshots.Length;
                 if (flag2)
                 {
                     throw new Exception("duplicate data dates");
@@ -193,15 +193,15 @@ namespace Da
                     XerParser.Options options = new XerParser.Options(false, XerParser.CalendarMode.FullCalendarData);
                     // Sorting by date happens before the parallel parse. Every index that comes
                     // back refers to sortedSnapshots, not to the caller's array.
-                    SnapshotToLoad[] sortedSnapshots = SeqModule.ToArray<SnapshotToLoad>(SeqModule.SortBy<SnapshotToLoad, DateTime>(uw.bdu, snapshots));
+                    SnapshotToLoad[] sortedSnapshots = SeqModule.ToArray<SnapshotToLoad>(SeqModule.SortBy<SnapshotToLoad, DateTime>(SnapshotDataDate.Instance, snapshots));
                     FSharpResult<global::Primavera.Schedule, LoadFailure>[] rawResults2;
                     // The ordered parallel map keeps results in input order, so result i still
                     // belongs to sortedSnapshots[i].
-                    ParallelQuery<FSharpResult<global::Primavera.Schedule, LoadFailure>> rawResults = PSeqModule.map<SnapshotToLoad, FSharpResult<global::Primavera.Schedule, LoadFailure>>(new ux(options), PSeqModule.ordered<SnapshotToLoad>(sortedSnapshots));
+                    ParallelQuery<FSharpResult<global::Primavera.Schedule, LoadFailure>> rawResults = PSeqModule.map<SnapshotToLoad, FSharpResult<global::Primavera.Schedule, LoadFailure>>(new ParseSnapshot(options), PSeqModule.ordered<SnapshotToLoad>(sortedSnapshots));
                     rawResults2 = SeqModule.ToArray<FSharpResult<global::Primavera.Schedule, LoadFailure>>(rawResults);
                     // The partition keeps each result's index so a failure can be traced to the
                     // snapshot that caused it.
-                    Tuple<ValueTuple<int, global::Primavera.Schedule>[], ValueTuple<int, LoadFailure>[]> tuple = UtilFs.Collections.Array.partitionResulti<FSharpResult<global::Primavera.Schedule, LoadFailure>, global::Primavera.Schedule, LoadFailure>(uy.bdv, rawResults2);
+                    Tuple<ValueTuple<int, global::Primavera.Schedule>[], ValueTuple<int, LoadFailure>[]> tuple = UtilFs.Collections.Array.partitionResulti<FSharpResult<global::Primavera.Schedule, LoadFailure>, global::Primavera.Schedule, LoadFailure>(ParseResult.Instance, rawResults2);
                     ValueTuple<int, global::Primavera.Schedule>[] schedules = tuple.Item1;
                     ValueTuple<int, LoadFailure>[] failures = tuple.Item2;
                     stopwatch.Stop();
@@ -520,24 +520,24 @@ namespace Da
             ScheduleStructure.abe[] structureChanges = ScheduleStructure.batchStructureChanges(dataset.bcp.bya, newFragnets, oldFragnets, relationshipsInserted, relationshipsDeleted);
             // Started and finished events are sorted by a key of each event before being frozen
             // into arrays.
-            ResizeArray.sortBy<ActivityStartedEvent, int>(vm.bec, activitiesStarted);
-            ResizeArray.sortBy<ActivityFinishedEvent, int>(vn.bed, activitiesFinished);
+            ResizeArray.sortBy<ActivityStartedEvent, int>(ActualStartTime.Instance, activitiesStarted);
+            ResizeArray.sortBy<ActivityFinishedEvent, int>(ActualFinishTime.Instance, activitiesFinished);
             return new aj(id, before, after, structureChanges, calendarsEdited.ToArray(), activitiesStarted.ToArray(), activitiesFinished.ToArray(), activitiesReassignedToDifferentCalendars.ToArray(), activityTypesChanged.ToArray(), activityConstraintsChanged.ToArray(), activityActualStartsImproperlyChanged.ToArray(), activityActualFinishesImproperlyChanged.ToArray(), activityWbsNodeChanged.ToArray(), activityNamesChanged.ToArray(), relationshipLagsChanged.ToArray(), wbsNodeNamesChanged.ToArray());
         }
 
         internal static FSharpFunc<IEnumerable<UnifiedRel>, int> relsCommonWbsNode(TypedIndexArray<UnifiedWbsNode> globalWbsNodes, TypedIndexArray<int> actWbsNodes)
         {
-            return new vr(globalWbsNodes, actWbsNodes);
+            return new RelsCommonWbsNode(globalWbsNodes, actWbsNodes);
         }
 
         internal static FSharpFunc<int, string> activityWbsNodeName(TypedIndexArray<UnifiedWbsNode> globalWbsNodes, TypedIndexArray<int> actWbsNodes)
         {
-            return new vs(globalWbsNodes, actWbsNodes);
+            return new ActivityWbsNodeName(globalWbsNodes, actWbsNodes);
         }
 
         internal static FSharpFunc<ChainLink[], string> describeChain(TypedIndexArray<UnifiedWbsNode> globalWbsNodes, TypedIndexArray<int> actWbsNodes)
         {
-            return new vt(globalWbsNodes, actWbsNodes);
+            return new ChainWbsNodeName(globalWbsNodes, actWbsNodes);
         }
 
         /// <summary>
@@ -552,7 +552,7 @@ namespace Da
             int bxk = succRel.bxk;
             int num2 = actWbsNodes.rawArrayUnsafe[bxk];
             UnifiedWbsNode other2 = globalWbsNodes.rawArrayUnsafe[num2];
-            UnifiedWbsNode deepestCommonAncestor = WbsTrees.getDeepestCommonAncestor(other, other2);
+            UnifiedWbsNode deepestCommonAncestor = WbsTrees.WbsTree.getDeepestCommonAncestor(other, other2);
             return deepestCommonAncestor.bxa;
         }
 

@@ -49,7 +49,7 @@ namespace Da
                 // added to baseDate.
                 if (b < 0)
                 {
-                    return Helpers.Colors.gray;
+                    return Da.Shared.Helpers.Colors.gray;
                 }
                 // The finish counts minutes from baseDate. For example, 2880 gives baseDate plus
                 // two days.
@@ -137,9 +137,9 @@ namespace Da
         {
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
             public Program.Model model;
-            public FSharpValueOption<ip<FSharpValueOption<int>, int, Controls.SuperListBoxSelectionOffsetMode>> props;
+            public FSharpValueOption<ListSelection<FSharpValueOption<int>, int, Controls.SuperListBoxSelectionOffsetMode>> props;
             [System.Diagnostics.DebuggerNonUserCode]
-            internal SelectTimelineNode(Program.Model model, FSharpValueOption<ip<FSharpValueOption<int>, int, Controls.SuperListBoxSelectionOffsetMode>> props)
+            internal SelectTimelineNode(Program.Model model, FSharpValueOption<ListSelection<FSharpValueOption<int>, int, Controls.SuperListBoxSelectionOffsetMode>> props)
             {
                 this.model = model;
                 this.props = props;
@@ -191,6 +191,10 @@ namespace Da
                 this.model = model;
                 this.mode = mode;
             }
+            public override Tuple<Program.Model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>> Invoke(Annotations.sn dataset)
+            {
+                throw new NotImplementedException("pending: The program: Model, Msg, update, bindings, DatasetManagement and the start");
+            }
         }
         [Serializable]
         internal sealed class SetNetworkViewExpanded : FSharpFunc<Annotations.sn, Tuple<Program.Model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>>>
@@ -225,19 +229,23 @@ namespace Da
                 this.model = model;
                 this.mode = mode;
             }
+            public override Tuple<Program.Model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>> Invoke(Annotations.sn dataset)
+            {
+                throw new NotImplementedException("pending: The program: Model, Msg, update, bindings, DatasetManagement and the start");
+            }
         }
         [Serializable]
-        internal sealed class NodePtrToSelection : FSharpFunc<TimelineNodePtr, ip<FSharpValueOption<int>, int, Controls.SuperListBoxSelectionOffsetMode>>
+        internal sealed class NodePtrToSelection : FSharpFunc<TimelineNodePtr, ListSelection<FSharpValueOption<int>, int, Controls.SuperListBoxSelectionOffsetMode>>
         {
             [System.Diagnostics.DebuggerNonUserCode]
             internal NodePtrToSelection()
             {
             }
-            public override ip<FSharpValueOption<int>, int, Controls.SuperListBoxSelectionOffsetMode> Invoke(TimelineNodePtr nodePtr)
+            public override ListSelection<FSharpValueOption<int>, int, Controls.SuperListBoxSelectionOffsetMode> Invoke(TimelineNodePtr nodePtr)
             {
                 // Always produces a selection with ahg present and Offset mode, never an empty
                 // one.
-                return new ip<FSharpValueOption<int>, int, Controls.SuperListBoxSelectionOffsetMode>(FSharpValueOption<int>.NewValueSome(nodePtr.ahg), nodePtr.ahf, Controls.SuperListBoxSelectionOffsetMode.Offset);
+                return new ListSelection<FSharpValueOption<int>, int, Controls.SuperListBoxSelectionOffsetMode>(FSharpValueOption<int>.NewValueSome(nodePtr.ahg), nodePtr.ahf, Controls.SuperListBoxSelectionOffsetMode.Offset);
             }
             /// <summary>
             /// The converter holds no state, so one shared instance serves every call.
@@ -255,6 +263,10 @@ namespace Da
             {
                 this.model = model;
                 this.scheme = scheme;
+            }
+            public override Tuple<Program.Model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>> Invoke(Annotations.sn dataset)
+            {
+                throw new NotImplementedException("pending: The program: Model, Msg, update, bindings, DatasetManagement and the start");
             }
         }
         [Serializable]
@@ -411,6 +423,10 @@ namespace Da
                 this.isExpanded = isExpanded;
                 this.id = id;
             }
+            public override Tuple<Program.Model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>> Invoke(Annotations.sn dataset)
+            {
+                throw new NotImplementedException("pending: The program: Model, Msg, update, bindings, DatasetManagement and the start");
+            }
         }
         [Serializable]
         internal sealed class SetActivityFindActive : FSharpFunc<Annotations.sn, Tuple<Program.Model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>>>
@@ -471,6 +487,10 @@ namespace Da
             {
                 this.model = model;
                 this.handle = handle;
+            }
+            public override Tuple<Program.Model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>> Invoke(Annotations.sn dataset)
+            {
+                throw new NotImplementedException("pending: The program: Model, Msg, update, bindings, DatasetManagement and the start");
             }
         }
     }

@@ -7,42 +7,42 @@ namespace Da
 {
     public static partial class Program
     {
-        internal static DateTime computeCursorInstant(Tuple<Model, Annotations.Snapshot> state)
+        internal static DateTime computeCursorInstant(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             return annotations.timeline.cursorInstant;
         }
 
-        internal static double computeCursorFraction(Tuple<Model, Annotations.Snapshot> state)
+        internal static double computeCursorFraction(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             // A zero maxPushPullSize would divide by zero, so it is treated as a single step
             // covering the whole range.
-            if (annotations.project.settings.maxPushPullSize == 0)
+            if (annotations.project.timeline.maxPushPullSize == 0)
             {
                 return 1.0;
             }
             // For example, a maxPushPullSize of 4 gives a step of 0.25.
-            return 1.0 / annotations.project.settings.maxPushPullSize;
+            return 1.0 / annotations.project.timeline.maxPushPullSize;
         }
 
-        internal static TimelinePartitionScheme[] computeAvailablePartitionSchemes(Tuple<Model, Annotations.Snapshot> state)
+        internal static TimelinePartitionScheme[] computeAvailablePartitionSchemes(Tuple<Model, Annotations.sn> state)
         {
             return partitionSchemes;
         }
 
-        internal static int computeSelectedPartitionSchemeIndex(Tuple<Model, Annotations.Snapshot> state)
+        internal static int computeSelectedPartitionSchemeIndex(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             // Returns -1 when the current scheme is not in partitionSchemes; the matching setter
             // treats -1 as no selection.
             return ArrayModule.FindIndex(
                 FuncConvert.FromFunc<TimelinePartitionScheme, bool>(mode_ =>
-                    mode_.Equals(annotations.project.settings.partitionScheme, LanguagePrimitives.GenericEqualityComparer)),
+                    mode_.Equals(annotations.project.timeline.partitionScheme, LanguagePrimitives.GenericEqualityComparer)),
                 partitionSchemes);
         }
 
-        internal static Msg computeSetPartitionSchemeMsg(int idx, Tuple<Model, Annotations.Snapshot> state)
+        internal static Msg computeSetPartitionSchemeMsg(int idx, Tuple<Model, Annotations.sn> state)
         {
             // -1 is what the selector reports when nothing is selected, so it yields NoOp instead
             // of an index error.
@@ -53,7 +53,7 @@ namespace Da
             return Msg.NewSetPartitionScheme(partitionSchemes[idx]);
         }
 
-        internal static Msg scrollShortListBoxForTimelineSelectionChanged(Tuple<Model, Annotations.Snapshot> state)
+        internal static Msg scrollShortListBoxForTimelineSelectionChanged(Tuple<Model, Annotations.sn> state)
         {
             var model_ = state.Item1;
             var annotations = state.Item2;
@@ -79,7 +79,7 @@ namespace Da
             return Msg.NoOp;
         }
 
-        internal static Msg scrollShortListBoxForTimelineNextPage(Tuple<Model, Annotations.Snapshot> state)
+        internal static Msg scrollShortListBoxForTimelineNextPage(Tuple<Model, Annotations.sn> state)
         {
             var model_ = state.Item1;
             var annotations = state.Item2;
@@ -104,13 +104,13 @@ namespace Da
             return Msg.NoOp;
         }
 
-        internal static Annotations.TimelineNodeDetails computeSelectedLogItem(Tuple<Model, Annotations.Snapshot> state)
+        internal static Annotations.TimelineNodeDetails computeSelectedLogItem(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             return annotations.timeline.nodeDetails;
         }
 
-        internal static Msg goToActivityInGantt(object param, Tuple<Model, Annotations.Snapshot> state)
+        internal static Msg goToActivityInGantt(object param, Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             // Any parameter that is not an ElementHandle is ignored rather than raising an error.
@@ -127,7 +127,7 @@ namespace Da
             }
             TimelineNode node = nodePtr.Item.Node;
             // The node ident indexes diffSims directly, so it has to be in range for that array.
-            Simulation.DiffSimulation diffSim = annotations.project.data.diffSims.rawArrayUnsafe[node.ident];
+            Simulation.DiffSimulation diffSim = annotations.project.simulated.simulations.rawArrayUnsafe[node.ident];
 
             FSharpValueOption<int> activityId = Annotations.TimelineNodeDetailsModule.getLineItemActivityId(
                 annotations.timeline.nodeDetails, diffSim, node.endOffsetMinutes, elementHandle_);
@@ -143,13 +143,13 @@ namespace Da
                         FSharpValueOption<int>.NewValueSome(activityId.Item))));
         }
 
-        internal static GanttRenderInputs computeGanttRenderInputs(Tuple<Model, Annotations.Snapshot> state)
+        internal static GanttRenderInputs computeGanttRenderInputs(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             return annotations.gantt.renderInputs;
         }
 
-        internal static FSharpValueOption<Msg> goToNetworkActivity(object param, Tuple<Model, Annotations.Snapshot> state)
+        internal static FSharpValueOption<Msg> goToNetworkActivity(object param, Tuple<Model, Annotations.sn> state)
         {
             var model_ = state.Item1;
             var annotations = state.Item2;
@@ -173,7 +173,7 @@ namespace Da
             return FSharpValueOption<Msg>.ValueNone;
         }
 
-        internal static Msg handleSetCurrentInstant(object param, Tuple<Model, Annotations.Snapshot> state)
+        internal static Msg handleSetCurrentInstant(object param, Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             // Parameters of any other type produce NoOp before they reach setCurrentInstant.
@@ -184,18 +184,18 @@ namespace Da
             return setCurrentInstant(param, annotations, null);
         }
 
-        internal static NetworkRenderInputs computeNetworkRenderInputs(Tuple<Model, Annotations.Snapshot> state)
+        internal static NetworkRenderInputs computeNetworkRenderInputs(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             return annotations.network.renderInputs;
         }
 
-        internal static LabelsMode[] computeAvailableLabelModes(Tuple<Model, Annotations.Snapshot> state)
+        internal static LabelsMode[] computeAvailableLabelModes(Tuple<Model, Annotations.sn> state)
         {
             return labelModes;
         }
 
-        internal static int computeSelectedLabelModeIndex(Tuple<Model, Annotations.Snapshot> state)
+        internal static int computeSelectedLabelModeIndex(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             return ArrayModule.FindIndex(
@@ -204,7 +204,7 @@ namespace Da
                 labelModes);
         }
 
-        internal static Msg computeSetLabelsModeMsg(int idx, Tuple<Model, Annotations.Snapshot> state)
+        internal static Msg computeSetLabelsModeMsg(int idx, Tuple<Model, Annotations.sn> state)
         {
             // -1 means no selection, so it produces NoOp instead of indexing labelModes.
             if (idx == -1)
@@ -214,30 +214,30 @@ namespace Da
             return Msg.NewSetLabelsMode(labelModes[idx]);
         }
 
-        internal static bool computeShowNetworkLegend(Tuple<Model, Annotations.Snapshot> state)
+        internal static bool computeShowNetworkLegend(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             return annotations.network.showLegend;
         }
 
-        internal static Msg computeSetShowNetworkLegendMsg(bool isExpanded, Tuple<Model, Annotations.Snapshot> state)
+        internal static Msg computeSetShowNetworkLegendMsg(bool isExpanded, Tuple<Model, Annotations.sn> state)
         {
             return Msg.NewSetIsLegendPaneExpanded(isExpanded);
         }
 
-        internal static bool computeWbsColorsCheckOn(Tuple<Model, Annotations.Snapshot> state)
+        internal static bool computeWbsColorsCheckOn(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             // The checkbox is on for every colour mode other than NoColors.
             return !annotations.network.colorsMode.Equals(ColorsMode.NoColors, LanguagePrimitives.GenericEqualityComparer);
         }
 
-        internal static ColorsMode[] computeAvailableColorModes(Tuple<Model, Annotations.Snapshot> state)
+        internal static ColorsMode[] computeAvailableColorModes(Tuple<Model, Annotations.sn> state)
         {
             return colorModes;
         }
 
-        internal static int computeSelectedColorIndex(Tuple<Model, Annotations.Snapshot> state)
+        internal static int computeSelectedColorIndex(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             return ArrayModule.FindIndex(
@@ -246,7 +246,7 @@ namespace Da
                 colorModes);
         }
 
-        internal static Msg computeSetColorsModeMsg(int idx, Tuple<Model, Annotations.Snapshot> state)
+        internal static Msg computeSetColorsModeMsg(int idx, Tuple<Model, Annotations.sn> state)
         {
             // -1 means no selection, so it produces NoOp instead of indexing colorModes.
             if (idx == -1)
@@ -256,26 +256,26 @@ namespace Da
             return Msg.NewSetColorsMode(colorModes[idx]);
         }
 
-        internal static Annotations.Snapshot getAnnotations(Tuple<Model, Annotations.Snapshot> state)
+        internal static Annotations.sn getAnnotations(Tuple<Model, Annotations.sn> state)
         {
             return state.Item2;
         }
 
-        internal static Msg computeSetNearCriticalThresholdMsg(double thresh, Tuple<Model, Annotations.Snapshot> state)
+        internal static Msg computeSetNearCriticalThresholdMsg(double thresh, Tuple<Model, Annotations.sn> state)
         {
             // The slider value is in days; 1440 minutes per day, so 1.5 becomes 2160 minutes, and
             // the cast truncates any fractional minute.
             return Msg.NewSetNearCriticalThreshold((int)(thresh * 1440d));
         }
 
-        internal static double computeNearCriticalThresholdDaysFloatGetter(Tuple<Model, Annotations.Snapshot> state)
+        internal static double computeNearCriticalThresholdDaysFloatGetter(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             // Rounds up to whole days, so a limit of 2000 minutes reads back as 2 days, not 1.39.
             return Math.Ceiling(annotations.network.nearCriticalLimitMinutes / 1440d);
         }
 
-        internal static double computeNearCriticalThresholdFractionGetter(Tuple<Model, Annotations.Snapshot> state)
+        internal static double computeNearCriticalThresholdFractionGetter(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             // While near-critical display is off the fraction reads as 0 whatever threshold is
@@ -287,18 +287,18 @@ namespace Da
             return 0d;
         }
 
-        internal static bool computeShowNearCritical(Tuple<Model, Annotations.Snapshot> state)
+        internal static bool computeShowNearCritical(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             return annotations.network.showNearCritical;
         }
 
-        internal static Msg computeSetShowNearCriticalMsg(bool show, Tuple<Model, Annotations.Snapshot> state)
+        internal static Msg computeSetShowNearCriticalMsg(bool show, Tuple<Model, Annotations.sn> state)
         {
             return Msg.NewSetShowNearCritical(show);
         }
 
-        internal static FSharpValueOption<Msg> computeClickTimelineNode(object param, Tuple<Model, Annotations.Snapshot> state)
+        internal static FSharpValueOption<Msg> computeClickTimelineNode(object param, Tuple<Model, Annotations.sn> state)
         {
             var model_ = state.Item1;
             var annotations = state.Item2;
@@ -315,7 +315,7 @@ namespace Da
             return FSharpValueOption<Msg>.ValueNone;
         }
 
-        internal static FSharpOption<Msg> computeGoToGanttActivity(object param, Tuple<Model, Annotations.Snapshot> state)
+        internal static FSharpOption<Msg> computeGoToGanttActivity(object param, Tuple<Model, Annotations.sn> state)
         {
             var model_ = state.Item1;
             // Only a boxed FSharpValueOption<int> is accepted, and ValueNone passes through as
@@ -329,7 +329,7 @@ namespace Da
             return FSharpOption<Msg>.None;
         }
 
-        internal static bool computeShowWbsInGantt(Tuple<Model, Annotations.Snapshot> state)
+        internal static bool computeShowWbsInGantt(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             // Each Gantt overlay flag follows one colour mode, so at most one of WBS, calendar and
@@ -337,13 +337,13 @@ namespace Da
             return annotations.network.colorsMode.Equals(ColorsMode.WbsColors, LanguagePrimitives.GenericEqualityComparer);
         }
 
-        internal static bool computeShowCalendarsInGantt(Tuple<Model, Annotations.Snapshot> state)
+        internal static bool computeShowCalendarsInGantt(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             return annotations.network.colorsMode.Equals(ColorsMode.CalendarColors, LanguagePrimitives.GenericEqualityComparer);
         }
 
-        internal static bool computeShowConstraintsInGantt(Tuple<Model, Annotations.Snapshot> state)
+        internal static bool computeShowConstraintsInGantt(Tuple<Model, Annotations.sn> state)
         {
             var annotations = state.Item2;
             return annotations.network.colorsMode.Equals(ColorsMode.ConstraintColors, LanguagePrimitives.GenericEqualityComparer);

@@ -3,23 +3,16 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using System.Windows.Interop;
 using Elmish;
-using Framework;
-using Da.Controls.InstantView;
-using Annotations;
+using static Da.Annotations;
 using Da.Shared;
 using UtilFs;
 using Microsoft.FSharp.Core;
 using Path = System.IO.Path;
 using Elmish.WPF;
-using Framework.Cs;
-using Da.Theme;
 using Microsoft.FSharp.Collections;
-using Framework.Telemetry;
-using Da.Controls.TimelineView;
 using static Da.Program;
-using DatasetModel = System.Tuple<Da.Program.Model, Annotations.sn>;
+using DatasetModel = System.Tuple<Da.Program.Model, Da.Annotations.sn>;
 
 namespace Da
 {
@@ -50,10 +43,10 @@ namespace Da
                     CmdBinding(x => StepBack, "StepBackCommand"),
                     CmdBinding(x => StepForward, "StepForwardCommand"),
                     OneWayBinding(x => x.Item1.selectedTimelineElementDetails, "SelectedTimelineElementDetails"),
-                    CmdParamBinding(p => x => GotoLineItem(p), "ActivateTimelineElementDetailsLineItemCommand"),
+                    CmdParamBinding(p => x => goToActivityInGantt(p, x), "ActivateTimelineElementDetailsLineItemCommand"),
                     OneWayBinding(x => x.Item1.GanttRenderInputs, "GanttRenderInputs"),
-                    CmdParamIfBinding(p => x => OpenFindNodeDialog(p), "FindNodeCommand"),
-                    CmdParamBinding(p => x => SetCurrentInstant(p), "SetCurrentInstantCommand"),
+                    CmdParamIfBinding(p => x => goToNetworkActivity(p, x), "FindNodeCommand"),
+                    CmdParamBinding(p => x => handleSetCurrentInstant(p, x), "SetCurrentInstantCommand"),
                     OneWayBinding(x => x.Item1.NetworkRenderInputs, "NetworkRenderInputs"),
                     OneWayBinding(x => x.Item1.labelModes.ToArray(), "LabelModes"),
                     TwoWayBinding(x => x.Item1.selectedLabelModeIndex, v => x => SetLabelModeIndex(v), "SelectedLabelModeIndex"),
@@ -62,8 +55,8 @@ namespace Da
                     OneWayBinding(x => x.Item1.colorModes.ToArray(), "ColorModes"),
                     TwoWayBinding(x => x.Item1.selectedColorModeIndex, v => x => SetColorModeIndex(v), "SelectedColorModeIndex"),
                     OneWayBinding(x => x.Item1.vertexHoverDataLookup, "VertexHoverDataLookup"),
-                    CmdParamIfBinding(p => x => SelectNode(p), "SelectNodeCommand"),
-                    CmdParamIfOptionBinding(p => x => p is Choice2Of2 edge ? FSharpOption<Msg>.Some(OpenSearchTab(Q.toCodeName(edge.Item.name), Task.FromResult(unitVal))) : FSharpOption<Msg>.Some(OpenSearchTab(String.Empty, Task.FromResult(unitVal))), "ActivityNameClickedCommand"),
+                    CmdParamIfBinding(p => x => computeClickTimelineNode(p, x), "SelectNodeCommand"),
+                    CmdParamIfOptionBinding(p => x => p is FSharpChoice<VertexEdgeIdPair, ActivityViewModel>.Choice2Of2 edge ? FSharpOption<Msg>.Some(OpenSearchTab(Q.toCodeName(edge.Item.name), Task.FromResult(unitVal))) : FSharpOption<Msg>.Some(OpenSearchTab(String.Empty, Task.FromResult(unitVal))), "ActivityNameClickedCommand"),
                     TwoWayBinding(x => x.Item1.showNearCritical, v => x => SetShowNearCritical(v), "ShowNearCritical"),
                     TwoWayBinding(x => x.Item1.nearCriticalness, v => x => SetSearchNearCriticalness(v), "NearCriticalThreshold"),
                     OneWayBinding(x => x.Item1.primaryNearCriticalRange.Max, "NearCriticalThresholdMaxValue"),
@@ -80,7 +73,7 @@ namespace Da
                     CmdBinding(x => PrevAnnotationPage, "PrevAnnotationPageCommand"),
                     CmdBinding(x => NextAnnotationPage, "NextAnnotationPageCommand"),
                     Binding.subModelSeq<DatasetModel, WbsTrees.WbsNodeView[], WbsTrees.WbsNodeView, int, Msg>(
-                        FuncConvert.FromFunc<DatasetModel, WbsTrees.WbsNodeView[]>(x => ((IWbsNode) x.Item2).Descendants().Cast<WbsTrees.WbsNodeView>().ToArray()),
+                        FuncConvert.FromFunc<DatasetModel, WbsTrees.WbsNodeView[]>(x => ((WbsTrees.IWbsNode) x.Item2.scheduleElementViews.rootWbsNodeView).Descendants().Cast<WbsTrees.WbsNodeView>().ToArray()),
                         FuncConvert.FromFunc<WbsTrees.WbsNodeView, int>(x => x.Id),
                         FuncConvert.FromFunc<Unit, FSharpList<Binding<Tuple<DatasetModel, WbsTrees.WbsNodeView>, Msg>>>(_ => wbsNodeViewBindings)).Invoke("WbsRootNodes"),
                     OneWayBinding(constraintView => constraintView.Item1.constraintViews.ToArray(), "ConstraintViews"),

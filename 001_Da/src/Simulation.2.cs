@@ -96,16 +96,16 @@ public static partial class Simulation {
 
                 return AnnotatedSyntheticEvent.NewAnnotatedActivityTypeChanged(activityTypeChanged);
 
-            case SyntheticEvent.Tags.RelationshipChange:
+            case SyntheticEvent.Tags.ConstraintChanged:
                 // The relationship, insertion/deletion, move and WBS node cases are handed to
                 // helpers and get null as the last argument.
-                return applyAndAnnotateRelationshipChange(structures, schedule, @event, null);
+                return processAndNoteNonNoopTypesOfConstraintChange(structures, schedule, @event, null);
 
-            case SyntheticEvent.Tags.ActivityInsertionDeletion:
-                return applyAndAnnotateActivityInsertionDeletion(snapshots, schedule, @event, null);
+            case SyntheticEvent.Tags.ActualStartImproperlyChanged:
+                return processAndNoteNonNoopActualStartChange(snapshots, schedule, @event, null);
 
-            case SyntheticEvent.Tags.MoveActivity:
-                return applyAndAnnotateMoveActivity(snapshots, schedule, @event, null);
+            case SyntheticEvent.Tags.ActualFinishImproperlyChanged:
+                return processAndNoteNonNoopActualFinishChange(snapshots, schedule, @event, null);
 
             case SyntheticEvent.Tags.ForecastDurationChanged:
                 var forecastDurationChanged = ((SyntheticEvent.ForecastDurationChanged)@event).item;
@@ -133,8 +133,8 @@ public static partial class Simulation {
 
                 return AnnotatedSyntheticEvent.NewAnnotatedActivityNameChanged(activityNameChanged);
 
-            case SyntheticEvent.Tags.WbsNodeInsertionDeletion:
-                return applyAndAnnotateWbsNodeInsertionDeletion(unifiedSchedule, schedule, @event, null);
+            case SyntheticEvent.Tags.LagChanged:
+                return processAndNoteNonNoopTypesOfLagChange(unifiedSchedule, schedule, @event, null);
 
             case SyntheticEvent.Tags.WbsNodeNameChanged:
                 var wbsNodeNameChanged = ((SyntheticEvent.WbsNodeNameChanged)@event).item;
@@ -436,7 +436,7 @@ public static partial class Simulation {
         Dictionary<int, (int, int, bool, bool, Criticality)> dict3 = new Dictionary<int, (int, int, bool, bool, Criticality)>();
 
         return ArrayModule.ForAll<Tuple<SimulationEvent, SimulationEvent>>(
-            new aae(dict1, dict2, dict3),
+            new SimulationEventsEqual(dict1, dict2, dict3),
             ArrayModule.Zip<SimulationEvent, SimulationEvent>(simEvents1, simEvents2));
     }
     /// <summary>
@@ -448,8 +448,8 @@ public static partial class Simulation {
         Dictionary<int, (IntervalStatus, Criticality)> dict = new Dictionary<int, (IntervalStatus, Criticality)>();
 
         return ArrayModule.MapIndexed<SimulationEvent[], SimulationEvent>(
-            aaf.blx,
-            UtilFs.Collections.Array.chunk<SimulationEvent>(new aah(dict), simEvents));
+            MergeEventGroup.Instance,
+            UtilFs.Collections.Array.chunk<SimulationEvent>(new IntervalEventsEqual(dict), simEvents));
     }
     /// <summary>
     /// Uses the smaller of the bvo and bvp values for the activity. 0 is Critical, 1..blv is

@@ -62,6 +62,25 @@ namespace Da
       public int Tag { [global::System.Diagnostics.DebuggerNonUserCode] get { return this._tag; } }
 
       /// <summary>
+      /// The case numbers, for switching on Tag.
+      /// </summary>
+      public static class Tags
+      {
+        public const int StartJumps = 0;
+        public const int FinishJumps = 1;
+        public const int EarlyActuals = 2;
+        public const int Interval = 3;
+        public const int ScheduleEdit = 4;
+      }
+
+      /// <summary>
+      /// The timeline reads the schedule-edit case under these names: such an event forms its own
+      /// partition and has no per-activity sub-events.
+      /// </summary>
+      public bool IsExcess => this._tag == 4;
+      public bool IsReady => this._tag == 4;
+
+      /// <summary>
       /// The debugger view uses the compact %+0.8A layout, while ToString uses the full %+A form,
       /// so large arrays may be shortened only in the debugger.
       /// </summary>
@@ -209,7 +228,7 @@ namespace Da
 
       [global::System.Serializable]
       [global::System.Diagnostics.DebuggerDisplay("{__DebugDisplay(),nq}")]
-      [global::System.Diagnostics.DebuggerTypeProxy(typeof(SimulationEventDetail.zu))]
+      [global::System.Diagnostics.DebuggerTypeProxy(typeof(SimulationEventDetail.StartJumpsDebugView))]
       [global::System.Runtime.CompilerServices.SpecialName]
       public class StartJumps : global::Da.Simulation.SimulationEventDetail
       {
@@ -225,7 +244,7 @@ namespace Da
 
       [global::System.Serializable]
       [global::System.Diagnostics.DebuggerDisplay("{__DebugDisplay(),nq}")]
-      [global::System.Diagnostics.DebuggerTypeProxy(typeof(SimulationEventDetail.zv))]
+      [global::System.Diagnostics.DebuggerTypeProxy(typeof(SimulationEventDetail.FinishJumpsDebugView))]
       [global::System.Runtime.CompilerServices.SpecialName]
       public partial class FinishJumps : global::Da.Simulation.SimulationEventDetail
       {

@@ -297,6 +297,22 @@ namespace Da
             public SimulationEventDetail detail => _detail;
 
             /// <summary>
+            /// Other names the callers read the same fields under.
+            /// </summary>
+            internal int ble => _start;
+            internal int blf => _finish;
+            internal int blg => _targetFinishDelta;
+            internal SimulationEventDetail blh => _detail;
+            public int Start => _start;
+            public int Finish => _finish;
+            public int Duration => _targetFinishDelta;
+            public SimulationEventDetail Detail => _detail;
+            public int time => _start;
+            public int lastWorkingPeriodIdx => _finish;
+            public int duration => _targetFinishDelta;
+            public SimulationEventDetail details => _detail;
+
+            /// <summary>
             /// Only the ScheduleEdit constructor passes tag 4 to the base, so this test holds
             /// exactly for ScheduleEdit details. Renumbering the cases would silently change it.
             /// </summary>
@@ -612,6 +628,10 @@ namespace Da
             [CompilationMapping(SourceConstructFlags.Field, 2)]
             public int[] activityIds => _activityIds;
 
+            internal int bli => _start;
+            internal int blj => _finish;
+            internal int[] blk => _activityIds;
+
             /// <summary>
             /// activityIds is kept by reference. Mutating that array after the interval is used as
             /// a key or sorted changes its hash and ordering.
@@ -785,41 +805,48 @@ namespace Da
             /// are the same object, unlike the events and intervals it holds.
             /// </summary>
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal Customization.CustomizedDiff _diff;
+            internal Customization.CustomizedDiff bll;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal TypedIndexArray<SimulationEvent> _events;
+            internal TypedIndexArray<SimulationEvent> blm;
 
             /// <summary>
             /// Each entry pairs an int with a SyntheticEvent.
             /// </summary>
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal (int, SyntheticEvent)[] _syntheticEvents;
+            internal (int, SyntheticEvent)[] bln;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal int _first;
+            internal int blo;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal TypedIndexArray<int> _eventIndices;
+            internal TypedIndexArray<int> blp;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal int _second;
+            internal int blq;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal int _third;
+            internal int blr;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal int _fourth;
+            internal int bls;
 
             /// <summary>
             /// These intervals compare by value, so duplicates with equal start, finish and ids are
             /// indistinguishable.
             /// </summary>
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal DurationConsumptionInterval[] _durationConsumptionIntervals;
+            internal DurationConsumptionInterval[] blt;
 
             [CompilationMapping(SourceConstructFlags.Field, 0)]
-            public Customization.CustomizedDiff diff => _diff;
+            public Customization.CustomizedDiff diff => bll;
+
+            /// <summary>
+            /// Other names the callers read the events under.
+            /// </summary>
+            public TypedIndexArray<SimulationEvent> Events => blm;
+            public TypedIndexArray<SimulationEvent> simulationEvents => blm;
+            public TypedIndexArray<SimulationEvent> eventsArray => blm;
         }
     }
 }

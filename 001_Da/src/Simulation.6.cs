@@ -77,6 +77,9 @@ namespace Da
             [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Field, 1)]
             public int nearCriticalMax { get { return this._nearCriticalMax; } }
 
+            internal SchedulingEngine.BackwardPassTarget blu => this._target;
+            internal int blv => this._nearCriticalMax;
+
             public SimulationParameters(SchedulingEngine.BackwardPassTarget target, int nearCriticalMax)
             {
                 this._target = target;
@@ -681,6 +684,15 @@ namespace Da
 
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
             public SchedulingEngine.BackwardPassTarget target;
+
+            [System.Diagnostics.DebuggerNonUserCode()]
+            internal aaj(Types.ScheduleInputs<Calendars.ProcessedCalendar> scheduleInputs, SchedulingEngine.BackwardPassTarget target) {
+                this.scheduleInputs = scheduleInputs;
+                this.target = target;
+            }
+            public override int Invoke(Types.ScheduleCalculationForwardPassOutput forwardPass) {
+                return getTargetFinish(this.target, this.scheduleInputs, forwardPass);
+            }
         }
     }
 }

@@ -53,6 +53,10 @@ namespace Da
         }
       }
 
+      internal DiffSimulation bmd => _simulation;
+      internal FSharpValueOption<int> bme => _idx;
+      internal int bmf => _dataDate;
+
       public SimulationPtr(DiffSimulation simulation, FSharpValueOption<int> idx, int dataDate)
       {
         _simulation = simulation;
@@ -141,7 +145,9 @@ namespace Da
       Inactive,
       Executing,
       Postponing,
-      Stalling
+      Stalling,
+      /// <summary>The timeline's name for Inactive: the activity has left the interval.</summary>
+      Gone = Inactive
     }
 
     /// <summary>

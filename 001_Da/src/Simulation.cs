@@ -85,7 +85,7 @@ public static partial class Simulation {
         }
     }
 
-    internal static void processNonNoopTypesOfConstraintChange(TypedIndexArray<ScheduleStructure.RawStructure> structures, Types.ScheduleInputs<Calendars.ProcessedCalendar> schedule, SyntheticEvent _event, Unit unit) {
+    internal static void processNonNoopTypesOfConstraintChange(TypedIndexArray<ScheduleStructure.abq> structures, Types.ScheduleInputs<Calendars.ProcessedCalendar> schedule, SyntheticEvent _event, Unit unit) {
         var _item = ((SyntheticEvent.ConstraintChanged) _event).item;
         var act = schedule.activities.rawArrayUnsafe[_item.actId];
         // The low three bits of bitFlags hold the current constraint kind; 5 marks
@@ -151,7 +151,7 @@ public static partial class Simulation {
     /// Replays one change against the schedule in place. Any tag not listed falls to the default
     /// branch, which assumes a StructureChanged event and fails on the cast otherwise.
     /// </summary>
-    internal static void applySyntheticEvent(Types.UnifiedSchedule<Calendars.ProcessedCalendar> unifiedSchedule, TypedIndexArray<Types.CompressedSnapshot> snapshots, TypedIndexArray<ScheduleStructure.RawStructure> structures, Types.ScheduleInputs<Calendars.ProcessedCalendar> schedule, SyntheticEvent @event) {
+    internal static void applySyntheticEvent(Types.UnifiedSchedule<Calendars.ProcessedCalendar> unifiedSchedule, TypedIndexArray<Types.adb> snapshots, TypedIndexArray<ScheduleStructure.abq> structures, Types.ScheduleInputs<Calendars.ProcessedCalendar> schedule, SyntheticEvent @event) {
         switch (@event.Tag) {
             case SyntheticEvent.Tags.StructureInverted: {
                     var _item1 = ((SyntheticEvent.StructureInverted) @event).item;
@@ -173,7 +173,7 @@ public static partial class Simulation {
                 }
             case SyntheticEvent.Tags.CalendarEdited: {
                     var _item1 = ((SyntheticEvent.CalendarEdited) @event).item;
-                    schedule.calendars.rawArrayUnsafe[_item1.oldIndexInSchedule]
+                    schedule.processedCalendars.rawArrayUnsafe[_item1.oldIndexInSchedule]
                         = unifiedSchedule.calendarSource.newCalendars.rawArrayUnsafe[_item1.newIndexInSource];
                     schedule.calendarVersions.rawArrayUnsafe[_item1.oldIndexInSchedule]
                         = unifiedSchedule.calendarSource.calendarVersions.rawArrayUnsafe[_item1.newVersionInSource];
@@ -305,7 +305,7 @@ public static partial class Simulation {
     /// Same mutation as processNonNoopTypesOfConstraintChange, but it also returns the event
     /// wrapped for recording. Both copies must stay in step.
     /// </summary>
-    internal static AnnotatedSyntheticEvent processAndNoteNonNoopTypesOfConstraintChange(TypedIndexArray<ScheduleStructure.RawStructure> structures, Types.ScheduleInputs<Calendars.ProcessedCalendar> schedule, SyntheticEvent _event, Unit unit) {
+    internal static AnnotatedSyntheticEvent processAndNoteNonNoopTypesOfConstraintChange(TypedIndexArray<ScheduleStructure.abq> structures, Types.ScheduleInputs<Calendars.ProcessedCalendar> schedule, SyntheticEvent _event, Unit unit) {
         var _item = ((SyntheticEvent.ConstraintChanged) _event).item;
         var act = schedule.activities.rawArrayUnsafe[_item.actId];
         bool wasAlap = (act.bitFlags & 7) == 5;
@@ -333,7 +333,7 @@ public static partial class Simulation {
         return AnnotatedSyntheticEvent.NewAnnotatedConstraintChanged(_item);
     }
 
-    internal static AnnotatedSyntheticEvent processAndNoteNonNoopActualStartChange(TypedIndexArray<Types.CompressedSnapshot> snapshots, Types.ScheduleInputs<Calendars.ProcessedCalendar> schedule, SyntheticEvent _event, Unit unit) {
+    internal static AnnotatedSyntheticEvent processAndNoteNonNoopActualStartChange(TypedIndexArray<Types.adb> snapshots, Types.ScheduleInputs<Calendars.ProcessedCalendar> schedule, SyntheticEvent _event, Unit unit) {
         var _item = ((SyntheticEvent.ActualStartImproperlyChanged) _event).item;
         var _item1 = schedule.activities.rawArrayUnsafe[_item.indexInSchedule];
         // Item1 reports whether the finish was also changed. Item2 carries a remaining duration
@@ -367,10 +367,10 @@ public static partial class Simulation {
                 }
             }
         }
-        return AnnotatedSyntheticEvent.NewAnnotatedActualStartImproperlyChanged(new AnnotatedStartChange<bool, ActualStartImproperlyChangedEvent, FSharpValueOption<int>>(tuple.Item1, _item, tuple.Item2));
+        return AnnotatedSyntheticEvent.NewAnnotatedActualStartImproperlyChanged(new MultiEditEvent<bool, ActualStartImproperlyChangedEvent, FSharpValueOption<int>>(tuple.Item1, _item, tuple.Item2));
     }
 
-    internal static AnnotatedSyntheticEvent processAndNoteNonNoopActualFinishChange(TypedIndexArray<Types.CompressedSnapshot> snapshots, Types.ScheduleInputs<Calendars.ProcessedCalendar> schedule, SyntheticEvent _event, Unit unit) {
+    internal static AnnotatedSyntheticEvent processAndNoteNonNoopActualFinishChange(TypedIndexArray<Types.adb> snapshots, Types.ScheduleInputs<Calendars.ProcessedCalendar> schedule, SyntheticEvent _event, Unit unit) {
         var _item = ((SyntheticEvent.ActualFinishImproperlyChanged) _event).item;
         var _item1 = schedule.activities.rawArrayUnsafe[_item.indexInSchedule];
         // Item1 reports whether the start was also moved. Item2 is the restored remaining duration
@@ -404,7 +404,7 @@ public static partial class Simulation {
                 tuple = new System.ValueTuple<bool, FSharpValueOption<int>>(false, FSharpValueOption<int>.NewValueSome(_21));
             }
         }
-        return AnnotatedSyntheticEvent.NewAnnotatedActualFinishImproperlyChanged(new AnnotatedFinishChange<bool, ActualFinishImproperlyChangedEvent, FSharpValueOption<int>>(tuple.Item1, _item, tuple.Item2));
+        return AnnotatedSyntheticEvent.NewAnnotatedActualFinishImproperlyChanged(new MultiEditEvent<bool, ActualFinishImproperlyChangedEvent, FSharpValueOption<int>>(tuple.Item1, _item, tuple.Item2));
     }
 
     /// <summary>

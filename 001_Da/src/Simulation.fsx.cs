@@ -4,8 +4,6 @@ namespace Da {
   using System.Linq;
   using UtilFs;
   using UtilFs.Collections;
-  using KeyLibrary;
-  using KeyLibrary.Util;
   using Microsoft.FSharp.Core;
   using Microsoft.FSharp.Collections;
   using static Microsoft.FSharp.Core.ExtraTopLevelOperators;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
-using Controls;
+using Da.Controls;
 using Da;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
@@ -10,7 +10,6 @@ using Microsoft.FSharp.Core;
 using N = Serilog.Log;
 using System.Runtime.CompilerServices;
 using System.Linq.Expressions;
-using Timeline = Da.TimelineModule;
 using Da.Shared;
 
 namespace Da
@@ -289,87 +288,85 @@ internal static class TimelineEntries
          // label by count.
          StructureEditedText = new TextFragment[1];
          StructureEditedText[0] = new TextFragment("Structure Edited", false, TextFragmentEmphasis.Strong);      
-         // The description gets the same Timeline value in both arguments, and every pair below
-         // follows this pattern. Each event kind has its own Timeline member, and no two
+         // The description gets the same Text array in both arguments, and every pair below
+         // follows this pattern. Each event kind has its own Text array, and no two
          // descriptions share one.
-         StructureEdited = new TimelineNodeDescription(Timeline.bzp, Timeline.bzp);
+         StructureEdited = new TimelineNodeDescription(StructureEditedText, StructureEditedText);
          StructuresEditedText = new TextFragment[1];
          StructuresEditedText[0] = new TextFragment("Structures Edited", false, TextFragmentEmphasis.Strong);       
-         StructuresEdited = new TimelineNodeDescription(Timeline.bzq, Timeline.bzq);
+         StructuresEdited = new TimelineNodeDescription(StructuresEditedText, StructuresEditedText);
          StructureInvertedText = new TextFragment[1];
          StructureInvertedText[0] = new TextFragment("Structure Inverted", false, TextFragmentEmphasis.Strong);       
-         StructureInverted = new TimelineNodeDescription(Timeline.bzr, Timeline.bzr);
+         StructureInverted = new TimelineNodeDescription(StructureInvertedText, StructureInvertedText);
          StructuresInvertedText = new TextFragment[1];
          StructuresInvertedText[0] = new TextFragment("Structures Inverted", false, TextFragmentEmphasis.Strong);       
-         StructuresInverted = new TimelineNodeDescription(Timeline.bzs, Timeline.bzs);
+         StructuresInverted = new TimelineNodeDescription(StructuresInvertedText, StructuresInvertedText);
          CalendarEditedText = new TextFragment[1];
          CalendarEditedText[0] = new TextFragment("Calendar Edited", false, TextFragmentEmphasis.Strong);      
-         CalendarEdited = new TimelineNodeDescription(Timeline.bzt, Timeline.bzt);
+         CalendarEdited = new TimelineNodeDescription(CalendarEditedText, CalendarEditedText);
          CalendarsEditedText = new TextFragment[1];
          CalendarsEditedText[0] = new TextFragment("Calendars Edited", false, TextFragmentEmphasis.Strong);      
-         CalendarsEdited = new TimelineNodeDescription(Timeline.bzu, Timeline.bzu);
+         CalendarsEdited = new TimelineNodeDescription(CalendarsEditedText, CalendarsEditedText);
          CalendarReassignedText = new TextFragment[1];
          CalendarReassignedText[0] = new TextFragment("Calendar Reassigned", false, TextFragmentEmphasis.Strong); 
-         CalendarReassigned = new TimelineNodeDescription(Timeline.bzv, Timeline.bzv);
+         CalendarReassigned = new TimelineNodeDescription(CalendarReassignedText, CalendarReassignedText);
          CalendarsReassignedText = new TextFragment[1];
          CalendarsReassignedText[0] = new TextFragment("Calendars Reassigned", false, TextFragmentEmphasis.Strong);
-         CalendarsReassigned = new TimelineNodeDescription(Timeline.bzw, Timeline.bzw);
+         CalendarsReassigned = new TimelineNodeDescription(CalendarsReassignedText, CalendarsReassignedText);
          ActivityTypeEditedText = new TextFragment[1];
          ActivityTypeEditedText[0] = new TextFragment("Activity Type Edited", false, TextFragmentEmphasis.Strong);
-         ActivityTypeEdited = new TimelineNodeDescription(Timeline.bzx, Timeline.bzx);
+         ActivityTypeEdited = new TimelineNodeDescription(ActivityTypeEditedText, ActivityTypeEditedText);
          ActivityTypesEditedText = new TextFragment[1];
          ActivityTypesEditedText[0] = new TextFragment("Activity Types Edited", false, TextFragmentEmphasis.Strong);
-         ActivityTypesEdited = new TimelineNodeDescription(Timeline.bzy, Timeline.bzy);
+         ActivityTypesEdited = new TimelineNodeDescription(ActivityTypesEditedText, ActivityTypesEditedText);
          ConstraintEditedText = new TextFragment[1];
          ConstraintEditedText[0] = new TextFragment("Constraint Edited", false, TextFragmentEmphasis.Strong);  
-         ConstraintEdited = new TimelineNodeDescription(Timeline.bzz, Timeline.bzz);
+         ConstraintEdited = new TimelineNodeDescription(ConstraintEditedText, ConstraintEditedText);
          ConstraintsEditedText = new TextFragment[1];
          ConstraintsEditedText[0] = new TextFragment("Constraints Edited", false, TextFragmentEmphasis.Strong);  
-         ConstraintsEdited = new TimelineNodeDescription(Timeline.caa, Timeline.caa);
+         ConstraintsEdited = new TimelineNodeDescription(ConstraintsEditedText, ConstraintsEditedText);
          ActualStartCorruptedText = new TextFragment[1];          
          ActualStartCorruptedText[0] = new TextFragment("Actual Start Corrupted", false, TextFragmentEmphasis.Strong);
-         ActualStartCorrupted = new TimelineNodeDescription(Timeline.cab, Timeline.cab);
+         ActualStartCorrupted = new TimelineNodeDescription(ActualStartCorruptedText, ActualStartCorruptedText);
          ActualStartsCorruptedText = new TextFragment[1];
          ActualStartsCorruptedText[0] = new TextFragment("Actual Starts Corrupted", false, TextFragmentEmphasis.Strong);
-         ActualStartsCorrupted = new TimelineNodeDescription(Timeline.cac, Timeline.cac);         
+         ActualStartsCorrupted = new TimelineNodeDescription(ActualStartsCorruptedText, ActualStartsCorruptedText);         
          ActualFinishCorruptedText = new TextFragment[1];
          ActualFinishCorruptedText[0] = new TextFragment("Actual Finish Corrupted", false, TextFragmentEmphasis.Strong);
-         ActualFinishCorrupted = new TimelineNodeDescription(Timeline.cad, Timeline.cad);
+         ActualFinishCorrupted = new TimelineNodeDescription(ActualFinishCorruptedText, ActualFinishCorruptedText);
          ActualFinishesCorruptedText = new TextFragment[1];
          ActualFinishesCorruptedText[0] = new TextFragment("Actual Finishes Corrupted", false, TextFragmentEmphasis.Strong);
-         ActualFinishesCorrupted = new TimelineNodeDescription(Timeline.cae, Timeline.cae);
+         ActualFinishesCorrupted = new TimelineNodeDescription(ActualFinishesCorruptedText, ActualFinishesCorruptedText);
          DurationForecastUpdatedText = new TextFragment[1];
          DurationForecastUpdatedText[0] = new TextFragment("Duration Forecast Updated", false, TextFragmentEmphasis.Strong);
-         DurationForecastUpdated = new TimelineNodeDescription(Timeline.caf, Timeline.caf);
+         DurationForecastUpdated = new TimelineNodeDescription(DurationForecastUpdatedText, DurationForecastUpdatedText);
          DurationForecastsUpdatedText = new TextFragment[1];
          DurationForecastsUpdatedText[0] = new TextFragment("Duration Forecasts Updated", false, TextFragmentEmphasis.Strong);
-         DurationForecastsUpdated = new TimelineNodeDescription(Timeline.cag, Timeline.cag);
+         DurationForecastsUpdated = new TimelineNodeDescription(DurationForecastsUpdatedText, DurationForecastsUpdatedText);
          WbsNodeReassignedText = new TextFragment[1];
          WbsNodeReassignedText[0] = new TextFragment("WBS Node Reassigned", false, TextFragmentEmphasis.Strong); 
-         WbsNodeReassigned = new TimelineNodeDescription(Timeline.cah, Timeline.cah);       
+         WbsNodeReassigned = new TimelineNodeDescription(WbsNodeReassignedText, WbsNodeReassignedText);       
          WbsNodesReassignedText = new TextFragment[1];
          WbsNodesReassignedText[0] = new TextFragment("WBS Nodes Reassigned", false, TextFragmentEmphasis.Strong); 
-         WbsNodesReassigned = new TimelineNodeDescription(Timeline.cai, Timeline.cai);        
+         WbsNodesReassigned = new TimelineNodeDescription(WbsNodesReassignedText, WbsNodesReassignedText);        
          ActivityNameEditedText = new TextFragment[1];
          ActivityNameEditedText[0] = new TextFragment("Activity Name Edited", false, TextFragmentEmphasis.Strong);	
-         ActivityNameEdited = new TimelineNodeDescription(Timeline.caj, Timeline.caj);
+         ActivityNameEdited = new TimelineNodeDescription(ActivityNameEditedText, ActivityNameEditedText);
          ActivityNamesEditedText = new TextFragment[1];
          ActivityNamesEditedText[0] = new TextFragment("Activity Names Edited", false, TextFragmentEmphasis.Strong);
-         ActivityNamesEdited = new TimelineNodeDescription(Timeline.cak, Timeline.cak);
+         ActivityNamesEdited = new TimelineNodeDescription(ActivityNamesEditedText, ActivityNamesEditedText);
          LagEditedText = new TextFragment[1];
          LagEditedText[0] = new TextFragment("Lag Edited", false, TextFragmentEmphasis.Strong);
-         // The Timeline member names run in sequence but skip cal between caj/cak and cam. The
-         // labels take the members exactly as named.
-         LagEdited = new TimelineNodeDescription(Timeline.cam, Timeline.cam);
+         LagEdited = new TimelineNodeDescription(LagEditedText, LagEditedText);
          LagsEditedText = new TextFragment[1];
          LagsEditedText[0] = new TextFragment("Lags Edited", false, TextFragmentEmphasis.Strong);
-         LagsEdited = new TimelineNodeDescription(Timeline.can, Timeline.can);
+         LagsEdited = new TimelineNodeDescription(LagsEditedText, LagsEditedText);
          WbsNodeNameEditedText = new TextFragment[1];
          WbsNodeNameEditedText[0] = new TextFragment("WBS Node Name Edited", false, TextFragmentEmphasis.Strong);
-         WbsNodeNameEdited = new TimelineNodeDescription(Timeline.cao, Timeline.cao);
+         WbsNodeNameEdited = new TimelineNodeDescription(WbsNodeNameEditedText, WbsNodeNameEditedText);
          WbsNodeNamesEditedText = new TextFragment[1];
          WbsNodeNamesEditedText[0] = new TextFragment("WBS Node Names Edited", false, TextFragmentEmphasis.Strong);
-         WbsNodeNamesEdited = new TimelineNodeDescription(Timeline.cap, Timeline.cap);
+         WbsNodeNamesEdited = new TimelineNodeDescription(WbsNodeNamesEditedText, WbsNodeNamesEditedText);
          // These lists are readonly only as references. Their contents are shared and changeable
          // by any code in the assembly, and nothing here synchronizes access to them.
          TimelineNodes = new List<Da.TimelineNode>();

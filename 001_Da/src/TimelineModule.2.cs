@@ -458,7 +458,7 @@ namespace Da {
                         return new ValueTuple<TimelineNodeDescription, TimelineEventDurationType>(new TimelineNodeDescription(item, item), TimelineEventDurationType.Instant);
                     }
 
-                    item = SeqModule.ToArray<TextFragment>(new xn(t, t_2, null, 0, default(TextFragment)));
+                    item = SeqModule.ToArray<TextFragment>(startUntilFinish(t, t_2));
                     return new ValueTuple<TimelineNodeDescription, TimelineEventDurationType>(new TimelineNodeDescription(item, item), TimelineEventDurationType.Span);
 
                 case 2:
@@ -467,9 +467,9 @@ namespace Da {
                         return new ValueTuple<TimelineNodeDescription, TimelineEventDurationType>(new TimelineNodeDescription(item, item), TimelineEventDurationType.Instant);
                     }
 
-                    // Scheme 2 hands every non-empty span to bgw. Only the zero-length case is
+                    // Scheme 2 hands every non-empty span to describeTimeRange. Only the zero-length case is
                     // handled inline.
-                    return bgw(t, t_2, null);
+                    return describeTimeRange(t, t_2, null);
 
                 case 3:
                     if ((((@event.agc) == (@event.agd)))) {
@@ -485,22 +485,22 @@ namespace Da {
                     bool endsAtMidnight = t_2.Date == t_2;
                     bool endsOnSunday = endsAtMidnight && t_2.DayOfWeek == DayOfWeek.Sunday;
                     // When both ends fall on Sunday midnight, only the start date is shown, for
-                    // example "Sun, 3/7". The second fragment array is built from it through xo,
+                    // example "Sun, 3/7". The second fragment array is built from it through throughEndOfWeek,
                     // and the duration type is Week.
                     if (startsOnSunday && endsOnSunday) {
                         item = new[]{ new TextFragment(t.ToString("ddd, "), false, TextFragmentEmphasis.Subtle), new TextFragment(t.ToString("M/d"), false, TextFragmentEmphasis.Strong)
                         };
-                        return new ValueTuple<TimelineNodeDescription, TimelineEventDurationType>(new TimelineNodeDescription(item, SeqModule.ToArray<TextFragment>(new xo(item, null, 0, default(TextFragment)))), TimelineEventDurationType.Week);
+                        return new ValueTuple<TimelineNodeDescription, TimelineEventDurationType>(new TimelineNodeDescription(item, SeqModule.ToArray<TextFragment>(throughEndOfWeek(item))), TimelineEventDurationType.Week);
                     }
 
-                    // A span that starts on a week boundary but does not end on one goes to bgx.
-                    // All other spans go to bgy, which is told which ends sit on midnight or
+                    // A span that starts on a week boundary but does not end on one goes to describeDailyPartition.
+                    // All other spans go to describeWeeklyPartition, which is told which ends sit on midnight or
                     // Sunday.
                     if (startsOnSunday) {
-                        return bgx(@event, t, t_2, endsAtMidnight, null);
+                        return describeDailyPartition(@event, t, t_2, endsAtMidnight, null);
                     }
 
-                    return bgy(@event, t, t_2, startsAtMidnight, endsAtMidnight, endsOnSunday, null);
+                    return describeWeeklyPartition(@event, t, t_2, startsAtMidnight, endsAtMidnight, endsOnSunday, null);
 
                 // Tag 1 shares its body with default, so an unknown scheme is labelled as a run of
                 // days.
@@ -511,7 +511,7 @@ namespace Da {
                         return new ValueTuple<TimelineNodeDescription, TimelineEventDurationType>(new TimelineNodeDescription(item, item), TimelineEventDurationType.Instant);
                     }
                     // Only a span whose start and end both fall exactly on midnight is shown as
-                    // whole days. Any span with a time of day falls through to the xm fragments
+                    // whole days. Any span with a time of day falls through to the rangeToNiceString fragments
                     // below.
                     if ((((t.Date) == (t)))) {
                         if ((((t_2.Date) == (t_2)))) {
@@ -526,7 +526,7 @@ namespace Da {
                         }
                     }
 
-                    item = SeqModule.ToArray<TextFragment>(new xm(t, t_2, null, 0, default(TextFragment)));
+                    item = SeqModule.ToArray<TextFragment>(rangeToNiceString(t, t_2));
                     return new ValueTuple<TimelineNodeDescription, TimelineEventDurationType>(new TimelineNodeDescription(item, item), TimelineEventDurationType.Span);
             }
         }

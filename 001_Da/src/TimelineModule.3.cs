@@ -2,27 +2,20 @@ using System;
 using System.Collections.Generic;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
+using Da.Shared;
 
 namespace Da
 {
     public static partial class TimelineModule
     {
-        /// <summary>
-        /// Returns a lazy sequence; nothing is walked until it is enumerated.
-        /// </summary>
-        public static IEnumerable<TimelineNode> traverseNodeGroups(TimelineNode node)
-        {
-            return new NodeGroupsSequence(node, null, null, null, null, 0, null);
-        }
-
         internal static IEnumerable<TimelineNode> traverseGroupChildren(Controls.SuperListBoxController listBox, TimelineNode node)
         {
-            return new GroupChildrenSequence(listBox, node, null, null, 0, null);
+            return traverseVisibleNodeGroups(listBox, node);
         }
 
         internal static IEnumerable<TimelineNode> traverseForward(Timeline timeline, Controls.SuperListBoxController listBox, bool includeSelf, TimelineNode node)
         {
-            return new ForwardSequence(timeline, listBox, includeSelf, node, null, null, null, null, null, 0, null);
+            return expandSiblingsOfNodesWithCollapsedAncestorsToBottom(timeline, listBox, includeSelf, node);
         }
 
         /// <summary>
@@ -37,12 +30,12 @@ namespace Da
 
         internal static IEnumerable<TimelineNode> traverseGroupChildrenBackward(Controls.SuperListBoxController listBox, TimelineNode node)
         {
-            return new GroupChildrenBackwardSequence(listBox, node, null, null, 0, null);
+            return expandChildrenOfNodesWithCollapsedAncestorsToTop(listBox, node);
         }
 
         internal static IEnumerable<TimelineNode> traverseBackward(Timeline timeline, Controls.SuperListBoxController listBox, TimelineNode node)
         {
-            return new BackwardSequence(timeline, listBox, node, null, null, null, null, null, 0, null);
+            return expandSiblingsOfNodesWithCollapsedAncestorsToTop(timeline, listBox, node);
         }
 
         /// <summary>
@@ -52,7 +45,7 @@ namespace Da
         internal static IEnumerable<TimelineNode> traverseExpandedFrontierBackward(Timeline timeline, TimelineNode current)
         {
             Controls.SuperListBoxController listBox = timeline.listBox;
-            return new ExpandedFrontierBackwardSequence(timeline, current, listBox, false, 0, null);
+            return traverseBackward(timeline, listBox, current);
         }
 
         /// <summary>
@@ -136,7 +129,7 @@ namespace Da
         public static TimelineEventPtr convertToEventPtr(TimelineNodePtr nodePtr)
         {
             TimelineNode node = nodePtr.Node;
-            if (node.nodeType.IsEventNode)
+            if (node.nodeType.IsTimelineEvent)
             {
                 Timeline primaryTimeline = nodePtr.timeline;
                 UtilFs.Collections.TypedIndexArray<TimelineNode> currentIteration = primaryTimeline.timelineEventNodesByPeriod.rawArrayUnsafe[node.periodIdx].nodesInCurrentIteration;
@@ -160,7 +153,7 @@ namespace Da
         {
             get
             {
-                return ModuleInit.Timeline.addToListBoxBuf;
+                return TimelineEntries.ListBoxItems;
             }
         }
 
@@ -185,15 +178,15 @@ namespace Da
 
         /// <summary>
         /// Counts one root node for the period, one node per partition and the synthetic group
-        /// nodes of the period's forest. One is subtracted when disputeChoice is below 2.
+        /// nodes of the period's forest. One is subtracted when numRemDurationUpdates is below 2.
         /// </summary>
         internal static int countPeriodNodes(UtilFs.Collections.TypedIndexArray<SyntheticEventNode[]> syntheticNodeForests, (UtilFs.Collections.TypedIndexArray<SimulationEventPartition>, UtilFs.Collections.TypedIndexArray<TargetFinishStats>, Simulation.DiffSimulation) periodData)
         {
             UtilFs.Collections.TypedIndexArray<SimulationEventPartition> partitions = periodData.Item1;
             Simulation.DiffSimulation simulation = periodData.Item3;
             return 1 + partitions.rawArrayUnsafe.Length
-                + SyntheticForest.countNumGroupNodesInForest(syntheticNodeForests.rawArrayUnsafe[simulation.ioex.id])
-                + (simulation.disputeChoice < 2 ? -1 : 0);
+                + SyntheticForest.countNumGroupNodesInForest(syntheticNodeForests.rawArrayUnsafe[simulation.diff.id])
+                + (simulation.numRemDurationUpdates < 2 ? -1 : 0);
         }
 
         /// <summary>
@@ -388,7 +381,7 @@ namespace Da
             double invClipLength = periodLength == 0d ? 0d : 1d / periodLength;
             return SeqModule.ToArray<TimelineSubEvent>(
                 SeqModule.Map<KeyValuePair<(int, TimelineSubEventType), TimelineSubEventAccumulator>, TimelineSubEvent>(
-                    new SubEventProjection<T>(scheduleInputs, forcedFinishes, periodStart, invClipLength),
+                    FuncConvert.FromFunc(createTimelineSubEvent(scheduleInputs, forcedFinishes, periodStart, invClipLength)),
                     propEvtAccumulator));
         }
 
@@ -423,6 +416,15 @@ namespace Da
             {
                 this.baseDate = baseDate;
                 this.simulation = simulation;
+            }
+
+            /// <summary>
+            /// True when the previous partition's start and the current partition's finish fall in
+            /// different year-weeks, as the lambda in partitionSimulationWeekly.
+            /// </summary>
+            public override bool Invoke(SimulationEventPartition prevPartition, SimulationEventPartition currPartition)
+            {
+                return baseDate.AddMilliseconds(prevPartition.Start).YearWeek() != baseDate.AddMilliseconds(currPartition.Finish).YearWeek();
             }
         }
     }

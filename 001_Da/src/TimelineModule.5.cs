@@ -89,7 +89,7 @@ namespace Da
 
             TargetFinishStats[] vTargetFinishStats = Microsoft.FSharp.Collections.ArrayModule.MapFold(
                 FuncConvert.FromFunc(updater),
-                sim.firstFinishForNodeId,
+                sim.initialTargetFinish,
                 partitions.rawArrayUnsafe).Item1;
 
             return (partitions, new TypedIndexArray<TargetFinishStats>(vTargetFinishStats), sim);
@@ -133,8 +133,8 @@ namespace Da
             return simsPerDataPeriod
                 .Select(sim => partitionSimulationByPlanOrFact(partitionScheme, baseDate, sim))
                 .Select(partitioned => blob(unifiedSchedule, partitionScheme, baseDate,
-                    firstNodeIdPerPeriod.rawArrayUnsafe[partitioned.sim.dataPeriodAbsoluteId.periodIndex],
-                    syntheticNodeForests.rawArrayUnsafe[partitioned.sim.dataPeriodAbsoluteId.periodIndex],
+                    firstNodeIdPerPeriod.rawArrayUnsafe[partitioned.sim.diff.id],
+                    syntheticNodeForests.rawArrayUnsafe[partitioned.sim.diff.id],
                     partitioned.sim, partitioned.partitions, partitioned.targetFinishStats))
                 .ToArray();
         }

@@ -79,13 +79,13 @@ public static partial class TimelineModule {
             var timelineEvt = timelineEvts.rawArrayUnsafe[evtIdx];
             var stats = partitionStats.rawArrayUnsafe[evtIdx];
             var (name, durationType) = getEventDescription(unifiedSchedule, partitionScheme, simulation, timelineEvt);
-            return newTimelineNode(
+            return makeNode(
                 period,
                 periodStart,
                 invPeriodLength,
                 emptyReadOnlyList,
                 nodeId,
-                TimelineNodeType.NewTimelineEvent(ValueTuple.Create(evtIdx, true)),
+                TimelineNodeType.NewTimelineEvent(new EventRecord<int, bool>(evtIdx, true)),
                 timelineEvt,
                 stats,
                 FSharpValueOption<int>.ValueNone,
@@ -113,10 +113,10 @@ public static partial class TimelineModule {
             var (activityId, subEventType) = kvp.Key;
             var accumulator = kvp.Value;
 
-            // The text combines the activity's remaining-duration change with the accumulated
-            // postponed amount, and is built only for the case that uses it.
+            // The text gives the accumulated postponed amount in the activity calendar's hours per
+            // day, and is built only for the case that uses it.
             string durationText() =>
-                getDurationString(FSharpValueOption<double>.NewValueSome(remainingDurationChange(scheduleInputs, activityId)), accumulator.postponed);
+                getDurationString(FSharpValueOption<double>.NewValueSome(getHoursPerDay(scheduleInputs, activityId)), accumulator.postponed);
 
             string text;
             switch (subEventType) {

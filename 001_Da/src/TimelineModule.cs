@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.FSharp.Core;
-using Simulation;
+using Da.Shared;
+using static Da.Simulation;
 using UtilFs.Collections;
 using static System.Math;
 
@@ -569,35 +570,35 @@ namespace Da
         }
 
         /// <summary>
-        /// The properties below only pass through the values held by TimelineStartup.
+        /// The properties below only pass through the values held by TimelineEntries.
         /// </summary>
-        internal static Da.Shared.TextFragment lowDash => TimelineStartup.lowDash;
+        internal static Da.Shared.TextFragment lowDash => TimelineEntries.Separator;
 
-        internal static TimelineNodeDescription structureChangedDesc => TimelineStartup.structureChangedDesc;
-        internal static Da.Shared.TextFragment[] structureChangedFragments => TimelineStartup.structureChangedFragments;
-        internal static TimelineNodeDescription structuresChangedDesc => TimelineStartup.structuresChangedDesc;
-        internal static Da.Shared.TextFragment[] structuresChangedFragments => TimelineStartup.structuresChangedFragments;
-        internal static TimelineNodeDescription structureInvertedDesc => TimelineStartup.structureInvertedDesc;
-        internal static Da.Shared.TextFragment[] structureInvertedFragments => TimelineStartup.structureInvertedFragments;
-        internal static TimelineNodeDescription structuresInvertedDesc => TimelineStartup.structuresInvertedDesc;
-        internal static Da.Shared.TextFragment[] structuresInvertedFragments => TimelineStartup.structuresInvertedFragments;
-        internal static TimelineNodeDescription calendarEditedDesc => TimelineStartup.calendarEditedDesc;
-        internal static Da.Shared.TextFragment[] calendarEditedFragments => TimelineStartup.calendarEditedFragments;
-        internal static TimelineNodeDescription calendarsEditedDesc => TimelineStartup.calendarsEditedDesc;
-        internal static Da.Shared.TextFragment[] calendarsEditedFragments => TimelineStartup.calendarsEditedFragments;
-        internal static TimelineNodeDescription calendarReassignedDesc => TimelineStartup.calendarReassignedDesc;
-        internal static Da.Shared.TextFragment[] calendarReassignedFragments => TimelineStartup.calendarReassignedFragments;
-        internal static TimelineNodeDescription calendarsReassignedDesc => TimelineStartup.calendarsReassignedDesc;
-        internal static Da.Shared.TextFragment[] calendarsReassignedFragments => TimelineStartup.calendarsReassignedFragments;
-        internal static TimelineNodeDescription activityTypeChangedDesc => TimelineStartup.activityTypeChangedDesc;
-        internal static Da.Shared.TextFragment[] activityTypeChangedFragments => TimelineStartup.activityTypeChangedFragments;
-        internal static TimelineNodeDescription activityTypesChangedDesc => TimelineStartup.activityTypesChangedDesc;
-        internal static Da.Shared.TextFragment[] activityTypesChangedFragments => TimelineStartup.activityTypesChangedFragments;
-        internal static TimelineNodeDescription constraintChangedDesc => TimelineStartup.constraintChangedDesc;
-        internal static Da.Shared.TextFragment[] constraintChangedFragments => TimelineStartup.constraintChangedFragments;
-        internal static TimelineNodeDescription constraintsChangedDesc => TimelineStartup.constraintsChangedDesc;
-        internal static Da.Shared.TextFragment[] constraintsChangedFragments => TimelineStartup.constraintsChangedFragments;
-        internal static TimelineNodeDescription actualStartImproperlyChangedDesc => TimelineStartup.actualStartImproperlyChangedDesc;
+        internal static TimelineNodeDescription structureChangedDesc => TimelineEntries.StructureEdited;
+        internal static Da.Shared.TextFragment[] structureChangedFragments => TimelineEntries.StructureEditedText;
+        internal static TimelineNodeDescription structuresChangedDesc => TimelineEntries.StructuresEdited;
+        internal static Da.Shared.TextFragment[] structuresChangedFragments => TimelineEntries.StructuresEditedText;
+        internal static TimelineNodeDescription structureInvertedDesc => TimelineEntries.StructureInverted;
+        internal static Da.Shared.TextFragment[] structureInvertedFragments => TimelineEntries.StructureInvertedText;
+        internal static TimelineNodeDescription structuresInvertedDesc => TimelineEntries.StructuresInverted;
+        internal static Da.Shared.TextFragment[] structuresInvertedFragments => TimelineEntries.StructuresInvertedText;
+        internal static TimelineNodeDescription calendarEditedDesc => TimelineEntries.CalendarEdited;
+        internal static Da.Shared.TextFragment[] calendarEditedFragments => TimelineEntries.CalendarEditedText;
+        internal static TimelineNodeDescription calendarsEditedDesc => TimelineEntries.CalendarsEdited;
+        internal static Da.Shared.TextFragment[] calendarsEditedFragments => TimelineEntries.CalendarsEditedText;
+        internal static TimelineNodeDescription calendarReassignedDesc => TimelineEntries.CalendarReassigned;
+        internal static Da.Shared.TextFragment[] calendarReassignedFragments => TimelineEntries.CalendarReassignedText;
+        internal static TimelineNodeDescription calendarsReassignedDesc => TimelineEntries.CalendarsReassigned;
+        internal static Da.Shared.TextFragment[] calendarsReassignedFragments => TimelineEntries.CalendarsReassignedText;
+        internal static TimelineNodeDescription activityTypeChangedDesc => TimelineEntries.ActivityTypeEdited;
+        internal static Da.Shared.TextFragment[] activityTypeChangedFragments => TimelineEntries.ActivityTypeEditedText;
+        internal static TimelineNodeDescription activityTypesChangedDesc => TimelineEntries.ActivityTypesEdited;
+        internal static Da.Shared.TextFragment[] activityTypesChangedFragments => TimelineEntries.ActivityTypesEditedText;
+        internal static TimelineNodeDescription constraintChangedDesc => TimelineEntries.ConstraintEdited;
+        internal static Da.Shared.TextFragment[] constraintChangedFragments => TimelineEntries.ConstraintEditedText;
+        internal static TimelineNodeDescription constraintsChangedDesc => TimelineEntries.ConstraintsEdited;
+        internal static Da.Shared.TextFragment[] constraintsChangedFragments => TimelineEntries.ConstraintsEditedText;
+        internal static TimelineNodeDescription actualStartImproperlyChangedDesc => TimelineEntries.ActualStartCorrupted;
     }
 
 }

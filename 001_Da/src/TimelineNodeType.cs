@@ -37,15 +37,25 @@ namespace Da
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public bool IsTimelineEvent => this is TimelineNodeType.TimelineEvent;
 
+        /// <summary>
+        /// The case tags as constants, for switches on Tag.
+        /// </summary>
+        public static class Tags
+        {
+            public const int TimelinePeriod = 0;
+            public const int NodeGroup = 1;
+            public const int TimelineEvent = 2;
+        }
+
         [DebuggerNonUserCode]
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public int Tag => this is TimelineNodeType.TimelineEvent ? 2 : this is TimelineNodeType.NodeGroup ? 1 : 0;
 
         [SpecialName]
         [DebuggerNonUserCode]
-        internal object __DebugDisplay() => PrintfModule.PrintFormatToString(new PrintfFormat<FSharpFunc<TimelineNodeType, string>, Unit, string, string>("%+0.8A")).Invoke(this);
+        internal object __DebugDisplay() => ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<TimelineNodeType, string>, Unit, string, string>("%+0.8A")).Invoke(this);
 
-        public override string ToString() => PrintfModule.PrintFormatToString(new PrintfFormat<FSharpFunc<TimelineNodeType, string>, Unit, string, string>("%+A")).Invoke(this);
+        public override string ToString() => ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<TimelineNodeType, string>, Unit, string, string>("%+A")).Invoke(this);
 
         public int CompareTo(TimelineNodeType obj)
         {

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
+using Da.Shared;
 
 namespace Da
 {
@@ -220,41 +221,41 @@ namespace Da
     SimulationEventPartition _event) {
       Simulation.SimulationEventDetail evt = sim.blm.rawArrayUnsafe[_event.age].blh;
 
-      // Tag 4 events are described by bgs from the event detail alone; all others by bgt, which
-      // also uses the scheme and the partition.
+      // Tag 4 events are described by describeScheduleEdit from the event detail alone; all others
+      // by describePartition, which also uses the scheme and the partition.
       return evt.Tag == 4
-        ? bgs(unifiedSchedule, evt, null)
-        : bgt(unifiedSchedule, scheme, _event, null);
+        ? describeScheduleEdit(unifiedSchedule, evt, null)
+        : describePartition(unifiedSchedule, scheme, _event, null);
     }
 
     internal static TimelineNodeDescription getGroupNodeDescription(int numTimelineEvents, FSharpValueOption<AnnotatedSyntheticEvent> representativeSyntheticEvent) {
       static (TimelineNodeDescription desc, TimelineNodeDescription fullDesc) extract(AnnotatedSyntheticEvent e) {
         switch (e) {
-          case AnnotatedSyntheticEvent.StructuresChanged _:
+          case AnnotatedSyntheticEvent.AnnotatedStructureChanged _:
             return (desc:structuresChangedDesc, fullDesc:structuresChangedDesc);
-          case AnnotatedSyntheticEvent.StructuresInverted _:
+          case AnnotatedSyntheticEvent.AnnotatedStructureInverted _:
             return (desc:structuresInvertedDesc, fullDesc:structuresInvertedDesc);
-          case AnnotatedSyntheticEvent.CalendarsEdited _:
+          case AnnotatedSyntheticEvent.AnnotatedCalendarEdited _:
             return (desc:calendarsEditedDesc, fullDesc:calendarsEditedDesc);
-          case AnnotatedSyntheticEvent.CalendarsReassigned _:
+          case AnnotatedSyntheticEvent.AnnotatedCalendarReassigned _:
             return (desc:calendarsReassignedDesc, fullDesc:calendarsReassignedDesc);
-          case AnnotatedSyntheticEvent.ActivityTypesChanged _:
+          case AnnotatedSyntheticEvent.AnnotatedActivityTypeChanged _:
             return (desc:activityTypesChangedDesc, fullDesc:activityTypesChangedDesc);
-          case AnnotatedSyntheticEvent.ConstraintsChanged _:
+          case AnnotatedSyntheticEvent.AnnotatedConstraintChanged _:
             return (desc:constraintsChangedDesc, fullDesc:constraintsChangedDesc);
-          case AnnotatedSyntheticEvent.ActualStartsImproperlyChanged _:
+          case AnnotatedSyntheticEvent.AnnotatedActualStartImproperlyChanged _:
             return (desc:actualStartsImproperlyChangedDesc, fullDesc:actualStartsImproperlyChangedDesc);
-          case AnnotatedSyntheticEvent.ActualFinishesImproperlyChanged _:
+          case AnnotatedSyntheticEvent.AnnotatedActualFinishImproperlyChanged _:
             return (desc:actualFinishesImproperlyChangedDesc, fullDesc:actualFinishesImproperlyChangedDesc);
-          case AnnotatedSyntheticEvent.ForecastDurationsChanged _:
+          case AnnotatedSyntheticEvent.AnnotatedForecastDurationChanged _:
             return (desc:forecastDurationsChangedDesc, fullDesc:forecastDurationsChangedDesc);
-          case AnnotatedSyntheticEvent.ActivityWbsNodesChanged _:
+          case AnnotatedSyntheticEvent.AnnotatedActivityWbsNodeChanged _:
             return (desc:activityWbsNodesChangedDesc, fullDesc:activityWbsNodesChangedDesc);
-          case AnnotatedSyntheticEvent.ActivityNamesChanged _:
+          case AnnotatedSyntheticEvent.AnnotatedActivityNameChanged _:
             return (desc:activityNamesChangedDesc, fullDesc:activityNamesChangedDesc);
-          case AnnotatedSyntheticEvent.LagsChanged _:
+          case AnnotatedSyntheticEvent.AnnotatedLagChanged _:
             return (desc:lagsChangedDesc, fullDesc:lagsChangedDesc);
-          case AnnotatedSyntheticEvent.WbsNodeNamesChanged _:
+          case AnnotatedSyntheticEvent.AnnotatedWbsNodeNameChanged _:
             return (desc:wbsNodeNamesChangedDesc, fullDesc:wbsNodeNamesChangedDesc);
           // Unlisted kinds fall back to the structures-changed label.
           default:
@@ -337,7 +338,7 @@ namespace Da
       return findEventNodeContainingSimEvent(simEventIdx, timeline.timelineEventNodesByPeriod.rawArrayUnsafe[period].ahb, 0, (timeline.timelineEventNodesByPeriod.rawArrayUnsafe[period].ahb.rawArrayUnsafe.Length - 1) * 1);
     }
 
-    internal static List<TimelineNode> progressEventNodesBuf => h.zm.bkc;
+    internal static List<TimelineNode> progressEventNodesBuf => TimelineEntries.TimelineNodes;
 
     internal static TimelineNode[] collectProgressEventNodes(int instant, Timeline timeline, FSharpOption<int> firstIntersectingPeriodIdx, object _unitVar) {
       // The caller passes Some only; Value throws on None.

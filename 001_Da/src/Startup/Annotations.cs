@@ -32,7 +32,7 @@ namespace Da.Startup
 
         internal static readonly Da.Annotations.TimelineNodeDetails emptyTimelineNodeDetails = new Da.Annotations.TimelineNodeDetails(
             new TextFragment[0],
-            TimelineNodeType.Activity,
+            Da.Shared.TimelineNodeType.Activity,
             new Da.Annotations.TimelineNodeDetailsModule.sp(),
             new Da.Annotations.TimelineNodeDetailsModule.sq(),
             GeometryCalloutDataModule.empty,

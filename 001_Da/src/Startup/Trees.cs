@@ -4,8 +4,6 @@ using Microsoft.FSharp.Reflection;
 using System.Diagnostics;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using System.Windows.Documents;
-using Newtonsoft.Json;
 using Da.Shared;
 
 namespace Da.Startup
@@ -14,7 +12,7 @@ namespace Da.Startup
     {
         /// <summary>
         /// Placeholder node with number -9999, no data, empty edge lists and no father. All of its
-        /// layout values are zero, and its layout father is the shared Da.Trees.emptyNode rather
+        /// layout values are zero, and its layout father is the shared Da.Trees.TreeNode.emptyNode rather
         /// than this node.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -26,7 +24,7 @@ namespace Da.Startup
               father: new Microsoft.FSharp.Core.FSharpValueOption<Da.Trees.TreeEdge>(),
               commentIds: new List<Da.Trees.TreeEdge>(),
               fatherNData: new Da.Trees.ReingoldTilfordValues(
-                    father: Da.Trees.emptyNode,
+                    father: Da.Trees.TreeNode.emptyNode,
                     mod: 0.0,
                     preliminary: 0.0,
                     shift: 0.0,
@@ -44,7 +42,7 @@ namespace Da.Startup
         {
             // Sets the thread to the empty node itself, so following the thread from the
             // placeholder always returns to the placeholder.
-            Da.Trees.emptyNode.fatherNData.thread = Da.Trees.emptyNode;
+            Da.Trees.TreeNode.emptyNode.fatherNData.thread = Da.Trees.TreeNode.emptyNode;
         }
     }
 }

@@ -1,10 +1,11 @@
 using System;
 using System.Collections;
 using Microsoft.FSharp.Core;
+using Da.Shared;
 using UtilFs;
 using UtilFs.Collections;
 
-namespace Zenbera {
+namespace Da {
 
     /// <summary>
     /// Immutable node: the constructor sets every field and the public side is read-only. Equality
@@ -107,6 +108,29 @@ namespace Zenbera {
             _siblingIndex = siblingIndex;
             _childNodes = childNodes;
         }
+
+        // Other names the callers read the same fields under.
+        /// <summary>The node id; the list box knows each row by it.</summary>
+        public int ago => _id;
+        public int idx => _id;
+        public int nodeId => _id;
+        public int listIndex => _id;
+        /// <summary>The data period, an index into the per-period simulations.</summary>
+        public int agp => _period;
+        public int periodIdx => _period;
+        public int ident => _period;
+        public TimelineNodeType agq => _nodeType;
+        public TimelineNodeType type => _nodeType;
+        public SimulationEventPartition agr => _simulationPartition;
+        public SimulationEventPartition partition => _simulationPartition;
+        public SimulationEventPartition endOffsetMinutes => _simulationPartition;
+        public TargetFinishStats pushPull => _targetFinishStats;
+        public TimelineNodeDescription title => _description;
+        public Shared.PushPullSummary summary => _pushPullSummary;
+        public FSharpValueOption<TimelineNode> agy => _parentNode;
+        public FSharpValueOption<TimelineNode> parentIdx => _parentNode;
+        public System.Collections.Generic.IReadOnlyList<TimelineNode> aha => _childNodes;
+        public System.Collections.Generic.IReadOnlyList<TimelineNode> children => _childNodes;
 
         /// <summary>
         /// "%+A" prints the F# structured layout of every field, so the output includes the parent
@@ -248,6 +272,16 @@ namespace Zenbera {
             _progress = progress;
             _synthetic = synthetic;
         }
+
+        // Other names the callers read the same fields under.
+        /// <summary>Every event node of the period, in event order.</summary>
+        public TypedIndexArray<TimelineNode> ahb => _all;
+        public TypedIndexArray<TimelineNode> nodes => _all;
+        public TypedIndexArray<TimelineNode> nodesInCurrentIteration => _all;
+        /// <summary>The progress event nodes, ordered by start.</summary>
+        public TimelineNode[] ahc => _progress;
+        /// <summary>The synthetic (schedule edit) event nodes, ordered by start.</summary>
+        public TimelineNode[] ahd => _synthetic;
 
         public override string ToString() {
             return ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<PeriodTimelineEventNodes,string>>(new PrintfFormat<FSharpFunc<PeriodTimelineEventNodes,string>,Unit,string,string,PeriodTimelineEventNodes>("%+A")).Invoke(this);

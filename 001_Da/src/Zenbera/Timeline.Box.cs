@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using Microsoft.FSharp.Core;
 
-namespace Zenbera {
+namespace Da {
 
     /// <summary>
     /// Value-type pointer to a spot on a timeline, made of a period, an optional event index and a
@@ -26,6 +26,16 @@ namespace Zenbera {
         public int period { get => _period; }
         public FSharpValueOption<int> eventIdx { get => _eventIdx; }
         public int dataDate { get => _dataDate; }
+
+        // Other names the callers read the same fields under.
+        /// <summary>The data period, an index into the per-period diffs and simulations.</summary>
+        public int ahi => _period;
+        public int periodIdx => _period;
+        public int diffId => _period;
+        public int diffIdx => _period;
+        public FSharpValueOption<int> evtIdx => _eventIdx;
+        /// <summary>The instant (minutes from the planned start) the pointer stands at.</summary>
+        public int ptrIdx => _dataDate;
 
         public TimelineEventPtr(Timeline timeline,int period,FSharpValueOption<int> eventIdx,int dataDate) {
             _timeline = timeline;

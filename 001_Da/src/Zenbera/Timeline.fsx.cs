@@ -5,19 +5,11 @@ using System.Numerics;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
-using FSharp.Control.TaskBuilder;
 using UtilFs;
 using UtilFs.Collections;
-using Controls;
-using Tut;
-using T = Zenbera.Two;
-using Window = Framework.Window;
-using Row = Framework.Row;
-using ValuesNone = Primavera.Lib.Collections.Field.ValuesNone;
-using static Zenbera.Util;
-using static Zenbera.Globals;
+using Da.Controls;
 
-namespace Zenbera
+namespace Da
 {
   public static partial class TimelineModule
   {
@@ -127,7 +119,7 @@ namespace Zenbera
         else if (currentIsTimelineEvent || listBox.GetIsCollapsed(current.idx)) {
           yield return current;
         }
-        foreach (var n in expandSiblingsOfAncestorsToBottom(timeline, listBox, current))
+        foreach (var n in expandSiblingsOfNodesWithCollapsedAncestorsToBottom(timeline, listBox, false, current))
           yield return n;
     }
 

@@ -10,7 +10,7 @@ using Microsoft.FSharp.Reflection;
 using UtilFs;
 using UtilFs.Collections;
 
-namespace Zenbera {
+namespace Da {
     public static partial class Simulation {
         /// <summary>
         /// Runs the simulation loop from intervalStart until periodFinish is reached. Each pass
@@ -43,7 +43,7 @@ namespace Zenbera {
                 // Take a snapshot of the remaining starts before the impulse schedule overwrites
                 // forwardPassOutput. The finish-jump scan below must test which activities sat at
                 // intervalStart before the impulse, not after it.
-                Array.Copy(forwardPassOutput.bvi.rawArrayUnsafe, actRemStartsCopy, actRemStartsCopy.Length);
+                System.Array.Copy(forwardPassOutput.bvi.rawArrayUnsafe, actRemStartsCopy, actRemStartsCopy.Length);
 
                 // The backward results of this call land in backwardPassOutputB.
                 // backwardPassOutputA still holds the previous pass, so the two can be compared
