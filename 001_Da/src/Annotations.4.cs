@@ -322,13 +322,13 @@ namespace Da
 
             internal static GeometryAnnotation[] createCalendarReassignedAnnotations(Types.GlobalActivityView globalActivityView, Point position, string label, TargetFinishStats stats)
             {
-                // Pulls, pushes and delta keep their sign. The duration text is built from the
+                // Pushes, pulls and delta keep their sign. The duration text is built from the
                 // absolute delta, so it reads the same for a net push or a net pull.
                 var item = new GeometrySubannotationItem(
                     label,
                     new PushPullSummary(
-                        (double)stats.pulls,
                         (double)stats.pushes,
+                        (double)stats.pulls,
                         (double)stats.totalDelta,
                         Helpers.getDurationString(FSharpValueOption<double>.ValueNone, Math.Abs(stats.totalDelta))));
 

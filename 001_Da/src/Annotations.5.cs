@@ -767,7 +767,7 @@ namespace Da
                                 var stepPeriod = partitioned.customized.diffs.rawArrayUnsafe[eventIdx];
                                 return new TimelineNodeDetails(node.title.fragments, Da.Shared.TimelineNodeType.Group,
                                                                new Da.Shared.ActualDateImproperlyChangedDescription(
-                                                                   true, ValueOption.ToNullable(fromFinish), ValueOption.ToNullable(toFinish),
+                                                                   false, ValueOption.ToNullable(fromFinish), ValueOption.ToNullable(toFinish),
                                                                    plannedStartTimeWallClock.AddMinutes(stepPeriod.periodStart.minutes),
                                                                    actFinishImprChangedP.alsoAdjustedStart, UtilFs.ValueOption.getOrElse(
                                                                     "",

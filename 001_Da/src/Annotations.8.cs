@@ -188,7 +188,7 @@ namespace Da
 
                     act = activities.rawArrayUnsafe[actId];
                 }
-                (System.DateTime es, bool esIsDefined, System.DateTime ef, bool efIsDefined, int crtlFloat, int totFloat) = (((act.buo & 7) == 2) ? System.DateTime.MaxValue : ((act.bus < int.MaxValue) ? baseDate.AddMinutes(act.bus) : baseDate.AddMinutes(actRemStarts.rawArrayUnsafe[actId])), act.bus < int.MaxValue, ((act.buo & 7) == 1) ? System.DateTime.MaxValue : ((act.but < int.MaxValue) ? baseDate.AddMinutes(act.but) : baseDate.AddMinutes(actRemFinishes.rawArrayUnsafe[actId])), act.but < int.MaxValue, (startFloats.rawArrayUnsafe[actId] < finishFloats.rawArrayUnsafe[actId]) ? startFloats.rawArrayUnsafe[actId] : finishFloats.rawArrayUnsafe[actId], act.bur);
+                (System.DateTime es, bool esIsDefined, System.DateTime ef, bool efIsDefined, int crtlFloat, int totFloat) = (((act.buo & 7) == 2) ? System.DateTime.MaxValue : ((act.bus < int.MaxValue) ? baseDate.AddMinutes(act.bus) : baseDate.AddMinutes(actRemStarts.rawArrayUnsafe[actId])), act.bus < int.MaxValue, ((act.buo & 7) == 1) ? System.DateTime.MaxValue : ((act.but < int.MaxValue) ? baseDate.AddMinutes(act.but) : baseDate.AddMinutes(actRemFinishes.rawArrayUnsafe[actId])), act.but < int.MaxValue, (startFloats.rawArrayUnsafe[actId] < finishFloats.rawArrayUnsafe[actId]) ? startFloats.rawArrayUnsafe[actId] : finishFloats.rawArrayUnsafe[actId], finishFloats.rawArrayUnsafe[actId]);
 
                 System.ValueTuple<Da.Shared.Color, string, string, string, string, string> label;
 
@@ -255,7 +255,9 @@ namespace Da
                 string labelCode = labelParts.Item2;
                 Da.Shared.Color labelColor = labelParts.Item1;
                 string calendarName = labelParts.Item4;
-                string customText = labelParts.Item6;
+                // The date band (Item5, colour modes 4 and 5) and the constraint text (Item6) are
+                // never both set, so the one that is set is the custom text.
+                string customText = labelParts.Item5 + labelParts.Item6;
 
                 bool isSelected;
 

@@ -204,7 +204,7 @@ namespace Da
         }
 
         [System.Serializable]
-        public class GlobalActivityViews : ISearchableListSource
+        public partial class GlobalActivityViews : ISearchableListSource
         {
             internal Types.GlobalActivityView[] views;
             internal IReadOnlyList<IListSection> sourceSections;
@@ -445,7 +445,7 @@ namespace Da
         }
 
         [System.Serializable]
-        public class TimeColorer
+        public partial class TimeColorer
         {
             internal int startYear;
             internal Color[] monthColors;

@@ -83,6 +83,7 @@ namespace Da {
             if (!lastTarget.Equals(backwardPassTarget) || !lastSimulation.Equals(FSharpValueOption<Simulation.SimulationPtr>.NewValueSome(simulation))) {
                 SchedulingEngine.schedule(SchedulingEngine.ForwardPassMode.SDA, backwardPassTarget, inputs, outputs.earlyStartSchedule, outputs.earlyFinishSchedule, outputs.backwardPassSchedule);
                 SchedulingEngine.computeCriticalSet(SchedulingEngine.CriticalSetCalculationMode.Normal, inputs, outputs.earlyStartSchedule, outputs.earlyFinishSchedule, outputs.backwardPassSchedule, outputs.criticalSet);
+                cache.outputsCache[ptr.diffId] = (outputs, backwardPassTarget, FSharpValueOption<Simulation.SimulationPtr>.NewValueSome(simulation));
             }
 
             return new CachedScheduleInputsAndOutputs(inputs, outputs, () => cache.checkInInputs(ptr.diffId));

@@ -101,14 +101,14 @@ namespace Da
         int eventIndex = ptr.ahi;
         Customization.CustomizedDiff currentDiff = diffSimulations.rawArrayUnsafe[eventIndex].bll;
         Simulation.SimulationPtr newSimulationPtr = TimelineModule.convertToSimPtr(dataset.bdj.bdi, ptr);
+        // Copied from the inputs after the forward pass and before playback, as in the rebuild
+        // branch.
+        initialRemLagsCache.Add(rawIndex, new ValueTuple<UtilFs.Collections.TypedIndexArray<int>, Customization.CustomizedDiff>(new UtilFs.Collections.TypedIndexArray<int>(ArrayModule.Copy(scheduleInputs.bzf.rawArrayUnsafe)), currentDiff));
         Simulation.playBackSimulation(unifiedSchedule, customizedItems, structureItems, newSimulationPtr, scheduleInputs);
         // Add rather than the indexer: all three caches gain the key together here, and Add throws
         // if any already holds it, which flags the caches falling out of step.
         inputsCache.Add(rawIndex, new ValueTuple<Types.ScheduleInputs<Calendars.ProcessedCalendar>, bool, FSharpValueOption<Simulation.SimulationPtr>>(scheduleInputs, true, FSharpValueOption<Simulation.SimulationPtr>.NewValueSome(newSimulationPtr)));
         outputsCache.Add(rawIndex, new ValueTuple<Types.ScheduleCalculationOutputs, SchedulingEngine.BackwardPassTarget, FSharpValueOption<Simulation.SimulationPtr>>(scheduleCalculationOutputs, SchedulingEngine.BackwardPassTarget.ProjectFinish, FSharpValueOption<Simulation.SimulationPtr>.ValueNone));
-        // Copied from the inputs after the forward pass but before playback? No: this runs after
-        // playback at line 77, so the snapshot includes simulation effects.
-        initialRemLagsCache.Add(rawIndex, new ValueTuple<UtilFs.Collections.TypedIndexArray<int>, Customization.CustomizedDiff>(new UtilFs.Collections.TypedIndexArray<int>(ArrayModule.Copy(scheduleInputs.bzf.rawArrayUnsafe)), currentDiff));
         return scheduleInputs;
       }
     }

@@ -305,6 +305,335 @@ namespace Da
         }
 
         /// <summary>
+        /// Unifies the loaded snapshots into one network with one summary per snapshot. Every
+        /// activity (by code), relationship (by predecessor, successor and type), calendar (by id)
+        /// and WBS node (by its path of codes below the project node, which is the root) gets one
+        /// id for all the snapshots. Activities are numbered predecessors first, so their ids
+        /// follow a topological order of all the snapshots' relationships where these form no
+        /// loop; the relationships of one successor have consecutive ids.
+        /// </summary>
+        public static ut unifyDataset(LoadedDataset dataset)
+        {
+            DateTime baseDate = dataset.baseDate;
+            global::Primavera.Schedule[] schedules = dataset.schedules.rawArrayUnsafe;
+
+            // Every activity once, with every name and predecessor it has in any snapshot.
+            var unificationActs = new Dictionary<string, UnificationActivity>();
+            var actsInOrder = new List<UnificationActivity>();
+            var seenRels = new HashSet<(string, string, RelationshipType)>();
+            foreach (global::Primavera.Schedule schedule in schedules)
+            {
+                Dictionary<string, string> codeById = schedule.Activities.ToDictionary(act => act.Id, act => act.Code);
+                foreach (global::Primavera.Activity act in schedule.Activities)
+                {
+                    if (!unificationActs.TryGetValue(act.Code, out UnificationActivity unificationAct))
+                    {
+                        unificationAct = new UnificationActivity(act.Code, new HashSet<string>(), new List<(UnificationActivity, RelationshipType)>(), VisitState.NotVisited);
+                        unificationActs.Add(act.Code, unificationAct);
+                        actsInOrder.Add(unificationAct);
+                    }
+                    unificationAct.names.Add(act.Name);
+                }
+                foreach (global::Primavera.Relationship rel in schedule.Relationships)
+                {
+                    string predCode = codeById[rel.PredecessorId];
+                    string succCode = codeById[rel.SuccessorId];
+                    if (seenRels.Add((predCode, succCode, rel.Type)))
+                    {
+                        unificationActs[succCode].predecessors.Add((unificationActs[predCode], rel.Type));
+                    }
+                }
+            }
+
+            var activityNames = new AutoIncrementDictionary<ValueTuple<int, string>>();
+            var globalActIdByActCode = new Dictionary<string, int>();
+            var globalRelIdByGlobalActIds = new Dictionary<ValueTuple<int, int, RelationshipType>, int>();
+            var globalPredRels = new UnifiedRel[seenRels.Count];
+            var globalPredHandles = new RelsHandle[actsInOrder.Count];
+            var deferredPredRels = new List<ValueTuple<int, string, int, RelationshipType>>();
+            var actCodes = new string[actsInOrder.Count];
+            var nextGlobalActId = new FSharpRef<int>(0);
+            var nextGlobalRelId = new FSharpRef<int>(0);
+            // Depth first, each activity after its predecessors. A predecessor met while it is
+            // still Visiting closes a loop: its relationship waits in deferredPredRels.
+            var stack = new Stack<(UnificationActivity act, int nextPred)>();
+            foreach (UnificationActivity first in actsInOrder)
+            {
+                if (!first.visitState.IsNotVisited)
+                {
+                    continue;
+                }
+                first.visitState = VisitState.Visiting;
+                stack.Push((first, 0));
+                while (stack.Count > 0)
+                {
+                    var (act, nextPred) = stack.Pop();
+                    if (nextPred < act.predecessors.Count)
+                    {
+                        stack.Push((act, nextPred + 1));
+                        UnificationActivity pred = act.predecessors[nextPred].Item1;
+                        if (pred.visitState.IsNotVisited)
+                        {
+                            pred.visitState = VisitState.Visiting;
+                            stack.Push((pred, 0));
+                        }
+                    }
+                    else
+                    {
+                        registerActivity(activityNames, globalActIdByActCode, globalRelIdByGlobalActIds, globalPredRels, globalPredHandles, deferredPredRels, actCodes, nextGlobalActId, nextGlobalRelId, act);
+                        act.visitState = VisitState.Visited;
+                    }
+                }
+            }
+            foreach (var (relId, predCode, succId, relType) in deferredPredRels)
+            {
+                int predId = globalActIdByActCode[predCode];
+                globalRelIdByGlobalActIds.Add((predId, succId, relType), relId);
+                globalPredRels[relId] = new UnifiedRel(relId, predId, succId, relType);
+            }
+
+            // WBS nodes by path; node 0 is the root, the project node of every snapshot.
+            var wbsIdByPath = new Dictionary<string, int> { { "", 0 } };
+            var wbsPaths = new List<string> { "" };
+            var wbsParents = new List<int> { -1 };
+            var wbsCodes = new List<string> { "" };
+            var wbsLatestNames = new List<string> { "" };
+            var wbsIdsBySnapshot = new Dictionary<string, int>[schedules.Length];
+            // Calendars by id, and their versions: a calendar whose data changes gets a new version.
+            var calendarIdxById = new Dictionary<string, int>();
+            var calendars = new List<UnifiedCalendar>();
+            var versionIdxByContent = new Dictionary<(int, string), int>();
+            var calendarVersions = new List<UnifiedCalendarVersion>();
+            var processedCalendars = new List<Calendars.ProcessedCalendar>();
+            var versionIdxsBySnapshot = new Dictionary<int, int>[schedules.Length];
+            for (int s = 0; s < schedules.Length; s++)
+            {
+                Dictionary<string, global::Primavera.WbsNode> nodesById = schedules[s].WbsNodes.ToDictionary(node => node.Id);
+                var wbsIds = new Dictionary<string, int>();
+                int unifiedWbsId(global::Primavera.WbsNode node)
+                {
+                    if (wbsIds.TryGetValue(node.Id, out int id))
+                    {
+                        return id;
+                    }
+                    int parentId = node.ParentId.IsNone ? -1 : unifiedWbsId(nodesById[node.ParentId.Value]);
+                    string path = parentId < 0 ? "" : wbsPaths[parentId] + "/" + node.Code;
+                    if (!wbsIdByPath.TryGetValue(path, out id))
+                    {
+                        id = wbsPaths.Count;
+                        wbsIdByPath.Add(path, id);
+                        wbsPaths.Add(path);
+                        wbsParents.Add(parentId);
+                        wbsCodes.Add(node.Code);
+                        wbsLatestNames.Add(node.Name);
+                    }
+                    wbsCodes[id] = node.Code;
+                    wbsLatestNames[id] = node.Name;
+                    wbsIds.Add(node.Id, id);
+                    return id;
+                }
+                foreach (global::Primavera.WbsNode node in schedules[s].WbsNodes)
+                {
+                    unifiedWbsId(node);
+                }
+                wbsIdsBySnapshot[s] = wbsIds;
+
+                versionIdxsBySnapshot[s] = new Dictionary<int, int>();
+                foreach (global::Primavera.Calendar calendar in schedules[s].Calendars)
+                {
+                    if (!calendarIdxById.TryGetValue(calendar.Id, out int calendarIdx))
+                    {
+                        calendarIdx = calendars.Count;
+                        calendarIdxById.Add(calendar.Id, calendarIdx);
+                        calendars.Add(new UnifiedCalendar(calendar.Name));
+                    }
+                    string content = calendarContent(calendar);
+                    if (!versionIdxByContent.TryGetValue((calendarIdx, content), out int versionIdx))
+                    {
+                        versionIdx = calendarVersions.Count;
+                        versionIdxByContent.Add((calendarIdx, content), versionIdx);
+                        calendarVersions.Add(new UnifiedCalendarVersion(versionIdx, processedCalendars.Count, calendar.Name, new Calendars.ConversionFactors(calendar.HoursPerDay)));
+                        processedCalendars.Add(Calendars.ProcessedCalendar.create(calendar, baseDate, calendarHorizon(schedules, calendar)));
+                    }
+                    versionIdxsBySnapshot[s].Add(calendarIdx, versionIdx);
+                }
+            }
+            var wbsNodes = new UnifiedWbsNode[wbsPaths.Count];
+            for (int id = 0; id < wbsNodes.Length; id++)
+            {
+                wbsNodes[id] = new UnifiedWbsNode(id, wbsCodes[id], wbsLatestNames[id], wbsParents[id] < 0 ? null : wbsNodes[wbsParents[id]]);
+            }
+
+            var wbsNames = new AutoIncrementDictionary<string>();
+            var snapshots = new adb[schedules.Length];
+            // A snapshot without a calendar keeps the version the previous snapshot had (the first
+            // version before the calendar appears), so its absence raises no edit.
+            var currentVersions = Enumerable.Range(0, calendars.Count)
+                .Select(calendarIdx => calendarVersions[versionIdxsBySnapshot.First(versions => versions.ContainsKey(calendarIdx))[calendarIdx]])
+                .ToArray();
+            for (int s = 0; s < schedules.Length; s++)
+            {
+                global::Primavera.Schedule schedule = schedules[s];
+                var wbsNodeExists = new bool[wbsNodes.Length];
+                var wbsNodeNames = new int[wbsNodes.Length];
+                foreach (global::Primavera.WbsNode node in schedule.WbsNodes)
+                {
+                    int id = wbsIdsBySnapshot[s][node.Id];
+                    wbsNodeExists[id] = true;
+                    wbsNodeNames[id] = wbsNames.GetOrIncrement(node.Name);
+                }
+                foreach (KeyValuePair<int, int> version in versionIdxsBySnapshot[s])
+                {
+                    currentVersions[version.Key] = calendarVersions[version.Value];
+                }
+
+                int numActs = actCodes.Length;
+                var activityExists = new bool[numActs];
+                var activityCalendars = new int[numActs];
+                var activityTypes = new ActivityType[numActs];
+                var activityConstraints = Enumerable.Repeat(ActivityConstraint.AsSoonAsPossible, numActs).ToArray();
+                var remainingDurs = new int[numActs];
+                var actualStarts = Enumerable.Repeat(int.MaxValue, numActs).ToArray();
+                var actualFinishes = Enumerable.Repeat(int.MaxValue, numActs).ToArray();
+                var activityWbsNodes = new int[numActs];
+                var activityNameIds = new int[numActs];
+                var actIdById = new Dictionary<string, int>();
+                foreach (global::Primavera.Activity act in schedule.Activities)
+                {
+                    int id = globalActIdByActCode[act.Code];
+                    actIdById.Add(act.Id, id);
+                    activityExists[id] = true;
+                    activityCalendars[id] = calendarIdxById[act.CalendarId];
+                    activityTypes[id] = act.Type;
+                    activityConstraints[id] = act.Constraint;
+                    remainingDurs[id] = act.RemainingDuration;
+                    (actualStarts[id], actualFinishes[id]) = bbi(baseDate, act);
+                    activityWbsNodes[id] = wbsIdsBySnapshot[s].TryGetValue(act.WbsId, out int wbsId) ? wbsId : 0;
+                    activityNameIds[id] = activityNames.GetOrIncrement((id, act.Name));
+                }
+                var relationshipExists = new bool[globalPredRels.Length];
+                var lags = new int[globalPredRels.Length];
+                foreach (global::Primavera.Relationship rel in schedule.Relationships)
+                {
+                    int id = globalRelIdByGlobalActIds[(actIdById[rel.PredecessorId], actIdById[rel.SuccessorId], rel.Type)];
+                    relationshipExists[id] = true;
+                    lags[id] = rel.Lag;
+                }
+
+                snapshots[s] = new adb(s, (int)(schedule.DataDate - baseDate).TotalMinutes,
+                    new TypedIndexArray<bool>(wbsNodeExists), new TypedIndexArray<int>(wbsNodeNames),
+                    new TypedIndexArray<UnifiedCalendarVersion>((UnifiedCalendarVersion[])currentVersions.Clone()),
+                    new TypedIndexArray<bool>(activityExists), new TypedIndexArray<int>(activityCalendars),
+                    new TypedIndexArray<ActivityType>(activityTypes), new TypedIndexArray<ActivityConstraint>(activityConstraints),
+                    new TypedIndexArray<int>(remainingDurs), new TypedIndexArray<int>((int[])remainingDurs.Clone()),
+                    new TypedIndexArray<int>(actualStarts), new TypedIndexArray<int>(actualFinishes),
+                    new TypedIndexArray<int>(activityWbsNodes), new TypedIndexArray<int>(activityNameIds),
+                    new TypedIndexArray<bool>(relationshipExists), new TypedIndexArray<int>(lags));
+            }
+
+            // The position of each relationship when they are listed by predecessor.
+            var predRelIdForRelId = new int[globalPredRels.Length];
+            int[] relIdsByPredecessor = globalPredRels.OrderBy(rel => rel.predecessor).ThenBy(rel => rel.id).Select(rel => rel.id).ToArray();
+            for (int position = 0; position < relIdsByPredecessor.Length; position++)
+            {
+                predRelIdForRelId[relIdsByPredecessor[position]] = position;
+            }
+
+            var network = new UnifiedNetwork(new TypedIndexArray<string>(actCodes),
+                new TypedIndexArray<string>(activityNames.Keys.Select(name => name.Item2).ToArray()),
+                new TypedIndexArray<UnifiedRel>(globalPredRels));
+            var unifiedCalendars = new UnifiedCalendars<Calendars.ProcessedCalendar>(new TypedIndexArray<UnifiedCalendar>(calendars.ToArray()),
+                new TypedIndexArray<UnifiedCalendarVersion>(calendarVersions.ToArray()), new TypedIndexArray<Calendars.ProcessedCalendar>(processedCalendars.ToArray()));
+            var wbs = new UnifiedWbs(new TypedIndexArray<UnifiedWbsNode>(wbsNodes), new TypedIndexArray<string>(wbsNames.Keys.ToArray()), wbsNodes[0]);
+            var unified = new UnifiedSchedule<Calendars.ProcessedCalendar>(baseDate, network, unifiedCalendars, wbs, new UnifiedSourceData(new TypedIndexArray<int>(predRelIdForRelId)));
+            return new ut(unified, new TypedIndexArray<adb>(snapshots));
+        }
+
+        /// <summary>
+        /// How far a calendar is laid out: far enough for all the work of the largest snapshot
+        /// (remaining durations and lags) to be done one piece after another from the last data
+        /// date on the calendar's week, with a year to spare.
+        /// </summary>
+        private static DateTime calendarHorizon(global::Primavera.Schedule[] schedules, global::Primavera.Calendar calendar)
+        {
+            long totalWork = schedules.Max(schedule => schedule.Activities.Sum(act => (long)act.RemainingDuration) + schedule.Relationships.Sum(rel => (long)Math.Max(0, rel.Lag)));
+            double weekWork = calendar.Week.Sum(day => day.Sum(period => (period.Finish - period.Start).TotalMinutes));
+            return schedules.Max(schedule => schedule.DataDate).AddMinutes(totalWork * 10080.0 / Math.Max(1.0, weekWork)).AddDays(365);
+        }
+
+        /// <summary>
+        /// The data of a calendar as one text: equal texts mean an unchanged calendar.
+        /// </summary>
+        private static string calendarContent(global::Primavera.Calendar calendar)
+        {
+            string periods(global::Primavera.WorkPeriod[] day) => string.Join(",", day.Select(period => $"{period.Start}-{period.Finish}"));
+            return string.Join(";", calendar.Name, calendar.HoursPerDay,
+                string.Join("|", calendar.Week.Select(periods)),
+                string.Join("|", calendar.Exceptions.OrderBy(exception => exception.Key).Select(exception => $"{exception.Key:yyyy-MM-dd}:{periods(exception.Value)}")));
+        }
+
+        /// <summary>
+        /// Diffs each pair of consecutive snapshots: diff i goes from snapshot i to snapshot i + 1.
+        /// </summary>
+        public static uu diffDataset(ut dataset)
+        {
+            adb[] snapshots = dataset.bcq.rawArrayUnsafe;
+            aj[] diffs = new aj[Math.Max(0, snapshots.Length - 1)];
+            for (int i = 0; i < diffs.Length; i++)
+            {
+                diffs[i] = diffSnapshots(dataset, i, snapshots[i], snapshots[i + 1]);
+            }
+            return new uu(dataset, new TypedIndexArray<aj>(diffs));
+        }
+
+        /// <summary>
+        /// Analyses the structures of the snapshots (see ScheduleStructure.analyzeStructures).
+        /// </summary>
+        public static StructureAnalyzedDataset analyzeStructures(uu diffed)
+        {
+            var (structures, structuresByProject) = ScheduleStructure.analyzeStructures(diffed.bcr.bcp.bya, diffed.bcr.bcq.rawArrayUnsafe);
+            return new StructureAnalyzedDataset(diffed, diffed.bcr, structures, structuresByProject);
+        }
+
+        /// <summary>
+        /// Customises each update period: builds its synthetic event forest, whose nodes all
+        /// happen at the period's start (the data date of the snapshot before), and its customised
+        /// diff with the slots of the forest in traversal order. A period whose two snapshots have
+        /// different structures switches structure at once (one StructureInverted event for all
+        /// its structure changes); otherwise each batch is applied to the structure it starts
+        /// with. The snapshots are taken as loaded.
+        /// </summary>
+        public static CustomizedDataset customizeDataset(StructureAnalyzedDataset analyzed)
+        {
+            uu diffed = analyzed.bct;
+            ut unified = diffed.bcr;
+            TypedIndexArray<ScheduleStructure.abq> structuresByProject = analyzed.bcw;
+            aj[] diffs = diffed.bcs.rawArrayUnsafe;
+            var nextId = new FSharpRef<int>(0);
+            var forests = new SyntheticEventNode[diffs.Length][];
+            for (int i = 0; i < diffs.Length; i++)
+            {
+                aj diff = diffs[i];
+                bool switchesStructure = structuresByProject.rawArrayUnsafe[diff.afn.byd].boh != structuresByProject.rawArrayUnsafe[diff.afo.byd].boh;
+                FSharpValueOption<int> inversionSourceProject = switchesStructure ? FSharpValueOption<int>.NewValueSome(diff.afo.byd) : FSharpValueOption<int>.ValueNone;
+                forests[i] = SeqModule.ToArray(new DiffEventNodesSequence(analyzed, unified.bcp, nextId, diff, diff.afn.bye, inversionSourceProject, 0, null));
+            }
+            var syntheticEventForests = new TypedIndexArray<SyntheticEventNode[]>(forests);
+
+            var assignSlots = new DiffSlotsAssigner(analyzed, syntheticEventForests);
+            var customizedDiffs = new Customization.CustomizedDiff[diffs.Length];
+            for (int i = 0; i < diffs.Length; i++)
+            {
+                aj diff = diffs[i];
+                var actsWithImproperStarts = new HashSet<int>(diff.afw.Select(ActualStartEventKeySelector.Instance.Invoke));
+                customizedDiffs[i] = assignSlots.Invoke(new Customization.CustomizedDiff(diff.id, diff.afn, diff.afo, structuresByProject.rawArrayUnsafe[diff.afn.byd],
+                    diff.activitiesStarted, diff.activitiesFinished, null, null, actsWithImproperStarts));
+            }
+            return new CustomizedDataset(analyzed, diffed, unified, unified.bcq, structuresByProject, syntheticEventForests,
+                new TypedIndexArray<Customization.CustomizedDiff>(customizedDiffs));
+        }
+
+        /// <summary>
         /// Compares two snapshots slot by slot. All per-activity, per-WBS-node and per-relationship
         /// arrays of before and after must have the same length and share one global index space.
         /// Presence flags separate insertions and deletions from edits.
@@ -360,7 +689,7 @@ namespace Da
             }
 
             // bye from before is the threshold for genuine starts and finishes. byd from after is
-            // the instant stamped on type-change and improper-change events.
+            // the snapshot index stamped on type-change and improper-change events.
             int bye = before.bye;
             int byd = after.byd;
             for (int j = 0; j < rawArrayUnsafe.Length; j++)

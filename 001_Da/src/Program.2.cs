@@ -193,7 +193,11 @@ namespace Da
             }
             public override Tuple<Program.Model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>> Invoke(Annotations.sn dataset)
             {
-                throw new NotImplementedException("pending: The program: Model, Msg, update, bindings, DatasetManagement and the start");
+                Annotations.NetworkViewState view = dataset.azt;
+                // Only aya takes the new mode; the vertex labels are then set anew for it.
+                Annotations.sn updatedDataset = new Annotations.sn(dataset.azn, dataset.azo, dataset.azp, dataset.azq, dataset.azr, dataset.azs, new Annotations.NetworkViewState(view.axy, view.axz, this.mode, view.ayb, view.ayc, view.ayd, view.aye, view.ayf, view.ayg, view.ayh, view.ayi), dataset.azu, dataset.azv, dataset.azw);
+                Annotations.refreshNetworkRenderInputs(updatedDataset);
+                return Program.withDataset(this.model, updatedDataset);
             }
         }
         [Serializable]
@@ -231,7 +235,11 @@ namespace Da
             }
             public override Tuple<Program.Model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>> Invoke(Annotations.sn dataset)
             {
-                throw new NotImplementedException("pending: The program: Model, Msg, update, bindings, DatasetManagement and the start");
+                Annotations.NetworkViewState view = dataset.azt;
+                // Only axz takes the new mode; the vertex colours are then set anew for it.
+                Annotations.sn updatedDataset = new Annotations.sn(dataset.azn, dataset.azo, dataset.azp, dataset.azq, dataset.azr, dataset.azs, new Annotations.NetworkViewState(view.axy, this.mode, view.aya, view.ayb, view.ayc, view.ayd, view.aye, view.ayf, view.ayg, view.ayh, view.ayi), dataset.azu, dataset.azv, dataset.azw);
+                Annotations.refreshNetworkRenderInputs(updatedDataset);
+                return Program.withDataset(this.model, updatedDataset);
             }
         }
         [Serializable]
@@ -266,7 +274,11 @@ namespace Da
             }
             public override Tuple<Program.Model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>> Invoke(Annotations.sn dataset)
             {
-                throw new NotImplementedException("pending: The program: Model, Msg, update, bindings, DatasetManagement and the start");
+                // The simulations stay; only the timeline is built anew, its list box becomes the
+                // program's and its first selectable node is selected.
+                DelayCalculation.PartitionedDataset partitioned = DatasetManagement.partition(dataset.azq.bdj, this.scheme);
+                Annotations.sn updatedDataset = DatasetManagement.keepViewSettings(dataset, Annotations.createDataset(dataset.azn, dataset.azo, partitioned, dataset.azs));
+                return new Tuple<Program.Model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>>(new Program.Model(this.model.aiu, this.model.aiv, FSharpValueOption<Annotations.sn>.NewValueSome(updatedDataset), partitioned.timeline.listBox, this.model.aiy, this.model.aiz, this.model.aja), DatasetManagement.selectFirstNode(partitioned.timeline));
             }
         }
         [Serializable]
@@ -425,7 +437,40 @@ namespace Da
             }
             public override Tuple<Program.Model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>> Invoke(Annotations.sn dataset)
             {
-                throw new NotImplementedException("pending: The program: Model, Msg, update, bindings, DatasetManagement and the start");
+                // A node is collapsed while everything below it takes its label. Collapsing gives
+                // the node's label to all below it; expanding gives each child a label of its own
+                // (a hue by its id, so no two nodes labelled so share one) and that label to all
+                // below the child.
+                WbsTrees.WbsNodeView[] views = dataset.azv.ayx.rawArrayUnsafe;
+                WbsTrees.WbsNodeView node = views[this.id];
+                WbsTrees.WbsNodeLabel[] labels = views.Select(view => view.label).ToArray();
+                if (!this.isExpanded)
+                {
+                    foreach (WbsTrees.IWbsNode below in ((WbsTrees.IWbsNode)node).Descendants())
+                    {
+                        labels[((WbsTrees.WbsNodeView)below).Id] = node.label;
+                    }
+                }
+                else
+                {
+                    foreach (WbsTrees.WbsNodeView child in node.children)
+                    {
+                        labels[child.Id] = new WbsTrees.WbsNodeLabel(child.Id, Annotations.hueColor(360.0 * child.Id / views.Length), dataset.azp.wbs.nodes.rawArrayUnsafe[child.Id].Name);
+                        foreach (WbsTrees.IWbsNode below in ((WbsTrees.IWbsNode)child).Descendants())
+                        {
+                            labels[((WbsTrees.WbsNodeView)below).Id] = labels[child.Id];
+                        }
+                    }
+                }
+                WbsTrees.WbsNodeView[] updatedViews = new WbsTrees.WbsNodeView[views.Length];
+                WbsTrees.WbsNodeView relabel(WbsTrees.WbsNodeView view) =>
+                    updatedViews[view.Id] = new WbsTrees.WbsNodeView(view.Id, view.code, labels[view.Id], view.children.Select(relabel).ToArray());
+                Annotations.ScheduleElementViews elements = dataset.azv;
+                WbsTrees.WbsNodeView root = relabel(elements.rootWbsNodeView);
+                Annotations.sn updatedDataset = new Annotations.sn(dataset.azn, dataset.azo, dataset.azp, dataset.azq, dataset.azr, dataset.azs, dataset.azt, dataset.azu, new Annotations.ScheduleElementViews(elements.activityViews, elements.calendarViews, elements.constraintViews, elements.sortedCalendarViews, new UtilFs.Collections.TypedIndexArray<WbsTrees.WbsNodeView>(updatedViews), root, elements.timeColorer), dataset.azw);
+                // The WBS colours of the network follow the labels.
+                Annotations.refreshNetworkRenderInputs(updatedDataset);
+                return Program.withDataset(this.model, updatedDataset);
             }
         }
         [Serializable]
@@ -490,7 +535,18 @@ namespace Da
             }
             public override Tuple<Program.Model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>> Invoke(Annotations.sn dataset)
             {
-                throw new NotImplementedException("pending: The program: Model, Msg, update, bindings, DatasetManagement and the start");
+                // The selected activity is the target the simulation measures; ValueNone or the
+                // "no activity" element is the project finish. A new target simulates the
+                // dataset anew.
+                FSharpValueOption<int> activityId = this.handle.IsSome ? dataset.azv.activityViews.GetActivityView(this.handle.Item).id : FSharpValueOption<int>.ValueNone;
+                Annotations.SimulationSettings settings = new Annotations.SimulationSettings(
+                    activityId.IsSome ? new SchedulingEngine.BackwardPassTarget.Activity(activityId.Item) : SchedulingEngine.BackwardPassTarget.ProjectFinish,
+                    dataset.azv.activityViews.GetActivityElementHandle(activityId));
+                if (settings.Equals(dataset.azo))
+                {
+                    return new Tuple<Program.Model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>>(this.model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>.Empty);
+                }
+                return new Tuple<Program.Model, FSharpList<FSharpFunc<FSharpFunc<Program.Msg, Unit>, Unit>>>(this.model, Elmish.Cmd.ofMsg(Program.Msg.NewDatasetManagement(DatasetManagement.Msg.NewSimulate(settings))));
             }
         }
     }

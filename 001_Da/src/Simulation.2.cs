@@ -64,8 +64,8 @@ public static partial class Simulation {
                 var calendarEdited = ((SyntheticEvent.CalendarEdited)@event).item;
 
                 // The two calendar tables are filled from different sources: bza takes the entry
-                // at oldEdit from bww, and bzb takes the entry at newVersion from bwv.
-                schedule.bza.rawArrayUnsafe[calendarEdited.calendarId] = unifiedSchedule.byb.bww.rawArrayUnsafe[calendarEdited.oldEdit];
+                // at newIndexInSource from bww, and bzb takes the entry at newVersion from bwv.
+                schedule.bza.rawArrayUnsafe[calendarEdited.calendarId] = unifiedSchedule.byb.bww.rawArrayUnsafe[calendarEdited.newIndexInSource];
                 schedule.bzb.rawArrayUnsafe[calendarEdited.calendarId] = unifiedSchedule.byb.bwv.rawArrayUnsafe[calendarEdited.newVersion];
 
                 return AnnotatedSyntheticEvent.NewAnnotatedCalendarEdited(calendarEdited);

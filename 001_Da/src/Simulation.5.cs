@@ -98,6 +98,12 @@ namespace Da
                     }
                 }
 
+                /// <summary>
+                /// The id of the synthetic event node of the period's forest (in
+                /// CustomizedDataset.syntheticEventForests) the edit was applied from: a leaf, or the
+                /// remaining-duration updates slot for a forecast duration change. The timeline hangs
+                /// each edit under that node; an edit with no leaf id goes under the slot.
+                /// </summary>
                 [DebuggerNonUserCode]
                 [CompilationMapping(SourceConstructFlags.Field, 4, 1)]
                 public FSharpValueOption<int> Item2

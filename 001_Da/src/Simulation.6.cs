@@ -14,6 +14,11 @@ namespace Da
             [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Field, 2)]
             public (int, SyntheticEvent)[] scheduleEditEvents { get { return this.bln; } }
 
+            /// <summary>
+            /// How many ScheduleEdit events (forecast duration changes) the remaining-duration
+            /// updates slot recorded. The timeline gives them a group node of their own when there
+            /// are two or more, and reserves its node ids by this count.
+            /// </summary>
             [Microsoft.FSharp.Core.CompilationMappingAttribute(Microsoft.FSharp.Core.SourceConstructFlags.Field, 3)]
             public int numRemDurationUpdates { get { return this.blo; } }
 

@@ -21,7 +21,10 @@ namespace Da
         public int maxPushPullSize { get; }
         /// <summary>The root node of each data period, in period order.</summary>
         public TypedIndexArray<TimelineNode> periodNodes { get; }
-        /// <summary>Every node, at its id (the list box index).</summary>
+        /// <summary>
+        /// Every node, at its id. Ids start at 0 and run on across the periods in list order, so
+        /// a node's id is also its row in the list box.
+        /// </summary>
         public TypedIndexArray<TimelineNode> nodes { get; }
         /// <summary>The first node id of each data period.</summary>
         public TypedIndexArray<int> firstNodeIdPerPeriod { get; }

@@ -194,7 +194,7 @@ namespace Da
         /// order. The notch is the partition's position scaled into the period. For example, with
         /// periodStart 100 and invPeriodLength 0.1 (a length of 10), a partition spanning 103 to
         /// 107 gives the notch (0.3, 0.7). Leaves share the empty list passed in instead of
-        /// allocating one.
+        /// allocating one. A null parent (a period root) gives a node with no parent.
         /// </summary>
         internal static TimelineNode makeNode(int period, int periodStart, double invPeriodLength, IReadOnlyList<TimelineNode> emptyReadOnlyList, FSharpRef<int> nodeId, TimelineNodeType nodeType, SimulationEventPartition partition, TargetFinishStats stats, FSharpValueOption<int> syntheticNodeId, TimelineNodeDescription desc, Da.Shared.TimelineEventDurationType durationType, TimelineNode parent, int siblingIdx, bool allocateChildren)
         {
@@ -203,7 +203,7 @@ namespace Da
             Da.Shared.Interval notch = new Da.Shared.Interval((partition.scheduleStart - periodStart) * invPeriodLength, (partition.scheduleFinish - periodStart) * invPeriodLength);
             Da.Shared.PushPullSummary statistics = summarizePushPull(stats);
             IReadOnlyList<TimelineNode> children = allocateChildren ? new List<TimelineNode>() : emptyReadOnlyList;
-            return new TimelineNode(localId, period, nodeType, partition, stats, syntheticNodeId, desc, durationType, notch, statistics, FSharpValueOption<TimelineNode>.NewValueSome(parent), siblingIdx, children);
+            return new TimelineNode(localId, period, nodeType, partition, stats, syntheticNodeId, desc, durationType, notch, statistics, parent == null ? FSharpValueOption<TimelineNode>.ValueNone : FSharpValueOption<TimelineNode>.NewValueSome(parent), siblingIdx, children);
         }
 
         /// <summary>
@@ -404,28 +404,6 @@ namespace Da
                 return new TimelineSubEvent[0];
             }
             return collectSubEvents<T>(simulation, scheduleInputs, partition, null);
-        }
-
-        [Serializable]
-        internal sealed partial class PartitionPairPredicate : Microsoft.FSharp.Core.OptimizedClosures.FSharpFunc<SimulationEventPartition, SimulationEventPartition, bool>
-        {
-            public DateTime baseDate;
-            public Simulation.DiffSimulation simulation;
-
-            internal PartitionPairPredicate(DateTime baseDate, Simulation.DiffSimulation simulation)
-            {
-                this.baseDate = baseDate;
-                this.simulation = simulation;
-            }
-
-            /// <summary>
-            /// True when the previous partition's start and the current partition's finish fall in
-            /// different year-weeks, as the lambda in partitionSimulationWeekly.
-            /// </summary>
-            public override bool Invoke(SimulationEventPartition prevPartition, SimulationEventPartition currPartition)
-            {
-                return baseDate.AddMilliseconds(prevPartition.Start).YearWeek() != baseDate.AddMilliseconds(currPartition.Finish).YearWeek();
-            }
         }
     }
 }

@@ -99,39 +99,26 @@ namespace Da
             TimelinePartitionScheme partitionScheme,
             DateTime baseDate,
             Types.UnifiedSchedule<T> unifiedSchedule,
+            TypedIndexArray<SyntheticEventNode[]> syntheticNodeForests,
             Simulation.DiffSimulation[] simsPerDataPeriod)
         {
-            // Node ids run on from one period to the next, starting at 1; with reservations 10 and
-            // 5 the periods start at 1 and 11, so ids never clash across periods.
+            (TypedIndexArray<SimulationEventPartition> partitions, TypedIndexArray<TargetFinishStats> targetFinishStats, Simulation.DiffSimulation sim)[] partitionedPerDataPeriod =
+                simsPerDataPeriod.Select(sim => partitionSimulationByPlanOrFact(partitionScheme, baseDate, sim)).ToArray();
+
+            // Node ids run on from one period to the next, starting at 0; with reservations 10 and
+            // 5 the periods start at 0 and 10, so ids never clash across periods. A period reserves
+            // as many ids as its tree has nodes, so the ids are the rows of the list box.
             TypedIndexArray<int> firstNodeIdPerPeriod = new TypedIndexArray<int>(
                 Microsoft.FSharp.Collections.ArrayModule.MapFold(
                     FuncConvert.FromFunc<int, int, Tuple<int, int>>(
                         (firstNodeId, numNodes) => new Tuple<int, int>(firstNodeId, firstNodeId + numNodes * 1)),
-                    1,
-                    Microsoft.FSharp.Collections.ArrayModule.Map(
-                        FSharpFunc<Simulation.DiffSimulation, int>.FromConverter(
-                            sim =>
-                            {
-                                // A period reserves as many node ids as the larger of its tree
-                                // root's first and follow values, e.g. first 3, follow 10 reserves
-                                // 10.
-                                int v1 = sim.treeRootNode.first;
-                                int gf = sim.treeRootNode.follow;
-                                return v1 < gf ? gf : v1;
-                            }),
-                        simsPerDataPeriod))
+                    0,
+                    partitionedPerDataPeriod.Select(partitioned => countPeriodNodes(syntheticNodeForests, partitioned)).ToArray())
                 .Item1);
 
-            // Each period's synthetic forest is numbered from that period's first node id, so it
-            // must be built after the running offsets are computed.
-            TypedIndexArray<SyntheticEventNode[]> syntheticNodeForests = unifiedSchedule.dataPeriods.mapi(FuncConvert.FromFunc<int, DataPeriod<T>, SyntheticEventNode[]>(
-                (periodIndex, p) => constructSyntheticEventForest(p.decomposition.solution, firstNodeIdPerPeriod.rawArrayUnsafe[periodIndex])));
-
-            // Results are looked up by the simulation's own period index, not its position in the
-            // array, so simulations may come in any order but each index must exist in the data
-            // periods.
-            return simsPerDataPeriod
-                .Select(sim => partitionSimulationByPlanOrFact(partitionScheme, baseDate, sim))
+            // Results are looked up by the simulation's own period index, which is also its
+            // position in the array (the simulations come in period order).
+            return partitionedPerDataPeriod
                 .Select(partitioned => blob(unifiedSchedule, partitionScheme, baseDate,
                     firstNodeIdPerPeriod.rawArrayUnsafe[partitioned.sim.diff.id],
                     syntheticNodeForests.rawArrayUnsafe[partitioned.sim.diff.id],

@@ -13,7 +13,7 @@ public static partial class TimelineModule {
     /// <summary>
     /// Binds all the shared build state into a closure. This lets child nodes be created through
     /// buildTimelineNodeRecursive with only their index and node, and every call shares the same
-    /// nodeId and timelineEventNodesIdx counters.
+    /// nodeId counter.
     /// </summary>
     static Func<int, SyntheticEventNode, TimelineNode> createRecursive<a>(
         Types.UnifiedSchedule<a> unifiedSchedule,
@@ -34,7 +34,6 @@ public static partial class TimelineModule {
         TimelineNode[] timelineEventNodes,
         List<TimelineNode> timelineSyntheticEventNodes,
         FSharpRef<int> nodeId,
-        FSharpRef<int> timelineEventNodesIdx,
         TimelineNode timelineNode
         )
     =>
@@ -43,7 +42,7 @@ public static partial class TimelineModule {
             period, periodStart, invPeriodLength,
             timelineEvtIdxByLeafNodeId, statsByNodeId, partitionByNodeId, numTimelineEventsByNodeId, representativeSyntheticEventByNodeId,
             remDurationUpdateTimelineEvents, emptyReadOnlyList, timelineEventNodes, timelineSyntheticEventNodes,
-            nodeId, timelineEventNodesIdx, idx, timelineNode, node);
+            nodeId, idx, timelineNode, node);
 
     // a node without an entry counts as having timeline events
     static bool hasTimelineEvents(Dictionary<int, int> numTimelineEventsByNodeId, SyntheticEventNode node)

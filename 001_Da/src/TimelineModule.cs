@@ -223,8 +223,8 @@ namespace Da
                 }
 
                 // Several activities can request a boundary at the same event; only one entry is
-                // kept.
-                if (newPartition)
+                // kept. Event 0 opens the first partition anyway, so it adds no boundary.
+                if (newPartition && i > 0)
                 {
                     // Only add this index if it was not the last one added, to avoid duplicates
                     if (partitionBoundaries.Count == 0 || partitionBoundaries[partitionBoundaries.Count - 0 - 1] != i * 1)
@@ -274,8 +274,6 @@ namespace Da
                     ? newPartitionBoundaries[queueBoundaryIndex]
                     : int.MaxValue;
 
-                // Boundary 0 would give nextIndex - 1 = -1 and index out of range; a boundary at
-                // or beyond Events.Length would also read past the array.
                 int nextIndex = intervalBoundary < queueBoundary ? intervalBoundary : queueBoundary;
 
                 // nextIndex represents the next index taken among intervalBoundary and queueBoundary
@@ -336,14 +334,17 @@ namespace Da
             var dailyPartitions =
                 partitionSimulationDaily(baseDate, simulation);
 
-            // Starts a new chunk when the previous partition's start and the current partition's
-            // finish fall in different year-weeks; times are milliseconds from baseDate.
+            // Starts a new chunk when the previous and the current partition start in different
+            // year-weeks, or either is a schedule edit (which stays a partition of its own); times
+            // are minutes from baseDate.
             Func<SimulationEventPartition, SimulationEventPartition, bool> creationDate = (prevPartition, currPartition) =>
             {
-                var prevDate = baseDate.AddMilliseconds(prevPartition.Start);
-                var currDate = baseDate.AddMilliseconds(currPartition.Finish);
+                var prevDate = baseDate.AddMinutes(prevPartition.Start);
+                var currDate = baseDate.AddMinutes(currPartition.Start);
 
-                return prevDate.YearWeek() != currDate.YearWeek();
+                return prevDate.YearWeek() != currDate.YearWeek()
+                    || simulation.Events.rawArrayUnsafe[prevPartition.StartIndex].Detail.IsScheduleEdit
+                    || simulation.Events.rawArrayUnsafe[currPartition.StartIndex].Detail.IsScheduleEdit;
             };
 
             SimulationEventPartition[][] all =

@@ -1,8 +1,8 @@
 // Stand-in for the Elmish.WPF package, which is not served here: the members 001_Da calls. It runs
 // the Elmish loop through the served Elmish package and, in place of WPF's data binding, exposes
 // the bindings by name as the window's DataContext (a ViewModel): read a value, set a two-way
-// value, execute a command with its parameter, list a sub-model sequence; each is refreshed on
-// every new model.
+// value, execute a command with its parameter, reach a sub-model's view-model, list a sub-model
+// sequence; each is refreshed on every new model.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -118,6 +118,33 @@ namespace Elmish.WPF
         }
     }
 
+    /// <summary>A sub-model that may be missing: one view-model while it is there (kept between updates), null while it is not.</summary>
+    internal sealed class SubModelOptSlot<TModel, TSub, TSubMsg> : Slot<TModel>
+    {
+        private readonly Func<TModel, FSharpValueOption<TSub>> getSubModel;
+        private readonly FSharpList<Binding<Tuple<TModel, TSub>, TSubMsg>> bindings;
+        private readonly FSharpFunc<TSubMsg, Unit> dispatch;
+        private ViewModel<Tuple<TModel, TSub>, TSubMsg> viewModel;
+
+        internal SubModelOptSlot(Func<TModel, FSharpValueOption<TSub>> getSubModel, FSharpList<Binding<Tuple<TModel, TSub>, TSubMsg>> bindings, FSharpFunc<TSubMsg, Unit> dispatch) : base(null)
+        {
+            this.getSubModel = getSubModel;
+            this.bindings = bindings;
+            this.dispatch = dispatch;
+        }
+
+        public override object Value => viewModel;
+
+        public override void Update(TModel newModel)
+        {
+            base.Update(newModel);
+            FSharpValueOption<TSub> sub = getSubModel(newModel);
+            if (sub.IsNone) viewModel = null;
+            else if (viewModel == null) viewModel = new ViewModel<Tuple<TModel, TSub>, TSubMsg>(Tuple.Create(newModel, sub.Value), dispatch, bindings);
+            else viewModel.Update(Tuple.Create(newModel, sub.Value));
+        }
+    }
+
     /// <summary>The binding factories, in the shape the F# package gives C#.</summary>
     public static class Binding
     {
@@ -154,6 +181,14 @@ namespace Elmish.WPF
         public static FSharpFunc<string, Binding<M, Msg>> subModelSeq<M, TSeq, Sub, Id, Msg>(FSharpFunc<M, TSeq> getSubModels, FSharpFunc<Sub, Id> getId, FSharpFunc<Unit, FSharpList<Binding<Tuple<M, Sub>, Msg>>> bindings)
             where TSeq : IEnumerable<Sub> =>
             named<M, Msg>(dispatch => new SubModelSeqSlot<M, Sub, Id, Msg>(m => getSubModels.Invoke(m), getId.Invoke, bindings.Invoke(null), dispatch));
+
+        /// <summary>A sub-model with its own messages, which toMsg turns into the model's.</summary>
+        public static FSharpFunc<string, Binding<M, Msg>> subModel<M, Sub, SubMsg, Msg>(FSharpFunc<M, Sub> getSubModel, FSharpFunc<SubMsg, Msg> toMsg, FSharpFunc<Unit, FSharpList<Binding<Tuple<M, Sub>, SubMsg>>> bindings) =>
+            named<M, Msg>(dispatch => new SubModelOptSlot<M, Sub, SubMsg>(m => some(getSubModel.Invoke(m)), bindings.Invoke(null), FuncConvert.FromAction<SubMsg>(msg => dispatch.Invoke(toMsg.Invoke(msg)))));
+
+        /// <summary>A sub-model that may be missing; the view sees null while it is.</summary>
+        public static FSharpFunc<string, Binding<M, Msg>> subModelOpt<M, Sub, Msg>(FSharpFunc<M, FSharpValueOption<Sub>> getSubModel, FSharpFunc<Unit, FSharpList<Binding<Tuple<M, Sub>, Msg>>> bindings) =>
+            named<M, Msg>(dispatch => new SubModelOptSlot<M, Sub, Msg>(getSubModel.Invoke, bindings.Invoke(null), dispatch));
     }
 
     /// <summary>The bindings of one model, by name: what the window's DataContext is.</summary>

@@ -38,15 +38,6 @@ namespace Da
         }
 
         /// <summary>
-        /// Builds the engine inputs of the update period diffId: the schedule at the start of the
-        /// period, with the period's customised snapshots applied.
-        /// </summary>
-        internal static Types.ScheduleInputs<Calendars.ProcessedCalendar> createScheduleInputs(CustomizedDataset dataset, int diffId)
-        {
-            throw new NotImplementedException("pending: Scheduling engine and the simulation of each update period");
-        }
-
-        /// <summary>
         /// Allocates the engine outputs sized for the inputs.
         /// </summary>
         internal static Types.ScheduleCalculationOutputs createScheduleOutputs(Types.ScheduleInputs<Calendars.ProcessedCalendar> inputs)
@@ -58,15 +49,6 @@ namespace Da
                 new Types.ScheduleCalculationForwardPassOutput(numActivities),
                 new Types.ScheduleCalculationBackwardPassOutput(numActivities),
                 new HashSet<int>());
-        }
-
-        /// <summary>
-        /// Puts the inputs of the update period diffId back to the start of the period; with
-        /// initialRemLags the remaining lags are restored from it rather than recomputed.
-        /// </summary>
-        internal static void rewindScheduleInputs(CustomizedDataset dataset, FSharpValueOption<TypedIndexArray<int>> initialRemLags, int diffId, Types.ScheduleInputs<Calendars.ProcessedCalendar> inputs)
-        {
-            throw new NotImplementedException("pending: Scheduling engine and the simulation of each update period");
         }
 
         internal sealed partial class SimulateDiff

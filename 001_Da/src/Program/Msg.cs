@@ -20,6 +20,19 @@ namespace Da
                 Tag = tag;
             }
 
+            /// <summary>The Tag of each case without fields that update tells apart.</summary>
+            public static class Tags
+            {
+                public const int Exit = 1;
+                public const int FlushLogs = 2;
+                public const int StepBack = 5;
+                public const int StepForward = 6;
+                public const int ToggleShowDelayAnnotations = 18;
+                public const int PrevAnnotationPage = 20;
+                public const int NextAnnotationPage = 21;
+                public const int ToggleIsFindActive = 25;
+            }
+
             /// <summary>Does nothing.</summary>
             public static Msg NoOp { get; } = new Msg(0);
 

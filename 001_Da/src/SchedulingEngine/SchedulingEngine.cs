@@ -113,22 +113,307 @@ public static class SchedulingEngine
         public int GetHashCode(IEqualityComparer comp) => GetHashCode();
     }
 
+    // The packed relationship word (RelationshipParameters): from the top bit down, exists,
+    // ignored, has lag, unused, is final, the relationship type (two bits) and the id.
+    public const int RelationshipExistsBit = int.MinValue;
+    public const int RelationshipHasLagBit = 1 << 29;
+    public const int RelationshipTypeShift = 25;
+    public const int RelationshipIdMask = (1 << RelationshipTypeShift) - 1;
+
+    /// <summary>Packs a relationship into its word.</summary>
+    public static RelationshipParameters packRelationship(int relId, Primavera.RelationshipType relType, bool exists, int lag) =>
+        new RelationshipParameters
+        {
+            exists_ignored_hasLag_unused_isFinal_relType_id =
+                (exists ? RelationshipExistsBit : 0) | (lag != 0 ? RelationshipHasLagBit : 0)
+                | ((int)relType << RelationshipTypeShift) | relId
+        };
+
     /// <summary>The working minutes of the calendar between two minutes after the base date.</summary>
     public static int getWorkingMinutesBetweenUnsafe(int from, int to, ProcessedCalendar calendar) =>
         calendar.ToWorkingTime(to) - calendar.ToWorkingTime(from);
 
-    /// <summary>The part of a relationship's lag still to run at the data date, given its successor.</summary>
+    private static bool isFromFinish(Primavera.RelationshipType relType) =>
+        relType == Primavera.RelationshipType.FinishToStart || relType == Primavera.RelationshipType.FinishToFinish;
+
+    private static bool isToFinish(Primavera.RelationshipType relType) =>
+        relType == Primavera.RelationshipType.FinishToFinish || relType == Primavera.RelationshipType.StartToFinish;
+
+    /// <summary>
+    /// The part of a relationship's lag still to run at the data date, given its successor: none
+    /// once the side of the successor the relationship drives has an actual date.
+    /// </summary>
     public static int computeRemainingLag(ScheduleInputs<ProcessedCalendar> inputs, ActivityParameters successor, RelationshipParameters relationship)
     {
-        throw new NotImplementedException("pending: Scheduling engine and the simulation of each update period");
+        int word = relationship.exists_ignored_hasLag_unused_isFinal_relType_id;
+        var relType = (Primavera.RelationshipType)((word >> RelationshipTypeShift) & 3);
+        if (successor.actualFinish < int.MaxValue || (successor.actualStart < int.MaxValue && !isToFinish(relType)))
+        {
+            return 0;
+        }
+        return inputs.lags.rawArrayUnsafe[word & RelationshipIdMask];
     }
 
-    /// <summary>Computes the remaining early dates of every activity.</summary>
+    private static bool isInSchedule(ActivityParameters[] activities, int activity) => activities[activity].activityIdInSourceData >= 0;
+
+    /// <summary>A relationship the engine follows: it exists and both its activities are in the schedule.</summary>
+    private static bool isLive(ScheduleInputs<ProcessedCalendar> inputs, int relId)
+    {
+        var rel = inputs.relationshipEnds.rawArrayUnsafe[relId];
+        return (inputs.relationships.rawArrayUnsafe[relId].exists_ignored_hasLag_unused_isFinal_relType_id & RelationshipExistsBit) != 0
+            && isInSchedule(inputs.activities.rawArrayUnsafe, rel.predecessor) && isInSchedule(inputs.activities.rawArrayUnsafe, rel.successor);
+    }
+
+    /// <summary>Fills the buffers' relationship lists once; the ends of a relationship never change.</summary>
+    private static void fillRelationshipLists(ScheduleInputs<ProcessedCalendar> inputs, ScheduleCalculationBuffers buffers)
+    {
+        if (buffers.relationshipListsFilled) return;
+        var rels = inputs.relationshipEnds.rawArrayUnsafe;
+        foreach (var rel in rels)
+        {
+            buffers.predOffsets[rel.successor + 1]++;
+            buffers.succOffsets[rel.predecessor + 1]++;
+        }
+        for (int a = 0; a < buffers.numActivities; a++)
+        {
+            buffers.predOffsets[a + 1] += buffers.predOffsets[a];
+            buffers.succOffsets[a + 1] += buffers.succOffsets[a];
+        }
+        var predFill = (int[])buffers.predOffsets.Clone();
+        var succFill = (int[])buffers.succOffsets.Clone();
+        foreach (var rel in rels)
+        {
+            buffers.predRelIds[predFill[rel.successor]++] = rel.id;
+            buffers.succRelIds[succFill[rel.predecessor]++] = rel.id;
+        }
+        buffers.relationshipListsFilled = true;
+    }
+
+    /// <summary>
+    /// Orders the activities in the schedule topologically over the live relationships (Kahn's
+    /// algorithm). Activities on a loop are left out and keep their last dates.
+    /// </summary>
+    private static void sortTopologically(ScheduleInputs<ProcessedCalendar> inputs, ScheduleCalculationBuffers buffers)
+    {
+        var activities = inputs.activities.rawArrayUnsafe;
+        int count = 0;
+        for (int a = 0; a < buffers.numActivities; a++)
+        {
+            if (!isInSchedule(activities, a)) continue;
+            int pending = 0;
+            for (int i = buffers.predOffsets[a]; i < buffers.predOffsets[a + 1]; i++)
+            {
+                if (isLive(inputs, buffers.predRelIds[i])) pending++;
+            }
+            buffers.pendingPreds[a] = pending;
+            if (pending == 0) buffers.order[count++] = a;
+        }
+        for (int head = 0; head < count; head++)
+        {
+            int a = buffers.order[head];
+            for (int i = buffers.succOffsets[a]; i < buffers.succOffsets[a + 1]; i++)
+            {
+                int relId = buffers.succRelIds[i];
+                if (!isLive(inputs, relId)) continue;
+                int successor = inputs.relationshipEnds.rawArrayUnsafe[relId].successor;
+                if (--buffers.pendingPreds[successor] == 0) buffers.order[count++] = successor;
+            }
+        }
+        buffers.orderLength = count;
+    }
+
+    /// <summary>
+    /// Computes the remaining early dates of every activity from the data date, the
+    /// relationships with their remaining lags (in the successor's calendar) and the early-date
+    /// constraints. Started activities keep their start and are driven only on their finish;
+    /// completed ones keep their actual dates. P6 mode first refreshes the remaining lags and,
+    /// as P6 shows it, puts the remaining start of an in-progress activity at the next working
+    /// minute; SDA mode keeps the remaining lags and leaves that start at the data date, where
+    /// the simulation finds the activities it runs. With an impulse, impulseData receives the
+    /// offsets after the data date of the next impulses: the next remaining start of an
+    /// unstarted activity (preImpulse) and the next remaining finish of in-progress work
+    /// (preImpulseIndividualActivity); a backward impulse clears them.
+    /// </summary>
     public static void forwardPass(ForwardPassMode mode, bool ignoreConstraints, ScheduleInputs<ProcessedCalendar> inputs,
                                    ScheduleCalculationBuffers buffers, ScheduleCalculationForwardPassOutput forwardPassOutput,
                                    Impulse impulse, ImpulseData impulseData)
     {
-        throw new NotImplementedException("pending: Scheduling engine and the simulation of each update period");
+        fillRelationshipLists(inputs, buffers);
+        var activities = inputs.activities.rawArrayUnsafe;
+        var calendars = inputs.processedCalendars.rawArrayUnsafe;
+        var rels = inputs.relationshipEnds.rawArrayUnsafe;
+        var remainingLags = inputs.remainingLags.rawArrayUnsafe;
+        var statuses = forwardPassOutput.activityStatuses.rawArrayUnsafe;
+        var remStarts = forwardPassOutput.remainingEarlyStarts.rawArrayUnsafe;
+        var remFinishes = forwardPassOutput.remainingEarlyFinishes.rawArrayUnsafe;
+        int dataDate = inputs.dataDate;
+        if (mode == ForwardPassMode.P6)
+        {
+            for (int r = 0; r < rels.Length; r++)
+            {
+                remainingLags[r] = computeRemainingLag(inputs, activities[rels[r].successor], inputs.relationships.rawArrayUnsafe[r]);
+            }
+        }
+        sortTopologically(inputs, buffers);
+        for (int a = 0; a < activities.Length; a++)
+        {
+            if (!isInSchedule(activities, a))
+            {
+                statuses[a] = ActivityStatus.Complete;
+                remStarts[a] = 0;
+                remFinishes[a] = 0;
+            }
+        }
+        int projectFinish = int.MinValue;
+        for (int k = 0; k < buffers.orderLength; k++)
+        {
+            int a = buffers.order[k];
+            var act = activities[a];
+            var calendar = calendars[act.calendarId];
+            if (act.actualFinish < int.MaxValue)
+            {
+                statuses[a] = ActivityStatus.Complete;
+                remStarts[a] = act.actualStart < int.MaxValue ? act.actualStart : act.actualFinish;
+                remFinishes[a] = act.actualFinish;
+                buffers.earlyStarts[a] = calendar.ToWorkingTime(remStarts[a]);
+                buffers.earlyFinishes[a] = calendar.ToWorkingTime(remFinishes[a]);
+                projectFinish = Math.Max(projectFinish, remFinishes[a]);
+                continue;
+            }
+            bool started = act.actualStart < int.MaxValue;
+            int duration = act.remainingDuration;
+            int dataWork = calendar.ToWorkingTime(dataDate);
+            long startWork = dataWork;
+            long finishBound = long.MinValue;
+            for (int i = buffers.predOffsets[a]; i < buffers.predOffsets[a + 1]; i++)
+            {
+                int relId = buffers.predRelIds[i];
+                if (!isLive(inputs, relId)) continue;
+                var rel = rels[relId];
+                bool toFinish = isToFinish(rel.relType);
+                if (started && !toFinish) continue;
+                int pred = rel.predecessor;
+                int predInstant = isFromFinish(rel.relType) ? remFinishes[pred]
+                    : activities[pred].actualStart < int.MaxValue ? activities[pred].actualStart : remStarts[pred];
+                long bound = (long)calendar.ToWorkingTime(predInstant) + remainingLags[relId];
+                if (toFinish) finishBound = Math.Max(finishBound, bound);
+                else startWork = Math.Max(startWork, bound);
+            }
+            int constraintKind = ignoreConstraints ? 0 : act.activityConstraint & 7;
+            int constraintWork = constraintKind == 0 ? 0 : calendar.ToWorkingTime(act.activityConstraint >> 3);
+            if (!started && constraintKind == 3) startWork = Math.Max(startWork, constraintWork);
+            if (constraintKind == 4) finishBound = Math.Max(finishBound, constraintWork);
+            if (!started && constraintKind == 1) startWork = constraintWork;
+            long finishWork;
+            if (constraintKind == 2)
+            {
+                finishWork = constraintWork;
+                if (!started) startWork = finishWork - duration;
+            }
+            else
+            {
+                if (finishBound != long.MinValue) startWork = Math.Max(startWork, finishBound - duration);
+                finishWork = startWork + duration;
+            }
+            int remStart;
+            if (started) remStart = mode == ForwardPassMode.SDA ? dataDate : calendar.StartInstant(dataWork);
+            else if ((act.predsOffset_activityType & 7) == (int)Primavera.ActivityType.FinishMilestone) remStart = calendar.FinishInstant(startWork);
+            else remStart = calendar.StartInstant(startWork);
+            remStart = Math.Max(remStart, dataDate);
+            int remFinish = duration == 0 ? remStart : Math.Max(remStart, calendar.FinishInstant(finishWork));
+            statuses[a] = started ? ActivityStatus.InProgress : ActivityStatus.Unstarted;
+            remStarts[a] = remStart;
+            remFinishes[a] = remFinish;
+            buffers.earlyStarts[a] = (int)startWork;
+            buffers.earlyFinishes[a] = (int)finishWork;
+            projectFinish = Math.Max(projectFinish, remFinish);
+        }
+        forwardPassOutput.projectFinish = projectFinish == int.MinValue ? dataDate : projectFinish;
+
+        if (impulse == Impulse.None) return;
+        int nextStart = int.MaxValue, nextWorkFinish = int.MaxValue;
+        if (impulse == Impulse.Forward)
+        {
+            for (int k = 0; k < buffers.orderLength; k++)
+            {
+                int a = buffers.order[k];
+                if (statuses[a] == ActivityStatus.Unstarted && remStarts[a] > dataDate)
+                    nextStart = Math.Min(nextStart, remStarts[a] - dataDate);
+                if (statuses[a] == ActivityStatus.InProgress && activities[a].remainingDuration > 0 && remFinishes[a] > dataDate)
+                    nextWorkFinish = Math.Min(nextWorkFinish, remFinishes[a] - dataDate);
+            }
+        }
+        impulseData.preImpulse = nextStart;
+        impulseData.preImpulseIndividualActivity = nextWorkFinish;
+        impulseData.preImpulseIndividualTarget = int.MaxValue;
+    }
+
+    /// <summary>
+    /// Late dates back from the target and the total floats, in working minutes of each
+    /// activity's calendar. Relationship lags count in the successor's calendar, as in the
+    /// forward pass.
+    /// </summary>
+    private static void backwardPass(BackwardPassTarget target, ScheduleInputs<ProcessedCalendar> inputs, ScheduleCalculationBuffers buffers,
+                                     ScheduleCalculationForwardPassOutput forwardPassOutput, ScheduleCalculationBackwardPassOutput backwardPassOutput)
+    {
+        var activities = inputs.activities.rawArrayUnsafe;
+        var calendars = inputs.processedCalendars.rawArrayUnsafe;
+        var rels = inputs.relationshipEnds.rawArrayUnsafe;
+        var remainingLags = inputs.remainingLags.rawArrayUnsafe;
+        var statuses = forwardPassOutput.activityStatuses.rawArrayUnsafe;
+        var lateStarts = buffers.lateStarts;
+        var lateFinishes = buffers.lateFinishes;
+        for (int a = 0; a < activities.Length; a++)
+        {
+            lateStarts[a] = long.MaxValue;
+            lateFinishes[a] = long.MaxValue;
+            backwardPassOutput.startTotalFloats.rawArrayUnsafe[a] = int.MaxValue;
+            backwardPassOutput.finishTotalFloats.rawArrayUnsafe[a] = int.MaxValue;
+            backwardPassOutput.isStartCritical.rawArrayUnsafe[a] = false;
+            backwardPassOutput.isFinishCritical.rawArrayUnsafe[a] = false;
+        }
+        int targetActivity = target is BackwardPassTarget.Activity activityTarget ? activityTarget.item : -1;
+        for (int k = buffers.orderLength - 1; k >= 0; k--)
+        {
+            int a = buffers.order[k];
+            if (statuses[a] == ActivityStatus.Complete) continue;
+            var act = activities[a];
+            var calendar = calendars[act.calendarId];
+            bool started = statuses[a] == ActivityStatus.InProgress;
+            long lateFinish = targetActivity < 0 ? calendar.ToWorkingTime(forwardPassOutput.projectFinish)
+                : a == targetActivity ? buffers.earlyFinishes[a] : long.MaxValue;
+            long lateStartBound = long.MaxValue;
+            for (int i = buffers.succOffsets[a]; i < buffers.succOffsets[a + 1]; i++)
+            {
+                int relId = buffers.succRelIds[i];
+                if (!isLive(inputs, relId)) continue;
+                var rel = rels[relId];
+                int succ = rel.successor;
+                bool toFinish = isToFinish(rel.relType), fromFinish = isFromFinish(rel.relType);
+                if (statuses[succ] == ActivityStatus.Complete || (statuses[succ] == ActivityStatus.InProgress && !toFinish) || (started && !fromFinish)) continue;
+                long succLate = toFinish ? lateFinishes[succ] : lateStarts[succ];
+                if (succLate == long.MaxValue) continue;
+                // The latest instant the predecessor's date may take so that, with the lag in the
+                // successor's calendar, the successor keeps its late date.
+                int latestInstant = calendars[activities[succ].calendarId].StartInstant(succLate - remainingLags[relId]);
+                long work = calendar.ToWorkingTime(latestInstant);
+                if (fromFinish) lateFinish = Math.Min(lateFinish, work);
+                else lateStartBound = Math.Min(lateStartBound, work);
+            }
+            int constraintKind = act.activityConstraint & 7;
+            if (constraintKind == 1 && !started) lateStartBound = Math.Min(lateStartBound, calendar.ToWorkingTime(act.activityConstraint >> 3));
+            if (constraintKind == 2) lateFinish = Math.Min(lateFinish, calendar.ToWorkingTime(act.activityConstraint >> 3));
+            if (lateStartBound != long.MaxValue) lateFinish = Math.Min(lateFinish, lateStartBound + act.remainingDuration);
+            if (lateFinish == long.MaxValue) continue;
+            lateFinishes[a] = lateFinish;
+            lateStarts[a] = lateFinish - act.remainingDuration;
+            int startFloat = (int)(lateStarts[a] - buffers.earlyStarts[a]);
+            int finishFloat = (int)(lateFinish - buffers.earlyFinishes[a]);
+            backwardPassOutput.startTotalFloats.rawArrayUnsafe[a] = startFloat;
+            backwardPassOutput.finishTotalFloats.rawArrayUnsafe[a] = finishFloat;
+            backwardPassOutput.isStartCritical.rawArrayUnsafe[a] = startFloat <= 0;
+            backwardPassOutput.isFinishCritical.rawArrayUnsafe[a] = finishFloat <= 0;
+        }
     }
 
     /// <summary>A forward pass, then a backward pass from the target.</summary>
@@ -136,25 +421,57 @@ public static class SchedulingEngine
                                 ScheduleCalculationBuffers buffers, ScheduleCalculationForwardPassOutput forwardPassOutput,
                                 ScheduleCalculationBackwardPassOutput backwardPassOutput)
     {
-        throw new NotImplementedException("pending: Scheduling engine and the simulation of each update period");
+        forwardPass(mode, false, inputs, buffers, forwardPassOutput, Impulse.None, ImpulseDataModule.empty);
+        backwardPass(target, inputs, buffers, forwardPassOutput, backwardPassOutput);
     }
 
     /// <summary>
     /// Like schedule in SDA mode, with an impulse at the data date; fills impulseData with the
-    /// offsets at which the next impulses are due.
+    /// offsets at which the next impulses are due, for a forward impulse also the offset of the
+    /// target's remaining finish (preImpulseIndividualTarget).
     /// </summary>
     public static void scheduleWithImpulse(Impulse impulse, ImpulseData impulseData, BackwardPassTarget target, ScheduleInputs<ProcessedCalendar> inputs,
                                            ScheduleCalculationBuffers buffers, ScheduleCalculationForwardPassOutput forwardPassOutput,
                                            ScheduleCalculationBackwardPassOutput backwardPassOutput)
     {
-        throw new NotImplementedException("pending: Scheduling engine and the simulation of each update period");
+        forwardPass(ForwardPassMode.SDA, false, inputs, buffers, forwardPassOutput, impulse, impulseData);
+        backwardPass(target, inputs, buffers, forwardPassOutput, backwardPassOutput);
+        if (impulse == Impulse.Forward)
+        {
+            int targetFinish = Da.Simulation.getTargetFinish(target, inputs, forwardPassOutput);
+            if (targetFinish > inputs.dataDate && targetFinish < int.MaxValue)
+                impulseData.preImpulseIndividualTarget = targetFinish - inputs.dataDate;
+        }
     }
 
-    /// <summary>Collects the ids of the relationships that drive the target into criticalSet.</summary>
+    /// <summary>
+    /// Collects into criticalSet the ids of the relationships that drive the target: live
+    /// relationships between unfinished activities whose driven and driving sides are critical
+    /// and whose bound sets the successor's early date.
+    /// </summary>
     public static void computeCriticalSet(CriticalSetCalculationMode mode, ScheduleInputs<ProcessedCalendar> inputs,
                                           ScheduleCalculationBuffers buffers, ScheduleCalculationForwardPassOutput forwardPassOutput,
                                           ScheduleCalculationBackwardPassOutput backwardPassOutput, HashSet<int> criticalSet)
     {
-        throw new NotImplementedException("pending: Scheduling engine and the simulation of each update period");
+        criticalSet.Clear();
+        var activities = inputs.activities.rawArrayUnsafe;
+        var statuses = forwardPassOutput.activityStatuses.rawArrayUnsafe;
+        foreach (var rel in inputs.relationshipEnds.rawArrayUnsafe)
+        {
+            if (!isLive(inputs, rel.id)) continue;
+            int pred = rel.predecessor, succ = rel.successor;
+            bool fromFinish = isFromFinish(rel.relType), toFinish = isToFinish(rel.relType);
+            if (statuses[pred] == ActivityStatus.Complete || statuses[succ] == ActivityStatus.Complete) continue;
+            if (statuses[succ] == ActivityStatus.InProgress && !toFinish) continue;
+            bool predCritical = fromFinish ? backwardPassOutput.isFinishCritical.rawArrayUnsafe[pred] : backwardPassOutput.isStartCritical.rawArrayUnsafe[pred];
+            bool succCritical = toFinish ? backwardPassOutput.isFinishCritical.rawArrayUnsafe[succ] : backwardPassOutput.isStartCritical.rawArrayUnsafe[succ];
+            if (!predCritical || !succCritical) continue;
+            int predInstant = fromFinish ? forwardPassOutput.remainingEarlyFinishes.rawArrayUnsafe[pred]
+                : activities[pred].actualStart < int.MaxValue ? activities[pred].actualStart : forwardPassOutput.remainingEarlyStarts.rawArrayUnsafe[pred];
+            long bound = (long)inputs.processedCalendars.rawArrayUnsafe[activities[succ].calendarId].ToWorkingTime(predInstant) + inputs.remainingLags.rawArrayUnsafe[rel.id];
+            long succEarly = toFinish ? buffers.earlyFinishes[succ] : buffers.earlyStarts[succ];
+            if (bound == succEarly)
+                criticalSet.Add(rel.id);
+        }
     }
 }

@@ -44,8 +44,9 @@ namespace Da.Shared
     public readonly record struct EdgeStaticData(Point center1, Point center2, bool useMidpoint, Point midpoint);
 
     /// <summary>
-    /// What the network view draws: vertices and edges by id, plus the vertex highlighted by the
-    /// activity search. The highlight is changed in place on the same object.
+    /// What the network view draws: vertices and edges by id, each vertex's colour and label, each
+    /// edge's style and whether it shows, plus the vertex highlighted by the activity search. The
+    /// colours, labels, styles, visibility and highlight are changed in place on the same object.
     /// </summary>
     [Serializable]
     public sealed class NetworkRenderInputs
@@ -54,6 +55,14 @@ namespace Da.Shared
         public Guid Id { get; }
         public VertexData[] VertexData { get; }
         public EdgeStaticData[] EdgeStaticData { get; }
+        /// <summary>The colour of each vertex under the colour mode.</summary>
+        public Color[] VertexColors { get; }
+        /// <summary>The label of each vertex under the label mode.</summary>
+        public string[] VertexLabels { get; }
+        /// <summary>How each edge is drawn: critical, near-critical or normal.</summary>
+        public EdgeStyle[] EdgeStyles { get; }
+        /// <summary>Whether each edge shows: its relationship is in the schedule shown.</summary>
+        public bool[] EdgeVisibility { get; }
 
         public FSharpValueOption<int> HighlightedVertex { get; private set; }
         /// <summary>True when the view should bring the highlighted vertex into sight.</summary>
@@ -64,6 +73,10 @@ namespace Da.Shared
             Id = id;
             VertexData = vertexData;
             EdgeStaticData = edgeStaticData;
+            VertexColors = new Color[vertexData.Length];
+            VertexLabels = new string[vertexData.Length];
+            EdgeStyles = new EdgeStyle[edgeStaticData.Length];
+            EdgeVisibility = new bool[edgeStaticData.Length];
         }
 
         public void SetHighlightedVertex(FSharpValueOption<int> vertexId, bool bringIntoView)

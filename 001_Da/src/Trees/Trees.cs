@@ -24,8 +24,9 @@ namespace Da.Trees
     }
 
     /// <summary>
-    /// An edge of the network drawn as a tree: the relationship rows it stands for (negative when
-    /// there is none) and the node it leads to.
+    /// An edge of the network drawn as a tree, as seen from the node that holds it: the drawn
+    /// edge's id (ParentToChildRelationshipRowIndex, negative when there is none), its
+    /// relationship id (PredRelationshipRowIndex) and the node at its far end.
     /// </summary>
     public sealed class TreeEdge
     {
@@ -64,10 +65,15 @@ namespace Da.Trees
         }
 
         public int VertexId { get; }
+        /// <summary>The ids of the activities drawn on the vertex, in layout order (an int[]).</summary>
         public readonly object data;
+        /// <summary>The edges from the node's predecessors drawn as tree edges.</summary>
         public readonly List<TreeEdge> parentIds;
+        /// <summary>The edges from the node's predecessors drawn as non-tree edges.</summary>
         public readonly List<TreeEdge> brotherIds;
+        /// <summary>The tree edge from the node's father in the layout; none for a root.</summary>
         public readonly FSharpValueOption<TreeEdge> father;
+        /// <summary>The edges to the node's successors.</summary>
         public readonly List<TreeEdge> commentIds;
         public readonly ReingoldTilfordValues fatherNData;
 
@@ -100,12 +106,14 @@ namespace Da.Trees
             this.modI = modI;
         }
 
+        /// <summary>The layout's ancestor of the node (itself at the start).</summary>
         public TreeNode father;
         public double mod;
         public double preliminary;
         public double shift;
         public double change;
         public double prelim;
+        /// <summary>The node's final place across the rows, once the layout is done.</summary>
         public double prelimx;
         public double modI;
         /// <summary>The next node on the contour of the subtree; null until the layout sets it.</summary>

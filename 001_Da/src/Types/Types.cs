@@ -65,10 +65,12 @@ namespace Types
             this.relationships = relationships;
         }
 
-        /// <summary>Activity code per global activity id.</summary>
+        /// <summary>Activity code per global activity id; ids are numbered predecessors first.</summary>
         public readonly TypedIndexArray<string> activityCodes;
         /// <summary>Activity name per name id (an activity's name id can differ between snapshots).</summary>
         public readonly TypedIndexArray<string> activityNames;
+        /// <summary>Relationships by id; the predecessors of one activity have consecutive ids, in
+        /// the order of their successors' ids.</summary>
         public readonly TypedIndexArray<UnifiedRel> relationships;
 
         // The names callers read these fields by.
@@ -181,7 +183,11 @@ namespace Types
         public string bwy => Name;
     }
 
-    /// <summary>The WBS of the unified schedule: its nodes and the WBS node names by name id.</summary>
+    /// <summary>
+    /// The WBS of the unified schedule: its nodes and the WBS node names by name id. A node stands
+    /// for one path of WBS codes below the project node; the root, node 0, is the project node of
+    /// every snapshot, and each node is named as in the last snapshot that has it.
+    /// </summary>
     [Serializable]
     public sealed class UnifiedWbs
     {
@@ -242,9 +248,6 @@ namespace Types
         public UnifiedCalendars<TCalendar> calendars => calendarSource;
         public UnifiedWbs byc => wbs;
         public UnifiedWbs projmgr => wbs;
-
-        /// <summary>The data periods between consecutive snapshots, each with its synthetic event decomposition.</summary>
-        public TypedIndexArray<Da.DataPeriod<TCalendar>> dataPeriods => throw new NotImplementedException("pending: Build the timeline");
 
         public bool Equals(UnifiedSchedule<TCalendar> other) => ReferenceEquals(this, other);
         public override bool Equals(object obj) => ReferenceEquals(this, obj);
@@ -311,7 +314,8 @@ namespace Types
         public readonly TypedIndexArray<bool> wbsNodeExists;
         /// <summary>Name id per WBS node.</summary>
         public readonly TypedIndexArray<int> wbsNodeNames;
-        /// <summary>The version each calendar has in this snapshot.</summary>
+        /// <summary>The version each calendar has in this snapshot; a calendar the snapshot lacks
+        /// keeps the previous snapshot's version (its first version before it appears).</summary>
         public readonly TypedIndexArray<UnifiedCalendarVersion> calendarVersions;
         public readonly TypedIndexArray<bool> activityExists;
         public readonly TypedIndexArray<int> activityCalendars;
@@ -365,7 +369,7 @@ namespace Types
     [Serializable]
     public sealed class ActivityParameters
     {
-        /// <summary>Index of the activity in the snapshot arrays.</summary>
+        /// <summary>Index of the activity in the snapshot arrays; -1 while the activity is not in the schedule.</summary>
         public int activityIdInSourceData;
         public int calendarId;
         /// <summary>The activity type (Primavera.ActivityType) in the low three bits, the predecessor offset above.</summary>
@@ -429,8 +433,11 @@ namespace Types
         public TypedIndexArray<RelationshipParameters> relationships;
         /// <summary>The same relationships stored a second time, in predecessor order.</summary>
         public RelationshipParameters[] predRelationships;
+        /// <summary>The predecessor, successor and type of each relationship id.</summary>
+        public TypedIndexArray<UnifiedRel> relationshipEnds;
         public TypedIndexArray<int> lags;
         public TypedIndexArray<int> remainingLags;
+        /// <summary>The current structure's activities in reversed topological order (the engine orders the activities itself).</summary>
         public TypedIndexArray<int> topoSortedActivityIds;
         /// <summary>Critical and near-critical activities, ordered by position in the current structure.</summary>
         public List<int> critAndNearCriticalActivities;
@@ -459,13 +466,44 @@ namespace Types
         {
             this.numActivities = numActivities;
             this.numRelationships = numRelationships;
+            predOffsets = new int[numActivities + 1];
+            predRelIds = new int[numRelationships];
+            succOffsets = new int[numActivities + 1];
+            succRelIds = new int[numRelationships];
+            order = new int[numActivities];
+            pendingPreds = new int[numActivities];
+            earlyStarts = new int[numActivities];
+            earlyFinishes = new int[numActivities];
+            lateStarts = new long[numActivities];
+            lateFinishes = new long[numActivities];
         }
 
         public readonly int numActivities;
         public readonly int numRelationships;
+        /// <summary>Whether the relationship lists below have been filled from the inputs.</summary>
+        public bool relationshipListsFilled;
+        /// <summary>The relationship ids into each activity: predRelIds[predOffsets[a] .. predOffsets[a + 1]).</summary>
+        public readonly int[] predOffsets;
+        public readonly int[] predRelIds;
+        /// <summary>The relationship ids out of each activity: succRelIds[succOffsets[a] .. succOffsets[a + 1]).</summary>
+        public readonly int[] succOffsets;
+        public readonly int[] succRelIds;
+        /// <summary>The activities of the last pass in topological order; orderLength of them are in the schedule.</summary>
+        public readonly int[] order;
+        public int orderLength;
+        public readonly int[] pendingPreds;
+        /// <summary>Remaining early start and finish of each activity in working minutes of its calendar.</summary>
+        public readonly int[] earlyStarts;
+        public readonly int[] earlyFinishes;
+        /// <summary>Late start and finish in working minutes of the activity's calendar; long.MaxValue when the target does not bound them.</summary>
+        public readonly long[] lateStarts;
+        public readonly long[] lateFinishes;
     }
 
-    /// <summary>What a forward pass computes. Times are minutes after the base date.</summary>
+    /// <summary>
+    /// What a forward pass computes. Times are minutes after the base date; completed activities
+    /// keep their actual dates, and activities not in the schedule count as complete at minute 0.
+    /// </summary>
     [Serializable]
     public sealed class ScheduleCalculationForwardPassOutput
     {
@@ -488,7 +526,11 @@ namespace Types
         public int bvl => projectFinish;
     }
 
-    /// <summary>What a backward pass computes: total floats in minutes and criticality.</summary>
+    /// <summary>
+    /// What a backward pass computes: total floats in working minutes of each activity's calendar
+    /// (int.MaxValue where the target does not bound the activity, and for completed activities)
+    /// and criticality (float zero or below).
+    /// </summary>
     [Serializable]
     public sealed class ScheduleCalculationBackwardPassOutput
     {

@@ -109,6 +109,7 @@ namespace UtilFs.Collections
     public sealed class AutoIncrementDictionary<T>
     {
         private readonly Dictionary<T, int> ids = new Dictionary<T, int>(HashIdentity.Structural<T>());
+        private readonly List<T> keys = new List<T>();
 
         /// <summary>
         /// The number of the key; a key not seen before gets the next number.
@@ -119,8 +120,12 @@ namespace UtilFs.Collections
             {
                 id = ids.Count;
                 ids.Add(key, id);
+                keys.Add(key);
             }
             return id;
         }
+
+        /// <summary>The keys by number.</summary>
+        public IReadOnlyList<T> Keys => keys;
     }
 }

@@ -94,7 +94,7 @@ namespace Da
           // Siblings under a collapsed ancestor are hidden and skipped, but the climb to the
           // parent still happens.
           if (!listBox.HasCollapsedAncestor(node.idx)) {
-            foreach (var j in Operators.OperatorIntrinsics.RangeInt32(includeSelf? node.periodIdx : (node.periodIdx + 1), 1, parent.children.Count - 1))
+            foreach (var j in Operators.OperatorIntrinsics.RangeInt32(includeSelf? node.siblingIndex : (node.siblingIndex + 1), 1, parent.children.Count - 1))
               foreach (var n in traverseVisibleNodeGroups(listBox, parent.children[1 * j]))
                 yield return n;
           }
