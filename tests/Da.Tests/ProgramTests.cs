@@ -66,7 +66,7 @@ namespace Da.Tests
             Assert.Equal(first, Title(dataset));
 
             DateTime previous = update1;
-            for (int step = 0; step < 40 && (DateTime)dataset["RenderedInstant"] < update2; step++)
+            for (int step = 0; step < 100 && (DateTime)dataset["RenderedInstant"] < update2; step++)
             {
                 dataset.Execute("StepForwardCommand");
                 Assert.True((DateTime)dataset["RenderedInstant"] >= previous);

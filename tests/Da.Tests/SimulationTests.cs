@@ -152,6 +152,10 @@ namespace Da.Tests
             Assert.Equal(after - before, simulation.events.rawArrayUnsafe.Sum(e => e.targetFinishDelta));
             // The progress of the second period moved the finish, its edits moved it too.
             Assert.Equal(diffId == 1, simulation.events.rawArrayUnsafe.Any(e => e.detail.IsInterval && e.targetFinishDelta > 0));
+            // Across an interval the finish keeps its pace: still, or moving with the data date;
+            // the jumps over non-working time are events of their own.
+            Assert.All(simulation.events.rawArrayUnsafe.Where(e => e.detail.IsInterval),
+                e => Assert.Contains(e.targetFinishDelta, new[] { 0, e.finish - e.start, e.start - e.finish }));
         }
 
         [Fact]

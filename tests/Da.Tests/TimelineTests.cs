@@ -100,7 +100,7 @@ namespace Da.Tests
             var (partitions, _, _) = TimelineModule.partitionSimulationByPlanOrFact(TimelinePartitionScheme.Weekly,
                 simulated.unified.schedule.plannedStart, simulated.simulations.rawArrayUnsafe[0]);
 
-            Assert.Equal("0-8160:0-9 8160-18240:9-16 18240-20160:16-16 20160-20160:17-17 20160-20160:18-18 20160-20160:19-19 20160-20160:20-20 20160-20160:21-21 20160-20160:22-22",
+            Assert.Equal("0-8160:0-25 8160-18240:25-41 18240-20160:41-45 20160-20160:46-46 20160-20160:47-47 20160-20160:48-48 20160-20160:49-49 20160-20160:50-50 20160-20160:51-51",
                 string.Join(" ", partitions.rawArrayUnsafe.Select(p => $"{p.Start}-{p.Finish}:{p.StartIndex}-{p.EndIndex}")));
         }
 
@@ -117,6 +117,9 @@ namespace Da.Tests
             Assert.Equal(new[] { "Mon, 1/20 8:00 AM", "Sun, 1/26", "Sun, 2/2 through Mon, 2/3", "Structures Edited (2)" },
                 new[] { 12, 13, 14, 16 }.Select(id => Text(timeline.nodes.rawArrayUnsafe[id].description)));
             Assert.Equal(TimelineEventDurationType.Week, timeline.nodes.rawArrayUnsafe[13].durationType);
+            // The stats of a period's nodes add up to that period's change of target finish: none
+            // in the first, 72540 to 82560 in the second (a stall's interval counts its length).
+            Assert.Equal(new[] { 0, 10020 }, timeline.periodNodes.rawArrayUnsafe.Select(period => period.childNodes.Sum(node => node.targetFinishStats.net)));
         }
 
         // Schedule edits stay partitions of their own under every scheme; event 0 opening a

@@ -32,9 +32,10 @@ public static class SchedulingEngine
     }
 
     /// <summary>
-    /// What an impulse pass found: the offsets after the interval start at which the next impulse
-    /// is due, for the schedule, for an individual activity and for the target; int.MaxValue for
-    /// none.
+    /// What a forward impulse found: the offsets after the interval start up to which the
+    /// schedule keeps its pace (the dates moving with the data date, all by the same working
+    /// time), for the schedule, for the activities the data date holds and for the target;
+    /// int.MaxValue for none.
     /// </summary>
     [Serializable]
     public sealed class ImpulseData
@@ -154,6 +155,17 @@ public static class SchedulingEngine
         return inputs.lags.rawArrayUnsafe[word & RelationshipIdMask];
     }
 
+    /// <summary>Whether the minute works in the calendar; minutes outside its table do.</summary>
+    private static bool worksAt(ProcessedCalendar calendar, int minute) =>
+        minute < 0 || minute >= calendar.buffers.bsv.Length || calendar.buffers.bsv[minute] > 0;
+
+    /// <summary>
+    /// The minutes from the minute to the end of its working or idle run in the calendar;
+    /// int.MaxValue outside the table, where every minute works.
+    /// </summary>
+    private static int runLength(ProcessedCalendar calendar, int minute) =>
+        minute < 0 || minute >= calendar.buffers.bsv.Length ? int.MaxValue : Math.Abs(calendar.buffers.bsv[minute]);
+
     private static bool isInSchedule(ActivityParameters[] activities, int activity) => activities[activity].activityIdInSourceData >= 0;
 
     /// <summary>A relationship the engine follows: it exists and both its activities are in the schedule.</summary>
@@ -229,10 +241,15 @@ public static class SchedulingEngine
     /// completed ones keep their actual dates. P6 mode first refreshes the remaining lags and,
     /// as P6 shows it, puts the remaining start of an in-progress activity at the next working
     /// minute; SDA mode keeps the remaining lags and leaves that start at the data date, where
-    /// the simulation finds the activities it runs. With an impulse, impulseData receives the
-    /// offsets after the data date of the next impulses: the next remaining start of an
-    /// unstarted activity (preImpulse) and the next remaining finish of in-progress work
-    /// (preImpulseIndividualActivity); a backward impulse clears them.
+    /// the simulation finds the activities it runs. The dates that move with the data date just
+    /// after it (those it holds and those they drive) are marked in buffers.startsMove and
+    /// finishesMove; they all shift by the same working time while each stays in its working
+    /// or idle run. A forward impulse schedules as just after the data date: a moving finish at
+    /// the end of a working run is already at the start of the next. It fills impulseData with
+    /// the offsets after the data date at which that pace ends: where the data date leaves its
+    /// run in the calendar of an activity it holds (preImpulseIndividualActivity), where a
+    /// moving date leaves its run in its own or its successor's calendar or a moving bound
+    /// catches up a fixed one (preImpulse). A backward impulse clears them.
     /// </summary>
     public static void forwardPass(ForwardPassMode mode, bool ignoreConstraints, ScheduleInputs<ProcessedCalendar> inputs,
                                    ScheduleCalculationBuffers buffers, ScheduleCalculationForwardPassOutput forwardPassOutput,
@@ -265,6 +282,7 @@ public static class SchedulingEngine
             }
         }
         int projectFinish = int.MinValue;
+        int preImpulse = int.MaxValue, preImpulseIndividualActivity = int.MaxValue;
         for (int k = 0; k < buffers.orderLength; k++)
         {
             int a = buffers.order[k];
@@ -278,13 +296,18 @@ public static class SchedulingEngine
                 buffers.earlyStarts[a] = calendar.ToWorkingTime(remStarts[a]);
                 buffers.earlyFinishes[a] = calendar.ToWorkingTime(remFinishes[a]);
                 projectFinish = Math.Max(projectFinish, remFinishes[a]);
+                buffers.startsMove[a] = buffers.finishesMove[a] = false;
                 continue;
             }
             bool started = act.actualStart < int.MaxValue;
             int duration = act.remainingDuration;
             int dataWork = calendar.ToWorkingTime(dataDate);
             long startWork = dataWork;
-            long finishBound = long.MinValue;
+            // The bounds on the start and on the finish, the fixed ones apart from those that move
+            // with the data date (in working time of this calendar); a moving bound wins a tie.
+            long startFixed = long.MinValue, startMoving = long.MinValue;
+            long finishFixed = long.MinValue, finishMoving = long.MinValue;
+            if (worksAt(calendar, dataDate)) startMoving = dataWork; else startFixed = dataWork;
             for (int i = buffers.predOffsets[a]; i < buffers.predOffsets[a + 1]; i++)
             {
                 int relId = buffers.predRelIds[i];
@@ -295,16 +318,27 @@ public static class SchedulingEngine
                 int pred = rel.predecessor;
                 int predInstant = isFromFinish(rel.relType) ? remFinishes[pred]
                     : activities[pred].actualStart < int.MaxValue ? activities[pred].actualStart : remStarts[pred];
+                bool predMoves = isFromFinish(rel.relType) ? buffers.finishesMove[pred] : activities[pred].actualStart == int.MaxValue && buffers.startsMove[pred];
+                if (predMoves)
+                    preImpulse = Math.Min(preImpulse, Math.Min(runLength(calendar, predInstant), runLength(calendars[activities[pred].calendarId], predInstant)));
+                bool boundMoves = predMoves && worksAt(calendar, predInstant);
                 long bound = (long)calendar.ToWorkingTime(predInstant) + remainingLags[relId];
-                if (toFinish) finishBound = Math.Max(finishBound, bound);
-                else startWork = Math.Max(startWork, bound);
+                if (toFinish && boundMoves) finishMoving = Math.Max(finishMoving, bound);
+                else if (toFinish) finishFixed = Math.Max(finishFixed, bound);
+                else if (boundMoves) startMoving = Math.Max(startMoving, bound);
+                else startFixed = Math.Max(startFixed, bound);
             }
             int constraintKind = ignoreConstraints ? 0 : act.activityConstraint & 7;
             int constraintWork = constraintKind == 0 ? 0 : calendar.ToWorkingTime(act.activityConstraint >> 3);
-            if (!started && constraintKind == 3) startWork = Math.Max(startWork, constraintWork);
-            if (constraintKind == 4) finishBound = Math.Max(finishBound, constraintWork);
-            if (!started && constraintKind == 1) startWork = constraintWork;
+            if (!started && constraintKind == 3) startFixed = Math.Max(startFixed, constraintWork);
+            if (constraintKind == 4) finishFixed = Math.Max(finishFixed, constraintWork);
+            if (!started && constraintKind == 1)
+            {
+                startFixed = constraintWork;
+                startMoving = long.MinValue;
+            }
             long finishWork;
+            bool moves = false;
             if (constraintKind == 2)
             {
                 finishWork = constraintWork;
@@ -312,15 +346,28 @@ public static class SchedulingEngine
             }
             else
             {
-                if (finishBound != long.MinValue) startWork = Math.Max(startWork, finishBound - duration);
+                if (finishFixed != long.MinValue) startFixed = Math.Max(startFixed, finishFixed - duration);
+                if (finishMoving != long.MinValue) startMoving = Math.Max(startMoving, finishMoving - duration);
+                moves = startMoving >= startFixed;
+                startWork = Math.Max(startFixed, startMoving);
+                // A moving bound below the fixed one catches it up after the difference.
+                if (!moves && startMoving != long.MinValue) preImpulse = (int)Math.Min(preImpulse, startFixed - startMoving);
                 finishWork = startWork + duration;
             }
+            // The data date holds this activity: its pace lasts while the data date stays in its run here.
+            if (startWork == dataWork && constraintKind != 2)
+                preImpulseIndividualActivity = Math.Min(preImpulseIndividualActivity, runLength(calendar, dataDate));
+            bool rightAfter = impulse == Impulse.Forward && moves;
             int remStart;
             if (started) remStart = mode == ForwardPassMode.SDA ? dataDate : calendar.StartInstant(dataWork);
-            else if ((act.predsOffset_activityType & 7) == (int)Primavera.ActivityType.FinishMilestone) remStart = calendar.FinishInstant(startWork);
+            else if ((act.predsOffset_activityType & 7) == (int)Primavera.ActivityType.FinishMilestone && !rightAfter) remStart = calendar.FinishInstant(startWork);
             else remStart = calendar.StartInstant(startWork);
+            bool startMoves = remStart <= dataDate || (!started && moves);
             remStart = Math.Max(remStart, dataDate);
-            int remFinish = duration == 0 ? remStart : Math.Max(remStart, calendar.FinishInstant(finishWork));
+            int placedFinish = rightAfter ? calendar.StartInstant(finishWork) : calendar.FinishInstant(finishWork);
+            int remFinish = duration == 0 ? remStart : Math.Max(remStart, placedFinish);
+            buffers.startsMove[a] = startMoves;
+            buffers.finishesMove[a] = remFinish == remStart ? startMoves : moves;
             statuses[a] = started ? ActivityStatus.InProgress : ActivityStatus.Unstarted;
             remStarts[a] = remStart;
             remFinishes[a] = remFinish;
@@ -331,20 +378,9 @@ public static class SchedulingEngine
         forwardPassOutput.projectFinish = projectFinish == int.MinValue ? dataDate : projectFinish;
 
         if (impulse == Impulse.None) return;
-        int nextStart = int.MaxValue, nextWorkFinish = int.MaxValue;
-        if (impulse == Impulse.Forward)
-        {
-            for (int k = 0; k < buffers.orderLength; k++)
-            {
-                int a = buffers.order[k];
-                if (statuses[a] == ActivityStatus.Unstarted && remStarts[a] > dataDate)
-                    nextStart = Math.Min(nextStart, remStarts[a] - dataDate);
-                if (statuses[a] == ActivityStatus.InProgress && activities[a].remainingDuration > 0 && remFinishes[a] > dataDate)
-                    nextWorkFinish = Math.Min(nextWorkFinish, remFinishes[a] - dataDate);
-            }
-        }
-        impulseData.preImpulse = nextStart;
-        impulseData.preImpulseIndividualActivity = nextWorkFinish;
+        bool forward = impulse == Impulse.Forward;
+        impulseData.preImpulse = forward ? preImpulse : int.MaxValue;
+        impulseData.preImpulseIndividualActivity = forward ? preImpulseIndividualActivity : int.MaxValue;
         impulseData.preImpulseIndividualTarget = int.MaxValue;
     }
 
@@ -427,8 +463,9 @@ public static class SchedulingEngine
 
     /// <summary>
     /// Like schedule in SDA mode, with an impulse at the data date; fills impulseData with the
-    /// offsets at which the next impulses are due, for a forward impulse also the offset of the
-    /// target's remaining finish (preImpulseIndividualTarget).
+    /// offsets at which the next impulses are due, for a forward impulse also where the target
+    /// changes pace (preImpulseIndividualTarget): a moving target leaves its working run, or a
+    /// fixed project finish is caught up by the latest moving finish.
     /// </summary>
     public static void scheduleWithImpulse(Impulse impulse, ImpulseData impulseData, BackwardPassTarget target, ScheduleInputs<ProcessedCalendar> inputs,
                                            ScheduleCalculationBuffers buffers, ScheduleCalculationForwardPassOutput forwardPassOutput,
@@ -439,8 +476,15 @@ public static class SchedulingEngine
         if (impulse == Impulse.Forward)
         {
             int targetFinish = Da.Simulation.getTargetFinish(target, inputs, forwardPassOutput);
-            if (targetFinish > inputs.dataDate && targetFinish < int.MaxValue)
-                impulseData.preImpulseIndividualTarget = targetFinish - inputs.dataDate;
+            int targetActivity = target is BackwardPassTarget.Activity activityTarget ? activityTarget.item : -1;
+            for (int k = 0; k < buffers.orderLength; k++)
+            {
+                int a = buffers.order[k];
+                if (!buffers.finishesMove[a] || (targetActivity >= 0 && a != targetActivity)) continue;
+                int finish = forwardPassOutput.remainingEarlyFinishes.rawArrayUnsafe[a];
+                impulseData.preImpulseIndividualTarget = Math.Min(impulseData.preImpulseIndividualTarget, finish == targetFinish
+                    ? runLength(inputs.processedCalendars.rawArrayUnsafe[inputs.activities.rawArrayUnsafe[a].calendarId], finish) : targetFinish - finish);
+            }
         }
     }
 

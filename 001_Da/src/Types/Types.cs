@@ -476,6 +476,8 @@ namespace Types
             earlyFinishes = new int[numActivities];
             lateStarts = new long[numActivities];
             lateFinishes = new long[numActivities];
+            startsMove = new bool[numActivities];
+            finishesMove = new bool[numActivities];
         }
 
         public readonly int numActivities;
@@ -498,6 +500,9 @@ namespace Types
         /// <summary>Late start and finish in working minutes of the activity's calendar; long.MaxValue when the target does not bound them.</summary>
         public readonly long[] lateStarts;
         public readonly long[] lateFinishes;
+        /// <summary>Whether the remaining start and finish of each activity move with the data date just after it.</summary>
+        public readonly bool[] startsMove;
+        public readonly bool[] finishesMove;
     }
 
     /// <summary>
