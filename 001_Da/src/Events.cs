@@ -123,7 +123,6 @@ namespace Da
         public ScheduleStructure.abe change { get; } = change;
         protected override object[] Fields => [snapshotIdx, change];
 
-        public int adk => snapshotIdx;
         public int day => snapshotIdx;
         public int fromSnapshotId => snapshotIdx;
         public ScheduleStructure.abe adl => change;
@@ -146,7 +145,6 @@ namespace Da
         public int afterStructure { get; } = afterStructure;
         protected override object[] Fields => [snapshotIdx, changes, beforeStructure, afterStructure];
 
-        public int adm => snapshotIdx;
         public int day => snapshotIdx;
         public int toSnapshotId => snapshotIdx;
         public ScheduleStructure.abe[] adn => changes;
@@ -174,7 +172,6 @@ namespace Da
         public int adq => calendarIdx;
         public int calendarId => calendarIdx;
         public int oldIndexInSchedule => calendarIdx;
-        public int oldEdit => oldProcessedIdx;
         public int adt => newVersion;
         public int fromVersionIdx => oldVersion;
         public int toVersionIdx => newVersion;
@@ -213,7 +210,6 @@ namespace Da
         public Primavera.ActivityType newType { get; } = newType;
         protected override object[] Fields => [snapshotIdx, actId, oldType, newType];
 
-        public int ady => snapshotIdx;
         public int day => snapshotIdx;
         public int snapshotId => snapshotIdx;
         public int adz => actId;

@@ -49,7 +49,6 @@ namespace Da
         public sealed class StructureChanged(StructureChangedEvent item) : SyntheticEvent(Tags.StructureChanged)
         {
             internal readonly StructureChangedEvent item = item;
-            public StructureChangedEvent Item => item;
             internal override object Payload => item;
         }
 
@@ -57,7 +56,6 @@ namespace Da
         public sealed class StructureInverted(StructureInvertedEvent item) : SyntheticEvent(Tags.StructureInverted)
         {
             internal readonly StructureInvertedEvent item = item;
-            public StructureInvertedEvent Item => item;
             internal override object Payload => item;
         }
 
@@ -65,7 +63,6 @@ namespace Da
         public sealed class CalendarEdited(CalendarEditedEvent item) : SyntheticEvent(Tags.CalendarEdited)
         {
             internal readonly CalendarEditedEvent item = item;
-            public CalendarEditedEvent Item => item;
             internal override object Payload => item;
         }
 
@@ -73,7 +70,6 @@ namespace Da
         public sealed class CalendarReassigned(ActivityCalendarReassignedEvent item) : SyntheticEvent(Tags.CalendarReassigned)
         {
             internal readonly ActivityCalendarReassignedEvent item = item;
-            public ActivityCalendarReassignedEvent Item => item;
             internal override object Payload => item;
         }
 
@@ -81,7 +77,6 @@ namespace Da
         public sealed class ActivityTypeChanged(ActivityTypeChangedEvent item) : SyntheticEvent(Tags.ActivityTypeChanged)
         {
             internal readonly ActivityTypeChangedEvent item = item;
-            public ActivityTypeChangedEvent Item => item;
             internal override object Payload => item;
         }
 
@@ -89,7 +84,6 @@ namespace Da
         public sealed class ConstraintChanged(ConstraintChangedEvent item) : SyntheticEvent(Tags.ConstraintChanged)
         {
             internal readonly ConstraintChangedEvent item = item;
-            public ConstraintChangedEvent Item => item;
             internal override object Payload => item;
         }
 
@@ -97,7 +91,6 @@ namespace Da
         public sealed class ActualStartImproperlyChanged(ActualStartImproperlyChangedEvent item) : SyntheticEvent(Tags.ActualStartImproperlyChanged)
         {
             internal readonly ActualStartImproperlyChangedEvent item = item;
-            public ActualStartImproperlyChangedEvent Item => item;
             internal override object Payload => item;
         }
 
@@ -105,7 +98,6 @@ namespace Da
         public sealed class ActualFinishImproperlyChanged(ActualFinishImproperlyChangedEvent item) : SyntheticEvent(Tags.ActualFinishImproperlyChanged)
         {
             internal readonly ActualFinishImproperlyChangedEvent item = item;
-            public ActualFinishImproperlyChangedEvent Item => item;
             internal override object Payload => item;
         }
 
@@ -113,7 +105,6 @@ namespace Da
         public sealed class ForecastDurationChanged(ForecastDurationChangedEvent item) : SyntheticEvent(Tags.ForecastDurationChanged)
         {
             internal readonly ForecastDurationChangedEvent item = item;
-            public ForecastDurationChangedEvent Item => item;
             internal override object Payload => item;
         }
 
@@ -121,7 +112,6 @@ namespace Da
         public sealed class ActivityWbsNodeChanged(ActivityWbsNodeChangedEvent item) : SyntheticEvent(Tags.ActivityWbsNodeChanged)
         {
             internal readonly ActivityWbsNodeChangedEvent item = item;
-            public ActivityWbsNodeChangedEvent Item => item;
             internal override object Payload => item;
         }
 
@@ -129,7 +119,6 @@ namespace Da
         public sealed class ActivityNameChanged(ActivityNameChangedEvent item) : SyntheticEvent(Tags.ActivityNameChanged)
         {
             internal readonly ActivityNameChangedEvent item = item;
-            public ActivityNameChangedEvent Item => item;
             internal override object Payload => item;
         }
 
@@ -137,7 +126,6 @@ namespace Da
         public sealed class LagChanged(LagChangedEvent item) : SyntheticEvent(Tags.LagChanged)
         {
             internal readonly LagChangedEvent item = item;
-            public LagChangedEvent Item => item;
             internal override object Payload => item;
         }
 
@@ -145,7 +133,6 @@ namespace Da
         public sealed class WbsNodeNameChanged(WbsNodeNameChangedEvent item) : SyntheticEvent(Tags.WbsNodeNameChanged)
         {
             internal readonly WbsNodeNameChangedEvent item = item;
-            public WbsNodeNameChangedEvent Item => item;
             internal override object Payload => item;
         }
 
@@ -194,7 +181,6 @@ namespace Da
         /// </summary>
         public static SyntheticEventGroupType RemDurationUpdatesSlot { get; } = new SyntheticEventGroupType(Tags.RemDurationUpdatesSlot);
 
-        public bool IsDefaultCategoryRoot => Tag == Tags.DefaultCategoryRoot;
         public bool IsRemDurationUpdatesSlot => Tag == Tags.RemDurationUpdatesSlot;
 
         public override string ToString() => IsRemDurationUpdatesSlot ? "RemDurationUpdatesSlot" : "DefaultCategoryRoot";
@@ -226,7 +212,6 @@ namespace Da
         public sealed class Leaf(SyntheticEvent item) : SyntheticEventNodeType(Tags.Leaf)
         {
             internal readonly SyntheticEvent item = item;
-            public SyntheticEvent Item => item;
         }
 
         [Serializable]

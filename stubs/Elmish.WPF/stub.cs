@@ -240,7 +240,6 @@ namespace Elmish.WPF
     public sealed class ElmConfig
     {
         public bool LogConsole { get; set; }
-        public bool LogTrace { get; set; }
         public static ElmConfig Default => new ElmConfig();
     }
 

@@ -14,9 +14,6 @@ namespace System.Windows
 
         public static Vector operator -(Point a, Point b) => new Vector(a.X - b.X, a.Y - b.Y);
         public static Point operator +(Point p, Vector v) => new Point(p.X + v.X, p.Y + v.Y);
-        public static Point operator -(Point p, Vector v) => new Point(p.X - v.X, p.Y - v.Y);
-        public static bool operator ==(Point a, Point b) => a.Equals(b);
-        public static bool operator !=(Point a, Point b) => !a.Equals(b);
 
         public bool Equals(Point other) => X.Equals(other.X) && Y.Equals(other.Y);
         public override bool Equals(object obj) => obj is Point p && Equals(p);
@@ -43,9 +40,6 @@ namespace System.Windows
         }
 
         public static Vector operator *(double s, Vector v) => new Vector(s * v.X, s * v.Y);
-        public static Vector operator *(Vector v, double s) => new Vector(s * v.X, s * v.Y);
-        public static Vector operator +(Vector a, Vector b) => new Vector(a.X + b.X, a.Y + b.Y);
-        public static Vector operator -(Vector a, Vector b) => new Vector(a.X - b.X, a.Y - b.Y);
 
         public bool Equals(Vector other) => X.Equals(other.X) && Y.Equals(other.Y);
         public override bool Equals(object obj) => obj is Vector v && Equals(v);

@@ -10,7 +10,6 @@ namespace System.Windows
     public class Window
     {
         public object DataContext { get; set; }
-        public string Title { get; set; }
     }
 
     /// <summary>The application: its dispatcher and its message loop.</summary>

@@ -121,7 +121,7 @@ namespace Da.Tests
             ActivityCalendarReassignedEvent reassigned = Assert.Single(diff.calendarsReassigned);
             Assert.Equal((A1050, Calendar1, Calendar2), (reassigned.adv, reassigned.fromCalendarIdx, reassigned.toCalendarIdx));
             ActivityTypeChangedEvent retyped = Assert.Single(diff.activityTypesChanged);
-            Assert.Equal((2, A1060, ActivityType.TaskDependent, ActivityType.ResourceDependent), (retyped.ady, retyped.adz, retyped.fromType, retyped.toType));
+            Assert.Equal((2, A1060, ActivityType.TaskDependent, ActivityType.ResourceDependent), (retyped.snapshotIdx, retyped.adz, retyped.fromType, retyped.toType));
             ActivityWbsNodeChangedEvent moved = Assert.Single(diff.activityWbsNodesChanged);
             Assert.Equal((A1050, CON, CLO), (moved.aet, moved.oldNodeId, moved.newNodeId));
             WbsNodeNameChangedEvent wbsRenamed = Assert.Single(diff.wbsNodeNamesChanged);
@@ -257,8 +257,8 @@ namespace Da.Tests
             // The period switches to the second structure in one event, taking both batches
             // (removing A->B, adding B->A) from the second update.
             Assert.Equal(2, forest.Length);
-            SyntheticEvent inverted = Assert.IsType<SyntheticEventNodeType.Leaf>(forest[1].nodeType).Item;
-            StructureInvertedEvent inversion = Assert.IsType<SyntheticEvent.StructureInverted>(inverted).Item;
+            SyntheticEvent inverted = Assert.IsType<SyntheticEventNodeType.Leaf>(forest[1].nodeType).item;
+            StructureInvertedEvent inversion = Assert.IsType<SyntheticEvent.StructureInverted>(inverted).item;
             Assert.Equal((1, 0, 1, 2), (inversion.toSnapshotId, inversion.beforeStructure, inversion.afterStructure, inversion.changes.Length));
         }
     }

@@ -151,7 +151,6 @@ namespace Da.Tests
             // progress partitions.
             Assert.Equal("0(1(2 3) 4(5 6) 7 8 9 10)", Shape(root));
             Assert.True(root.parentNode.IsNone);
-            Assert.Equal(Enumerable.Range(0, 11), timeline.listBox.Items.Select(item => item.Id));
             Assert.Equal(new[] { 0, 3 }, root.childNodes.Take(2).Select(group => group.syntheticNodeId.Value));
             Assert.Equal(" - forecast durations changed (2)", Text(root.childNodes[0].description));
             Assert.Equal(" - activity names changed (2)", Text(root.childNodes[1].description));

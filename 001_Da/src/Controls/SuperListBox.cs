@@ -52,8 +52,6 @@ namespace Da.Controls
         {
         }
 
-        public IReadOnlyList<SuperListBoxItem> Items => items;
-
         /// <summary>Position of the selected row, null when nothing is selected.</summary>
         public int? SelectedIndex { get; private set; }
 

@@ -44,7 +44,6 @@ namespace Da
             // The names Program.2.cs and Program.4.cs read the fields by.
             internal FSharpValueOption<string> aiu => pendingOperation;
             internal FSharpValueOption<string> aiv => lastError;
-            internal FSharpValueOption<Annotations.sn> aiw => dataset;
             internal Controls.SuperListBoxController aix => listBox_Timeline;
             internal FSharpList<string> aiy => pendingLogLines;
             internal string aiz => windowTitle;

@@ -25,19 +25,6 @@ namespace UtilFs.Collections
         /// </summary>
         public static TypedIndexArray<T> Empty { get; } = new TypedIndexArray<T>(System.Array.Empty<T>());
 
-        /// <summary>
-        /// A new array holding f index element for every element, in order.
-        /// </summary>
-        public TypedIndexArray<U> mapi<U>(FSharpFunc<int, FSharpFunc<T, U>> f)
-        {
-            var result = new U[rawArrayUnsafe.Length];
-            for (int i = 0; i < rawArrayUnsafe.Length; i++)
-            {
-                result[i] = FSharpFunc<int, T>.InvokeFast(f, i, rawArrayUnsafe[i]);
-            }
-            return new TypedIndexArray<U>(result);
-        }
-
         public bool Equals(object obj, IEqualityComparer comp) =>
             obj is TypedIndexArray<T> other
             && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, rawArrayUnsafe, other.rawArrayUnsafe);
