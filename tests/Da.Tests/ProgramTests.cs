@@ -234,7 +234,10 @@ namespace Da.Tests
                 Assert.Equal(false, node["IsExpanded"]);
                 Assert.NotNull(node["Label"]);
             }
+            // From Saturday 11 January Permit (A1020) waits past its planned start: the node lists it.
+            while ((DateTime)dataset["RenderedInstant"] < new DateTime(2025, 1, 11, 8, 0, 0)) dataset.Execute("StepForwardCommand");
             Assert.True(dataset.Execute("ActivateTimelineElementDetailsLineItemCommand", new ElementHandle(0, 0)));
+            Assert.Equal(HandleOf(dataset, "A1020"), dataset["ActivityViewToFindHandle"]);
             // A Gantt bar shows its activity in the network: the search finds it.
             Assert.True(dataset.Execute("FindNodeCommand", 0));
             Assert.Equal(true, dataset["IsFindActive"]);

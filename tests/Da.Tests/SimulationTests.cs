@@ -145,13 +145,18 @@ namespace Da.Tests
         // Feb 24) to Feb 28 16:00 and the inspection's 16 h to Mar 4 16:00.
         [InlineData(0, 72540, 72540)]
         [InlineData(1, 72540, 82560)]
-        public void TargetFinishDeltasOfAPeriodAddUpToTheChangeBetweenTheUpdates(int diffId, int before, int after)
+        // ontime-2 records exactly what ontime-1 planned: both finish Thu 2026-03-26 11:00.
+        [InlineData(0, 34800, 34800, "ontime-1.xer", "ontime-2.xer")]
+        public void TargetFinishDeltasOfAPeriodAddUpToTheChangeBetweenTheUpdates(int diffId, int before, int after, params string[] fileNames)
         {
-            var simulation = Period(diffId);
+            var simulation = fileNames.Length == 0 ? Period(diffId) : TestData.Simulate(fileNames).simulations.rawArrayUnsafe[diffId];
             Assert.Equal(before, simulation.initialTargetFinish);
             Assert.Equal(after - before, simulation.events.rawArrayUnsafe.Sum(e => e.targetFinishDelta));
-            // The progress of the second period moved the finish, its edits moved it too.
-            Assert.Equal(diffId == 1, simulation.events.rawArrayUnsafe.Any(e => e.detail.IsInterval && e.targetFinishDelta > 0));
+            // Progress moved the finish only in the period whose finish changed (edits did too).
+            Assert.Equal(after != before, simulation.events.rawArrayUnsafe.Any(e => e.detail.IsInterval && e.targetFinishDelta > 0));
+            // A period that keeps its finish has no event that moves it: in the first update
+            // Roofing's constraint absorbs the changes, and ontime-2's progress follows the plan.
+            Assert.Equal(after == before, simulation.events.rawArrayUnsafe.All(e => e.targetFinishDelta == 0));
             // Across an interval the finish keeps its pace: still, or moving with the data date;
             // the jumps over non-working time are events of their own.
             Assert.All(simulation.events.rawArrayUnsafe.Where(e => e.detail.IsInterval),

@@ -33,9 +33,9 @@ namespace Da.Tests
         /// <summary>The three updates, loaded.</summary>
         public static DelayCalculation.LoadedDataset LoadUpdates() => Load().ResultValue;
 
-        /// <summary>The three updates analysed and simulated towards the project finish.</summary>
-        public static DelayCalculation.SimulatedDataset SimulateUpdates() =>
+        /// <summary>The files (all three updates when none are named) analysed and simulated towards the project finish.</summary>
+        public static DelayCalculation.SimulatedDataset Simulate(params string[] fileNames) =>
             DelayCalculation.simulateDataset(new Types.ApplicationContext(), new DelayCalculation.ScheduleInputsOutputsCache(), SchedulingEngine.BackwardPassTarget.ProjectFinish,
-                DelayCalculation.customizeDataset(DelayCalculation.analyzeStructures(DelayCalculation.diffDataset(DelayCalculation.unifyDataset(LoadUpdates())))));
+                DelayCalculation.customizeDataset(DelayCalculation.analyzeStructures(DelayCalculation.diffDataset(DelayCalculation.unifyDataset(Load(fileNames).ResultValue)))));
     }
 }

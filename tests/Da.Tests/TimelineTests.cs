@@ -95,7 +95,7 @@ namespace Da.Tests
         [Fact]
         public void WeeklyPartitionsOfTheTestData()
         {
-            DelayCalculation.SimulatedDataset simulated = TestData.SimulateUpdates();
+            DelayCalculation.SimulatedDataset simulated = TestData.Simulate();
 
             var (partitions, _, _) = TimelineModule.partitionSimulationByPlanOrFact(TimelinePartitionScheme.Weekly,
                 simulated.unified.schedule.plannedStart, simulated.simulations.rawArrayUnsafe[0]);
@@ -109,7 +109,7 @@ namespace Da.Tests
         [Fact]
         public void TheWeeklyTimelineOfTheTestData()
         {
-            Timeline timeline = DatasetManagement.partition(TestData.SimulateUpdates(), TimelinePartitionScheme.Weekly).timeline;
+            Timeline timeline = DatasetManagement.partition(TestData.Simulate(), TimelinePartitionScheme.Weekly).timeline;
 
             Assert.Equal(new[] { "0(1 2 3 4 5(6 7) 8 9 10)", "11(12 13 14 15 16(17 18) 19 20 21 22 23 24 25)" },
                 timeline.periodNodes.rawArrayUnsafe.Select(Shape));

@@ -86,13 +86,13 @@ namespace Da.Tests
         [Fact]
         public void ProgressNodesListOnlyTheActivitiesThatProgressed()
         {
-            // In the first period A1000 and A1010 finish and A1020 starts; nothing else moves.
+            // In the first period A1000 and A1010 run to plan; only A1020 starts late and stalls.
             var model = loaded.Value;
             var progress = periodDetails(model, 0).Where(d => d.nodeType == Da.Shared.TimelineNodeType.Progress).ToList();
             Assert.NotEmpty(progress);
             var codes = progress.SelectMany(d => ((ActivityDelayListLineItems)d.lineItems).activitiyDelaysListSource.Sections[0].Elements.Cast<ActivityOrDelayLineItem>())
                 .Where(item => item.type == ActivityOrDelayLineItemType.Activity).Select(item => item.activityView.code).ToHashSet();
-            Assert.Equal(new[] { "A1000", "A1010", "A1020" }, codes.OrderBy(c => c));
+            Assert.Equal(new[] { "A1020" }, codes);
         }
 
         [Fact]

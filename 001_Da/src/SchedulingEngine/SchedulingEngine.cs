@@ -50,6 +50,12 @@ public static class SchedulingEngine
         public int preImpulse;
         public int preImpulseIndividualActivity;
         public int preImpulseIndividualTarget;
+        /// <summary>
+        /// The working minutes each started activity may still use before it stalls, while a
+        /// simulation runs the period (null otherwise): one with minutes left uses up its
+        /// duration as the data date moves, so the data date does not push it.
+        /// </summary>
+        public Dictionary<int, int> minRemainingBeforeStall;
 
         // The names callers read these fields by.
         public int brd => preImpulse;
@@ -242,7 +248,8 @@ public static class SchedulingEngine
     /// as P6 shows it, puts the remaining start of an in-progress activity at the next working
     /// minute; SDA mode keeps the remaining lags and leaves that start at the data date, where
     /// the simulation finds the activities it runs. The dates that move with the data date just
-    /// after it (those it holds and those they drive) are marked in buffers.startsMove and
+    /// after it (those it holds, but for the started activities a simulation runs with minutes
+    /// left before they stall, and those they drive) are marked in buffers.startsMove and
     /// finishesMove; they all shift by the same working time while each stays in its working
     /// or idle run. A forward impulse schedules as just after the data date: a moving finish at
     /// the end of a working run is already at the start of the next. It fills impulseData with
@@ -307,7 +314,8 @@ public static class SchedulingEngine
             // with the data date (in working time of this calendar); a moving bound wins a tie.
             long startFixed = long.MinValue, startMoving = long.MinValue;
             long finishFixed = long.MinValue, finishMoving = long.MinValue;
-            if (worksAt(calendar, dataDate)) startMoving = dataWork; else startFixed = dataWork;
+            bool running = started && impulseData.minRemainingBeforeStall != null && impulseData.minRemainingBeforeStall.GetValueOrDefault(a) > 0;
+            if (worksAt(calendar, dataDate) && !running) startMoving = dataWork; else startFixed = dataWork;
             for (int i = buffers.predOffsets[a]; i < buffers.predOffsets[a + 1]; i++)
             {
                 int relId = buffers.predRelIds[i];

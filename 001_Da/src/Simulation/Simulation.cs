@@ -50,12 +50,27 @@ public static partial class Simulation {
         var events = new List<SimulationEvent>();
         var consumptionIntervals = new List<DurationConsumptionInterval>();
         int periodFinish = diff.after.dataDate;
+        // The actuals at the period's first instant come first, as the loop takes those at each
+        // later boundary before it moves on.
+        var upcomingActualStarts = new Queue<ActivityStartedEvent>(diff.actualStarts);
+        var upcomingActualFinishes = new Queue<ActivityFinishedEvent>(diff.actualFinishes);
+        var startingActivities = new List<int>();
+        var finishingActivities = new List<int>();
+        while (upcomingActualStarts.Count > 0 && upcomingActualStarts.Peek().actualStart == inputs.dataDate)
+            startingActivities.Add(upcomingActualStarts.Dequeue().actId);
+        while (upcomingActualFinishes.Count > 0 && upcomingActualFinishes.Peek().actualFinish == inputs.dataDate)
+            finishingActivities.Add(upcomingActualFinishes.Dequeue().actId);
+        bkz(parameters, inputs, diff, events, engineBuffers, forwardPassOutput, actMinRemainingBeforeStall, getTargetFinish,
+            startingActivities, finishingActivities, new HashSet<ValueTuple<int, int>>(), new HashSet<ValueTuple<int, int>>(), new List<EarlyActual>(),
+            backwardPassOutputA, backwardPassOutputB, maxProjectFinish, currTargetFinish, inputs.dataDate);
+        var impulseData = SchedulingEngine.ImpulseDataModule.empty;
+        impulseData.minRemainingBeforeStall = actMinRemainingBeforeStall;
         bla(parameters, inputs, diff, events, periodFinish, engineBuffers, forwardPassOutput,
-            new Queue<ActivityStartedEvent>(diff.actualStarts), new Queue<ActivityFinishedEvent>(diff.actualFinishes),
+            upcomingActualStarts, upcomingActualFinishes,
             actMinRemainingBeforeStall, new TypedIndexArray<int>(new int[inputs.processedCalendars.rawArrayUnsafe.Length]),
             new TypedIndexArray<bool>(new bool[numActivities]), new TypedIndexArray<bool>(new bool[numActivities]), new TypedIndexArray<bool>(new bool[numActivities]),
-            new HashSet<int>(), SchedulingEngine.ImpulseDataModule.empty, getTargetFinish, new int[numActivities],
-            new List<int>(), new List<int>(), new List<int>(), new HashSet<int>(), new List<int>(), new List<int>(),
+            new HashSet<int>(), impulseData, getTargetFinish, new int[numActivities],
+            new List<int>(), new List<int>(), new List<int>(), new HashSet<int>(), startingActivities, finishingActivities,
             new HashSet<ValueTuple<int, int>>(), new HashSet<ValueTuple<int, int>>(), new List<int>(), new HashSet<int>(),
             new List<StartJump>(), new List<FinishJump>(), new List<ActivityInterval>(), new List<EarlyActual>(), consumptionIntervals,
             backwardPassOutputA, backwardPassOutputB, maxProjectFinish, currTargetFinish,
