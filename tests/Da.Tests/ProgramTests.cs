@@ -22,6 +22,7 @@ namespace Da.Tests
         // The updates' data dates; the planned start is the first.
         private static readonly DateTime update1 = new DateTime(2025, 1, 6, 8, 0, 0);
         private static readonly DateTime update2 = new DateTime(2025, 1, 20, 8, 0, 0);
+        private static readonly DateTime update3 = new DateTime(2025, 2, 3, 8, 0, 0);
 
         private readonly Application app;
         private readonly Window window = new Window();
@@ -53,6 +54,9 @@ namespace Da.Tests
 
         private static ElementHandle HandleOf(DatasetVm dataset, string activityCode) =>
             new ElementHandle(0, Array.FindIndex(((Annotations.GlobalActivityViews)dataset["ActivityViews"]).views, view => view.code == activityCode));
+
+        private static int IdOf(DatasetVm dataset, string activityCode) =>
+            ((Annotations.GlobalActivityViews)dataset["ActivityViews"]).GetActivityView(HandleOf(dataset, activityCode)).id.Item;
 
         [Fact]
         public void LoadedUpdatesStepForwardToTheSecondDataDateAndBack()
@@ -125,6 +129,10 @@ namespace Da.Tests
         public void FindOpensAndFindsAnActivity()
         {
             DatasetVm dataset = LoadUpdates();
+            // The last node, in the second period: the views show the third update's schedule,
+            // whose finish milestone ends at the target finish.
+            dataset.Execute("SetCurrentInstantCommand", new SetCurrentInstantParameter(update3));
+            Assert.Equal(dataset["RenderedTargetFinish"], ((GanttRenderInputs)dataset["GanttRenderInputs"]).BarData[IdOf(dataset, "A1070")].finish);
             dataset.Execute("ToggleIsFindActiveCommand");
             Assert.Equal(true, dataset["IsFindActive"]);
             Assert.Equal(true, dataset["OpenSearchWhenGainingVisibility"]);
@@ -132,8 +140,7 @@ namespace Da.Tests
             ElementHandle foundations = HandleOf(dataset, "A1030");
             dataset["ActivityViewToFindHandle"] = foundations;
             Assert.Equal(foundations, dataset["ActivityViewToFindHandle"]);
-            int activityId = ((Annotations.GlobalActivityViews)dataset["ActivityViews"]).GetActivityView(foundations).id.Item;
-            Assert.Equal(FSharpValueOption<int>.NewValueSome(activityId), ((GanttRenderInputs)dataset["GanttRenderInputs"]).HighlightedBar);
+            Assert.Equal(FSharpValueOption<int>.NewValueSome(IdOf(dataset, "A1030")), ((GanttRenderInputs)dataset["GanttRenderInputs"]).HighlightedBar);
             Assert.True(((NetworkRenderInputs)dataset["NetworkRenderInputs"]).HighlightedVertex.IsSome);
 
             // Switching the search off takes the highlights away; the name of an activity opens it on that activity.
@@ -234,20 +241,25 @@ namespace Da.Tests
                 Assert.Equal(false, node["IsExpanded"]);
                 Assert.NotNull(node["Label"]);
             }
-            // From Saturday 11 January Permit (A1020) waits past its planned start: the node lists it.
-            while ((DateTime)dataset["RenderedInstant"] < new DateTime(2025, 1, 11, 8, 0, 0)) dataset.Execute("StepForwardCommand");
+            // In the second period, the node of the third update's move of A1050 to another WBS
+            // node lists A1050.
+            dataset.Execute("SetCurrentInstantCommand", new SetCurrentInstantParameter(update3));
+            dataset.Execute("StepBackCommand");
             Assert.True(dataset.Execute("ActivateTimelineElementDetailsLineItemCommand", new ElementHandle(0, 0)));
-            Assert.Equal(HandleOf(dataset, "A1020"), dataset["ActivityViewToFindHandle"]);
+            Assert.Equal(HandleOf(dataset, "A1050"), dataset["ActivityViewToFindHandle"]);
             // A Gantt bar shows its activity in the network: the search finds it.
-            Assert.True(dataset.Execute("FindNodeCommand", 0));
+            int permit = IdOf(dataset, "A1020");
+            Assert.True(dataset.Execute("FindNodeCommand", permit));
             Assert.Equal(true, dataset["IsFindActive"]);
-            Assert.Equal(FSharpValueOption<int>.NewValueSome(0), ((GanttRenderInputs)dataset["GanttRenderInputs"]).HighlightedBar);
+            Assert.Equal(FSharpValueOption<int>.NewValueSome(permit), ((GanttRenderInputs)dataset["GanttRenderInputs"]).HighlightedBar);
             // A click on its vertex finds it again: element 0 is "no activity", element id + 1 the activity.
             int vertex = ((NetworkRenderInputs)dataset["NetworkRenderInputs"]).HighlightedVertex.Item;
             dataset["ActivityViewToFindHandle"] = null;
             Assert.True(dataset.Execute("SelectNodeCommand", new NodeClickParameters(vertex, ClickType.LeftSingle)));
-            Assert.Equal(new ElementHandle(0, 1), dataset["ActivityViewToFindHandle"]);
-            dataset.Execute("SelectNodeCommand", new NodeClickParameters(vertex, ClickType.LeftDouble));
+            Assert.Equal(new ElementHandle(0, permit + 1), dataset["ActivityViewToFindHandle"]);
+            // A double click goes to Permit's last finish jump in the period, Fri 31 January 13:00.
+            Assert.True(dataset.Execute("SelectNodeCommand", new NodeClickParameters(vertex, ClickType.LeftDouble)));
+            Assert.Equal(new DateTime(2025, 1, 31, 13, 0, 0), dataset["RenderedInstant"]);
             Assert.True(main.Execute("FlushLogsCommand"));
         }
 

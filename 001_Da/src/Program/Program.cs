@@ -202,9 +202,14 @@ namespace Da
             return withAnnotations(dataset, new Annotations.AnnotationState(annotations.show, annotations.setId, annotations.pages, selectedPageIdx, annotations.cachedSelectedPageByTimelineNode));
         }
 
-        /// <summary>The analysed structure of the selected node's period (the first period's while none is selected).</summary>
-        private static ScheduleStructure.abq currentStructure(Annotations.sn dataset) =>
-            dataset.partitioned.analyzed.structures.rawArrayUnsafe[dataset.timelineState.selectedNode.IsSome ? dataset.timelineState.selectedNode.Item.Node.periodIdx : 0];
+        /// <summary>The analysed structure of the schedule the views show for the selected node.</summary>
+        private static ScheduleStructure.abq currentStructure(Annotations.sn dataset)
+        {
+            using (DelayCalculation.CachedScheduleInputsAndOutputs shown = Annotations.checkOutShownSchedule(dataset.scheduleCache, dataset.partitioned, dataset.simulationSettings, dataset.timelineState.selectedNode))
+            {
+                return dataset.partitioned.analyzed.structures.rawArrayUnsafe[shown.inputs.scheduleIdx];
+            }
+        }
 
         /// <summary>The activity drawn at a network vertex, in the structure of the selected period.</summary>
         private static FSharpValueOption<int> activityAtVertex(Annotations.sn dataset, int vertexId)
@@ -300,12 +305,16 @@ namespace Da
             using (DelayCalculation.CachedScheduleInputsAndOutputs shown = Annotations.checkOutShownSchedule(dataset.scheduleCache, dataset.partitioned, dataset.simulationSettings, FSharpValueOption<TimelineNodePtr>.NewValueSome(nodePtr)))
             {
                 Annotations.TimelineNodeDetails details = Annotations.TimelineNodeDetailsModule.forTimelineNode(dataset.simulationSettings, dataset.partitioned, shown, dataset.scheduleElementViews, annotations.setId, view.renderInputs, nodePtr);
+                // The Gantt bars of the shown schedule, with the highlighted bar kept.
+                GanttRenderInputs bars = new GanttRenderInputs(Annotations.getGanttBars(plannedStart, shown.inputs, shown.outputs));
+                bars.SetHighlightedBar(dataset.ganttView.renderInputs.HighlightedBar, dataset.ganttView.renderInputs.BringHighlightIntoView);
                 // The target finish is the one the node ends with.
                 Annotations.TimelineState timelineState = new Annotations.TimelineState(FSharpValueOption<TimelineNodePtr>.NewValueSome(nodePtr), plannedStart.AddMinutes(nodePtr.ptrIdx),
                     plannedStart.AddMinutes(node.targetFinishStats.initialTargetFinish + node.targetFinishStats.net), details);
                 // The view lays out the new callouts and hands in their pages (SetAnnotationPages).
                 Annotations.sn selectedDataset = withAnnotations(
-                    new Annotations.sn(dataset.name, dataset.simulationSettings, dataset.unifiedSchedule, dataset.partitioned, timelineState, dataset.scheduleCache, view, dataset.ganttView, dataset.scheduleElementViews, dataset.activityFind),
+                    new Annotations.sn(dataset.name, dataset.simulationSettings, dataset.unifiedSchedule, dataset.partitioned, timelineState, dataset.scheduleCache, view,
+                        new Annotations.GanttViewState(bars, dataset.ganttView.actCodeAndNameLabels), dataset.scheduleElementViews, dataset.activityFind),
                     new Annotations.AnnotationState(annotations.show, annotations.setId, new AnnotationPage[] { }, -1, annotations.cachedSelectedPageByTimelineNode));
                 Annotations.updateNetworkRenderInputs(selectedDataset, shown.inputs, shown.outputs);
                 return selectedDataset;
