@@ -211,7 +211,7 @@ namespace Da
             }
         }
 
-        /// <summary>The activity drawn at a network vertex, in the structure of the selected period.</summary>
+        /// <summary>The activity drawn at a network vertex, in the structure of the schedule shown.</summary>
         private static FSharpValueOption<int> activityAtVertex(Annotations.sn dataset, int vertexId)
         {
             foreach (KeyValuePair<int, Trees.ActivityGeometry> geometry in currentStructure(dataset).geometry.activityGeometries)
