@@ -83,7 +83,7 @@ namespace Da.Tests
         }
 
         [Fact]
-        public void AnInstantSelectsTheLastNodeThereWithItsDetails()
+        public void AnInstantSelectsTheLastNodeThereOrTheProgressNodeCoveringIt()
         {
             DatasetVm dataset = LoadUpdates();
             dataset.Execute("SetCurrentInstantCommand", new SetCurrentInstantParameter(update2));
@@ -91,6 +91,11 @@ namespace Da.Tests
             Assert.Equal(update2, dataset["RenderedInstant"]);
             Assert.Contains("A1020", Title(dataset));
             Assert.Contains("A1030", Title(dataset));
+            // No edit begins at Wed 8 January 10:00: the progress node that covers it is shown at that instant.
+            DateTime inside = new DateTime(2025, 1, 8, 10, 0, 0);
+            dataset.Execute("SetCurrentInstantCommand", new SetCurrentInstantParameter(inside));
+            Assert.Equal(inside, dataset["RenderedInstant"]);
+            Assert.Equal("Wed, 1/8 8:00 AM until Wed, 1/8 12:00 PM", Title(dataset));
         }
 
         [Fact]

@@ -326,12 +326,14 @@ namespace Da
         {
             int instant = (int)(((SetCurrentInstantParameter)param).instant - dataset.unifiedSchedule.plannedStart).TotalMinutes;
             FSharpValueOption<TimelineNode> node = TimelineModule.getLastSyntheticNodeAtInstant(true, instant, dataset.partitioned.timeline);
-            if (node.IsNone)
+            // No edit begins at the instant: the last progress node that covers it stands in.
+            TimelineNode covering = node.IsSome ? node.Item : TimelineModule.getProgressEventNodesIntersectingInstant(instant, dataset.partitioned.timeline).LastOrDefault();
+            if (covering == null)
             {
                 return Msg.NoOp;
             }
             return Msg.NewSelectTimelineNode(FSharpValueOption<ListSelection<FSharpValueOption<int>, int, Controls.SuperListBoxSelectionOffsetMode>>.NewValueSome(
-                new ListSelection<FSharpValueOption<int>, int, Controls.SuperListBoxSelectionOffsetMode>(FSharpValueOption<int>.NewValueSome(instant), node.Item.listIndex, Controls.SuperListBoxSelectionOffsetMode.Offset)));
+                new ListSelection<FSharpValueOption<int>, int, Controls.SuperListBoxSelectionOffsetMode>(FSharpValueOption<int>.NewValueSome(instant), covering.listIndex, Controls.SuperListBoxSelectionOffsetMode.Offset)));
         }
 
         /// <summary>Selects the timeline node where the clicked activity's change ends in the Gantt view.</summary>
