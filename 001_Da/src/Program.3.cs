@@ -36,10 +36,8 @@ namespace Da
             var annotations = state.Item2;
             // Returns -1 when the current scheme is not in partitionSchemes; the matching setter
             // treats -1 as no selection.
-            return ArrayModule.FindIndex(
-                FuncConvert.FromFunc<TimelinePartitionScheme, bool>(mode_ =>
-                    mode_.Equals(annotations.project.timeline.partitionScheme, LanguagePrimitives.GenericEqualityComparer)),
-                partitionSchemes);
+            return Array.FindIndex(partitionSchemes, mode_ =>
+                    mode_.Equals(annotations.project.timeline.partitionScheme, LanguagePrimitives.GenericEqualityComparer));
         }
 
         internal static Msg computeSetPartitionSchemeMsg(int idx, Tuple<Model, Annotations.sn> state)

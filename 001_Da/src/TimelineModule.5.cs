@@ -116,11 +116,11 @@ namespace Da
                     partitionedPerDataPeriod.Select(partitioned => countPeriodNodes(syntheticNodeForests, partitioned)).ToArray())
                 .Item1);
 
-            // Results are looked up by the simulation's own period index, which is also its
-            // position in the array (the simulations come in period order).
+            // The first node ids follow the simulations' positions in the array, the forests their
+            // own period indexes, so simulations may come in any order.
             return partitionedPerDataPeriod
-                .Select(partitioned => blob(unifiedSchedule, partitionScheme, baseDate,
-                    firstNodeIdPerPeriod.rawArrayUnsafe[partitioned.sim.diff.id],
+                .Select((partitioned, position) => blob(unifiedSchedule, partitionScheme, baseDate,
+                    firstNodeIdPerPeriod.rawArrayUnsafe[position],
                     syntheticNodeForests.rawArrayUnsafe[partitioned.sim.diff.id],
                     partitioned.sim, partitioned.partitions, partitioned.targetFinishStats))
                 .ToArray();

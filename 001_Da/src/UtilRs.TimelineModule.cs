@@ -359,7 +359,7 @@ namespace Da
         // add the last two nodes of this period
         for (int i = firstPeriodNodes.Length - 2; i < firstPeriodNodes.Length; i++) {
           FSharpValueOption<TimelineNode> n = UtilFsCandidates.Array.tryItemv(i, firstPeriodNodes);
-          if (n.IsSome && n.Item.agr.agc == instant)
+          if (n.IsSome && n.Item.agr.agd == instant)
             progressEventNodesBuf.Add(n.Item);
         }
 
@@ -369,7 +369,7 @@ namespace Da
 
           for (int i = 0; i < 2; i++) {
             FSharpValueOption<TimelineNode> n = UtilFsCandidates.Array.tryItemv(i, nextPeriodNodes);
-            if (n.IsSome && n.Item.agr.agd == instant)
+            if (n.IsSome && n.Item.agr.agc == instant)
               progressEventNodesBuf.Add(n.Item);
           }
         }

@@ -128,6 +128,12 @@ namespace Da.Tests
             Assert.Equal(2.5, dataset["NearCriticalThreshold"]);
             dataset["NearCriticalThreshold"] = 40.0;
             Assert.Equal(28.0, dataset["NearCriticalThreshold"]);
+
+            // A scheme the list does not hold, Grouped, selects none.
+            var appCtx = new Types.ApplicationContext();
+            Program.Model model = DatasetManagement.update(appCtx, DatasetManagement.Msg.NewLoadFiles(TestData.Updates.Select(TestData.PathOf).ToArray()), Program.init().Item1).Item1;
+            model = Program.update(appCtx, Program.Msg.NewSetPartitionScheme(TimelinePartitionScheme.Grouped), model).Item1;
+            Assert.Equal(-1, Program.computeSelectedPartitionSchemeIndex(Tuple.Create(model, model.dataset.Item)));
         }
 
         [Fact]

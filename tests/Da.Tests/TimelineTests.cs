@@ -120,6 +120,11 @@ namespace Da.Tests
             // The stats of a period's nodes add up to that period's change of target finish: none
             // in the first, 72540 to 82560 in the second (a stall's interval counts its length).
             Assert.Equal(new[] { 0, 10020 }, timeline.periodNodes.rawArrayUnsafe.Select(period => period.childNodes.Sum(node => node.targetFinishStats.net)));
+
+            // Simulations handed in out of period order number their nodes in the order given.
+            DelayCalculation.SimulatedDataset simulated = TestData.Simulate();
+            Assert.Equal(new[] { 0, 15 }, TimelineModule.iterateDataPeriodAndCreateTimelineEvents(TimelinePartitionScheme.Weekly, simulated.unified.schedule.plannedStart,
+                simulated.unified.schedule, simulated.customized.syntheticEventForests, simulated.simulations.rawArrayUnsafe.Reverse().ToArray()).Select(period => period.node.id));
         }
 
         // Schedule edits stay partitions of their own under every scheme; event 0 opening a
@@ -200,6 +205,11 @@ namespace Da.Tests
             Assert.Equal(6, TimelineModule.getLastSyntheticNodeAtInstant(false, 0, timeline).Value.id);
             Assert.Equal(4, TimelineModule.getLastSyntheticNodeAtInstant(true, 0, timeline).Value.id);
             Assert.True(TimelineModule.getLastSyntheticNodeAtInstant(true, 2160, timeline).IsNone);
+
+            // At the end of the test data's first period (20160) the week ending there and the next
+            // period's first week, starting there, meet.
+            Timeline weekly = DatasetManagement.partition(TestData.Simulate(), TimelinePartitionScheme.Weekly).timeline;
+            Assert.Equal(new[] { 3, 12 }, TimelineModule.getProgressEventNodesIntersectingInstant(20160, weekly).Select(node => node.id));
         }
 
         // An event node is found by the instant, any other node by its last event; the simulation
