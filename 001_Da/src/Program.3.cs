@@ -37,7 +37,7 @@ namespace Da
             // Returns -1 when the current scheme is not in partitionSchemes; the matching setter
             // treats -1 as no selection.
             return Array.FindIndex(partitionSchemes, mode_ =>
-                    mode_.Equals(annotations.project.timeline.partitionScheme, LanguagePrimitives.GenericEqualityComparer));
+                mode_.Equals(annotations.project.timeline.partitionScheme, LanguagePrimitives.GenericEqualityComparer));
         }
 
         internal static Msg computeSetPartitionSchemeMsg(int idx, Tuple<Model, Annotations.sn> state)
