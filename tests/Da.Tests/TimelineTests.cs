@@ -109,7 +109,8 @@ namespace Da.Tests
         [Fact]
         public void TheWeeklyTimelineOfTheTestData()
         {
-            Timeline timeline = DatasetManagement.partition(TestData.Simulate(), TimelinePartitionScheme.Weekly).timeline;
+            DelayCalculation.SimulatedDataset simulated = TestData.Simulate();
+            Timeline timeline = DatasetManagement.partition(simulated, TimelinePartitionScheme.Weekly).timeline;
 
             Assert.Equal(new[] { "0(1 2 3 4 5(6 7) 8 9 10)", "11(12 13 14 15 16(17 18) 19 20 21 22 23 24 25)" },
                 timeline.periodNodes.rawArrayUnsafe.Select(Shape));
@@ -122,7 +123,6 @@ namespace Da.Tests
             Assert.Equal(new[] { 0, 10020 }, timeline.periodNodes.rawArrayUnsafe.Select(period => period.childNodes.Sum(node => node.targetFinishStats.net)));
 
             // Simulations handed in out of period order number their nodes in the order given.
-            DelayCalculation.SimulatedDataset simulated = TestData.Simulate();
             Assert.Equal(new[] { 0, 15 }, TimelineModule.iterateDataPeriodAndCreateTimelineEvents(TimelinePartitionScheme.Weekly, simulated.unified.schedule.plannedStart,
                 simulated.unified.schedule, simulated.customized.syntheticEventForests, simulated.simulations.rawArrayUnsafe.Reverse().ToArray()).Select(period => period.node.id));
         }
